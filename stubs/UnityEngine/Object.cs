@@ -1,0 +1,148 @@
+// Stand-in for the Unity engine (UnityEngine): Object, the base of every engine object ("destroyed == null").
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int s_nextId;
+
+        [NonSerialized] internal readonly int m_instanceId = Interlocked.Increment(ref s_nextId);
+        [NonSerialized] internal bool m_destroyed;
+        [NonSerialized] internal bool m_destroyQueued;
+        [NonSerialized] string m_name = "";
+
+        public string name
+        {
+            get
+            {
+                if (this is Component c && !ReferenceEquals(c.m_gameObject, null)) return c.m_gameObject.m_objectName;
+                return m_name;
+            }
+            set
+            {
+                if (this is Component c && !ReferenceEquals(c.m_gameObject, null)) c.m_gameObject.m_objectName = value;
+                else m_name = value;
+            }
+        }
+
+        internal string m_objectName { get => m_name; set => m_name = value ?? ""; }
+
+        public HideFlags hideFlags { get; set; }
+
+        public int GetInstanceID() => m_instanceId;
+
+        internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
+
+        public static implicit operator bool(Object exists) => !IsNull(exists);
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xn = IsNull(x), yn = IsNull(y);
+            if (xn || yn) return xn && yn;
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y) => !(x == y);
+
+        public override bool Equals(object other)
+        {
+            if (other is Object o) return this == o;
+            if (other == null) return IsNull(this);
+            return false;
+        }
+
+        public override int GetHashCode() => m_instanceId;
+
+        public override string ToString() => name + " (" + GetType().FullName + ")";
+
+        // ---- destruction ----
+
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+
+        public static void Destroy(Object obj, float t)
+        {
+            if (IsNull(obj)) return;
+            Engine.QueueDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        {
+            if (IsNull(obj)) return;
+            Engine.DestroyNow(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object target) { }
+
+        // ---- cloning ----
+
+        public static Object Instantiate(Object original)
+        {
+            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            return Cloner.Clone(original, null, false, default, default);
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            return Cloner.Clone(original, null, true, position, rotation);
+        }
+
+        public static Object Instantiate(Object original, Transform parent)
+        {
+            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            return Cloner.Clone(original, parent, false, default, default);
+        }
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
+
+        // ---- finding ----
+
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = new List<Object>();
+            foreach (var go in Engine.SceneObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (type.IsAssignableFrom(typeof(GameObject))) found.Add(go);
+                foreach (var c in go.m_components)
+                    if (!IsNull(c) && type.IsInstanceOfType(c)) found.Add(c);
+            }
+            Array arr = Array.CreateInstance(type.IsSubclassOf(typeof(Object)) || type == typeof(Object) ? type : typeof(Object), found.Count);
+            for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
+            return (Object[])arr;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object => (T[])FindObjectsOfType(typeof(T));
+
+        public static Object FindObjectOfType(Type type)
+        {
+            var all = FindObjectsOfType(type);
+            return all.Length > 0 ? all[0] : null;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+    }
+
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+        HideInInspector = 2,
+        DontSaveInEditor = 4,
+        NotEditable = 8,
+        DontSaveInBuild = 16,
+        DontUnloadUnusedAsset = 32,
+        DontSave = 52,
+        HideAndDontSave = 61,
+    }
+}
