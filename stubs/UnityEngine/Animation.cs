@@ -1,0 +1,125 @@
+// Stand-in for the Unity engine (UnityEngine): Animator, AnimatorStateInfo, legacy Animation.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        // every state "plays" for this long (simulated seconds), so code waiting for normalizedTime >= 1 proceeds
+        internal const float StateLength = 0.5f;
+
+        [NonSerialized] string m_state = "";
+        [NonSerialized] float m_stateStart = Time.time;
+        [NonSerialized] readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
+        float m_speed = 1f;
+
+        public float speed { get => m_speed; set => m_speed = value; }
+        public bool applyRootMotion { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public int layerCount => 1;
+
+        // the state last played (stand-in only)
+        public string currentStateName => m_state;
+
+        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
+        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            m_state = stateName ?? "";
+            float nt = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            m_stateStart = Time.time - nt * StateLength;
+        }
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateNameHash.ToString(), layer, normalizedTime);
+
+        public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
+        public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer);
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            float elapsed = Math.Max(0f, (Time.time - m_stateStart) * (m_speed <= 0f ? 0f : m_speed));
+            return new AnimatorStateInfo(m_state, StateLength, elapsed / StateLength);
+        }
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo("", 0f, 0f);
+        public bool IsInTransition(int layerIndex) => false;
+
+        public void SetInteger(string name, int value) => m_params[name] = value;
+        public int GetInteger(string name) => m_params.TryGetValue(name, out var v) && v is int i ? i : 0;
+        public void SetFloat(string name, float value) => m_params[name] = value;
+        public float GetFloat(string name) => m_params.TryGetValue(name, out var v) && v is float f ? f : 0f;
+        public void SetBool(string name, bool value) => m_params[name] = value;
+        public bool GetBool(string name) => m_params.TryGetValue(name, out var v) && v is bool b && b;
+        public void SetTrigger(string name) => m_params[name] = true;
+        public void ResetTrigger(string name) => m_params.Remove(name);
+
+        public void Rebind() { }
+        public void Update(float deltaTime) { }
+
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFFu;
+            foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+            }
+            return unchecked((int)~crc);
+        }
+    }
+
+    public class RuntimeAnimatorController : Object { }
+
+    public struct AnimatorStateInfo
+    {
+        readonly string m_name;
+        readonly float m_length;
+        readonly float m_normalizedTime;
+
+        internal AnimatorStateInfo(string name, float length, float normalizedTime)
+        {
+            m_name = name ?? "";
+            m_length = length;
+            m_normalizedTime = normalizedTime;
+        }
+
+        public float length => m_length;
+        public float normalizedTime => m_normalizedTime;
+        public float speed => 1f;
+        public bool loop => false;
+        public int nameHash => Animator.StringToHash("Base Layer." + m_name);
+        public int fullPathHash => nameHash;
+        public int shortNameHash => Animator.StringToHash(m_name);
+        public int tagHash => 0;
+        public bool IsName(string name) => name == m_name || name == "Base Layer." + m_name;
+        public bool IsTag(string tag) => false;
+    }
+
+    // legacy Animation component: nothing ever plays
+    public class Animation : Behaviour
+    {
+        public bool isPlaying => false;
+        public bool playAutomatically { get; set; } = true;
+        public bool Play() => false;
+        public bool Play(string animation) => false;
+        public void Stop() { }
+        public void Stop(string name) { }
+        public bool IsPlaying(string name) => false;
+        public void CrossFade(string animation) { }
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public float frameRate { get; set; } = 60f;
+    }
+
+    public partial class Component
+    {
+        // Unity 4-era shortcut: the object's legacy Animation component (null when it has none)
+        public Animation animation => gameObject.GetComponent<Animation>();
+    }
+}
