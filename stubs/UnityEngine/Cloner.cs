@@ -132,7 +132,7 @@ namespace UnityEngine
                     bool engineType = k.Assembly == s_engine;
                     foreach (var f in k.GetFields(Flags))
                     {
-                        if (f.IsStatic || f.IsLiteral || f.IsNotSerialized) continue;
+                        if (f.IsStatic || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                         if (f.IsDefined(typeof(CompilerGeneratedAttribute), false) && !engineType) continue;
                         if (engineType) { if (f.IsInitOnly) continue; list.Add(f); continue; }
                         if (f.IsInitOnly) continue;
@@ -158,8 +158,10 @@ namespace UnityEngine
                 return !(e.IsGenericType && e.GetGenericTypeDefinition() == typeof(List<>)) && !e.IsArray && IsSerializableType(e, depth + 1);
             }
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t == typeof(object) || t.IsGenericType) return false;
-            return t.IsSerializable;
+            return IsSerializableClass(t);
         }
+
+        static bool IsSerializableClass(Type t) => (t.Attributes & TypeAttributes.Serializable) != 0;
 
         static bool TryCopyValue(object v, Type declared, Dictionary<Object, Object> map, int depth, out object result)
         {
@@ -192,7 +194,7 @@ namespace UnityEngine
                 result = nl;
                 return true;
             }
-            if (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t))
+            if (IsSerializableClass(t) && !typeof(Delegate).IsAssignableFrom(t))
             {
                 object copy;
                 try { copy = Activator.CreateInstance(t, true); }

@@ -197,13 +197,6 @@ namespace UnityEngine
             s_all.RemoveAll(c => c.m_done);
         }
 
-        internal static bool AnyWaitingOnNetwork()
-        {
-            foreach (var c in s_all)
-                if (!c.m_done && c.m_waitWWW != null && !c.m_waitWWW.isDone) return true;
-            return false;
-        }
-
         internal static void Stop(Coroutine c)
         {
             if (c != null) Finish(c);

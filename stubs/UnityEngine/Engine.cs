@@ -257,7 +257,7 @@ namespace UnityEngine
             ProcessDestroyQueue();
             Input.EndFrame();
 
-            if (Coroutines.AnyWaitingOnNetwork()) System.Threading.Thread.Sleep(2);
+            if (WWW.InFlight > 0) System.Threading.Thread.Sleep(2);
         }
 
         internal static void Reset()

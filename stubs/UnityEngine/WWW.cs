@@ -49,6 +49,7 @@ namespace UnityEngine
         {
             m_url = url;
             m_cacheVersion = cacheVersion;
+            System.Threading.Interlocked.Increment(ref s_inFlight);
             Task.Run(() => Fetch(url, postData, headers));
         }
 
@@ -106,8 +107,14 @@ namespace UnityEngine
             {
                 if (m_error == null && m_cacheVersion >= 0) Caching.MarkCached(m_url, m_cacheVersion);
                 m_done = true;
+                System.Threading.Interlocked.Decrement(ref s_inFlight);
             }
         }
+
+        static int s_inFlight;
+
+        // number of requests not finished yet (the frame loop naps while some are running)
+        internal static int InFlight => System.Threading.Volatile.Read(ref s_inFlight);
 
         public static WWW LoadFromCacheOrDownload(string url, int version) => LoadFromCacheOrDownload(url, version, 0u);
 
