@@ -161,7 +161,7 @@ namespace UnityEngine
             return IsSerializableClass(t);
         }
 
-        static bool IsSerializableClass(Type t) => (t.Attributes & TypeAttributes.Serializable) != 0;
+        static bool IsSerializableClass(Type t) => t.IsDefined(typeof(SerializableAttribute), false);
 
         static bool TryCopyValue(object v, Type declared, Dictionary<Object, Object> map, int depth, out object result)
         {

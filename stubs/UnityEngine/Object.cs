@@ -56,7 +56,7 @@ namespace UnityEngine
 
         public override int GetHashCode() => m_instanceId;
 
-        public override string ToString() => name + " (" + GetType().FullName + ")";
+        public override string ToString() => m_destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
         // ---- destruction ----
 
