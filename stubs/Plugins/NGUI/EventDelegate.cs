@@ -4,12 +4,15 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
 
-    MonoBehaviour mTarget;
-    string mMethodName;
+    // like NGUI, only the target and method name are serialized: a clone of a prefab keeps the
+    // delegates wired to MonoBehaviours (remapped to the clone), closures are not copied
+    [SerializeField] MonoBehaviour mTarget;
+    [SerializeField] string mMethodName;
     Callback mCallback;
 
     /// <summary>Removed from its list after it runs once (EventDelegate.Execute).</summary>

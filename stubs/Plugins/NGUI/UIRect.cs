@@ -4,6 +4,7 @@ using UnityEngine;
 public abstract class UIRect : MonoBehaviour
 {
     /// <summary>One side's anchor: a target, a relative position on it and an absolute pixel offset.</summary>
+    [System.Serializable]
     public class AnchorPoint
     {
         public Transform target;
