@@ -84,8 +84,11 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             if (componentType == null) throw new ArgumentNullException(nameof(componentType));
-            if (!typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-                throw new ArgumentException("AddComponent: '" + componentType + "' is not a non-abstract Component type");
+            if (!typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract || componentType.ContainsGenericParameters)
+            {
+                Debug.LogError("AddComponent asking for invalid type '" + componentType + "'");
+                return null;
+            }
             if (componentType == typeof(Transform)) return m_transform;
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
