@@ -228,7 +228,17 @@ namespace UnityEngine
 
         // ---- frame loop ----
 
+        static int s_inFrame;
+
         internal static void Frame()
+        {
+            if (System.Threading.Interlocked.Exchange(ref s_inFrame, 1) == 1)
+                throw new InvalidOperationException("Host.Frame called while a frame is running (from game code, or from two threads: the engine is one global scene, tests using it must not run in parallel)");
+            try { RunFrame(); }
+            finally { System.Threading.Volatile.Write(ref s_inFrame, 0); }
+        }
+
+        static void RunFrame()
         {
             Time.Advance();
             Input.BeginFrame();

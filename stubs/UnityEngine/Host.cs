@@ -10,7 +10,7 @@ namespace UnityEngine
         static readonly List<string> s_errors = new List<string>();
 
         /// <summary>Every Debug.LogError / LogException text (exceptions from Update and coroutines included).</summary>
-        public static List<string> Errors { get { lock (s_lock) return new List<string>(s_errors); } }
+        public static IReadOnlyList<string> Errors { get { lock (s_lock) return s_errors.ToArray(); } }
 
         /// <summary>Clears Errors.</summary>
         public static void ClearErrors() { lock (s_lock) s_errors.Clear(); }
