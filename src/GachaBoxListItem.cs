@@ -24,7 +24,7 @@ public class GachaBoxListItem : MonoBehaviour
 		}
 		else
 		{
-			icon.ShowItem(item.item_id);
+			icon.ShowItem(item.item_id, false);
 		}
 		
 		itemNameLabel.text = total - remain  == 0 ? "？？？？？？？？" : item.item_name ;

@@ -17,7 +17,7 @@ public class ItemShopItem : MonoBehaviour
 
 	public void	Set(ItemData.Row item , string itemName ,string cost,  System.Action buttonEvent)
 	{
-		icon.ShowItem(item.item_id);
+		icon.ShowItem(item.item_id, false);
 		
 		itemNameLabel.text = itemName;
 		costLabel.text = cost;

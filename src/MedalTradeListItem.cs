@@ -15,7 +15,7 @@ public class MedalTradeListItem : MonoBehaviour
 
 	public void Set(ItemData.Row item, int item_cnt, int use_medal)
 	{
-		icon.ShowItem(item.item_id);
+		icon.ShowItem(item.item_id, false);
 
 		itemNameLabel.text = item.item_name;
 		//アイテム数対応

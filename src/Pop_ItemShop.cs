@@ -212,7 +212,7 @@ public class Pop_ItemShop : SeqPopup
                         /// 装備を与える
                         for(int i = 0; i < data.count; i++)
                         {
-                            ItemManager.addMeatItem();
+                            ItemManager.addMeatItem(true);
                         }
 
                         // The balance is taken from the server response instead of being reduced

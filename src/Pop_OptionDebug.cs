@@ -53,7 +53,7 @@ public class Pop_OptionDebug : SeqPopup
                 main.Instance.ShowTopStatus( false );
                 main.Instance.ShowBottomMenu( false );
                 main.Instance.HideBackGropund();
-                main.Instance.ToEnding();
+                main.Instance.ToEnding(false);
             } ) );
         } );
         // The label shows the action a press will take, so it reads the opposite of the current

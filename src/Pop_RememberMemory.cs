@@ -18,7 +18,7 @@ public class Pop_RememberMemory : SeqPopup
     protected override void Awake()
     {
         base.Awake();
-        main.Instance.ShowTopStatus();
+        main.Instance.ShowTopStatus(true);
         main.Instance.ShowBottomMenu();
     }
 

@@ -118,14 +118,14 @@ public class QuestSelect : MonoBehaviour
         // This reuses level as the loop index; the displayed level reads quest.level directly.
         for (level = 0; level < dropItem.Length; level++)
         {
-            var icon = EquipIcon.Generate(trans, Vector3.zero, 75,comp:false);
+            var icon = EquipIcon.Generate(trans, Vector3.zero, 75,isLabel:false);
             var item = ItemData.getRowData(int.Parse(dropItem[level]));
 
             // An item the player has not yet got from this quest shows as a question mark with no
             // detail popup.
             if (FlagManager.Quest.IsItemGetFlag(quest, item.item_id))
             {
-                icon.ShowItem(item.item_id);
+                icon.ShowItem(item.item_id, false);
                 icon.Init(
                     delegate
                     {

@@ -270,7 +270,7 @@ public class Seq_EquipChange : SeqBase {
 				detail.AddButton( EquipDetail.ButtonType.FOUR_2_1, "装備変更する", (EquipIcon _) => {
 					EquipChangeButton( type );
 					detail.Close();
-				}, message : (EquipIcon _) =>{
+				}, disableText : (EquipIcon _) =>{
 					return (TutorialManager.GetSequence == TutorialManager.SEQUENCE.DO_ENHANCE) ? "装備変更する" : null;
 				} );
 				
@@ -284,7 +284,7 @@ public class Seq_EquipChange : SeqBase {
 					(seq as Seq_EquipEnhance).Init( Seq_EquipEnhance.BACK_SEQ.EQUIP_CHANGE, a.nowStatus );
 					
 					detail.Close();
-				}, message : ( EquipIcon a ) =>{
+				}, disableText : ( EquipIcon a ) =>{
 					return (TutorialManager.GetSequence == TutorialManager.SEQUENCE.DO_EQUIP) ? "強化する" : ( (  a.nowStatus.IsMaxLevel() ) ? "強化済み" : null );
 				} );
 				
@@ -296,7 +296,7 @@ public class Seq_EquipChange : SeqBase {
 					(seq as Seq_EquipEvolution).Init( Seq_EquipEvolution.BACK_SEQ.EQUIP_CHANGE, a.nowStatus );
 					
 					detail.Close();
-				}, message : ( EquipIcon a ) =>{
+				}, disableText : ( EquipIcon a ) =>{
 					return 
 					(
 						TutorialManager.GetSequence == TutorialManager.SEQUENCE.DO_EQUIP
@@ -307,7 +307,7 @@ public class Seq_EquipChange : SeqBase {
 				} );
 				
 				// やめる
-				detail.AddButton( EquipDetail.ButtonType.FOUR_2_4, "やめとく", null, message : ( EquipIcon _ ) =>{
+				detail.AddButton( EquipDetail.ButtonType.FOUR_2_4, "やめとく", null, disableText : ( EquipIcon _ ) =>{
 					return 
 					( 
 						TutorialManager.GetSequence == TutorialManager.SEQUENCE.DO_EQUIP
@@ -357,7 +357,7 @@ public class Seq_EquipChange : SeqBase {
 			
 			// やめとく
             detail.AddButton( EquipDetail.ButtonType.NO, "やめとく",null,
-				message: (EquipIcon icon) =>{
+				disableText : (EquipIcon icon) =>{
 					return ( TutorialManager.GetSequence == TutorialManager.SEQUENCE.DO_EQUIP ) ? "やめとく" : null;
 				} 
 			);

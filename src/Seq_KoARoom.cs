@@ -253,7 +253,7 @@ public class Seq_KoARoom : SeqBase
 		Seq_EquipBox script = SequenceManager.Instance.CurSeq as Seq_EquipBox;
 		script.SetBackSequence("KoARoom");
 		script.InitSceneTitle("装備BOX");
-		script.InitTabs();
+		script.InitTabs(true, true, true, true);
 		script.InitIconButton((item) =>
 		{
 			// 装備の詳細を出して頂戴

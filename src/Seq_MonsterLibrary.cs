@@ -177,16 +177,7 @@ public class Seq_MonsterLibrary : SeqBase
 		itemGrid.Reposition();
 
 		main.Instance.ShowTopStatus(false, "モンスター図鑑");
-		main.Instance.ShowBackGround(
-			backgroundMode			: true,
-			backgroundPrefabID		: null,
-			backgroundImageID		: "H014",
-			backGroundImagePrefab	: null,
-			backgroundOnEnabled		: null,
-			backgroundLayer			: 0,
-			backgroundImageName		: null,
-			backgroundImageUseNGUI	: true
-		);
+		main.Instance.ShowBackGround(true, null, "H014");
 
 		// Must run after the icons exist, because the page count divides by dispList.Count.
 		ReloadPage();

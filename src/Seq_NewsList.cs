@@ -70,16 +70,7 @@ public class Seq_NewsList : SeqBase
 		base.Awake();
 
 		main.Instance.ShowTopStatus(false, "お知らせ");
-		main.Instance.ShowBackGround(
-			backgroundMode			: true,
-			backgroundPrefabID		: null,
-			backgroundImageID		: "H014",
-			backGroundImagePrefab	: null,
-			backgroundOnEnabled		: null,
-			backgroundLayer			: 0,
-			backgroundImageName		: null,
-			backgroundImageUseNGUI	: true
-		);
+		main.Instance.ShowBackGround(true, null, "H014");
 		main.Instance.ShowBottomMenu();
 
 		Load();

@@ -272,7 +272,7 @@ public class Seq_PresentBox : SeqBase {
 		// Removes from memory; CreateList then saves, which makes the deletion permanent.
 		window.AddButton(Pop_SystemMessage.ButtonType.Yes, "はい", ()=>{ window.Close(); parent.Close(); buttonData.Remove(data); CreateList(); }, SoundUtil.SE.SE_NA );
 		window.AddButton(Pop_SystemMessage.ButtonType.No, "いいえ", window.Close, SoundUtil.SE.SE_NA );
-		window.Message("このメッセージを削除しますか？");
+		window.Message(string.Empty, "このメッセージを削除しますか？");
 	}
 
 	// 全て削除

@@ -61,7 +61,7 @@ public class Seq_Room : SeqBase
 			if (FlagManager.GetOtherFlag(OtherFlagList.NewAlert_Medal))
 			{
 				// The badge is cleared only when no medal bonus can be reached.
-				List<Pop_MedalBonusListSelect.Data> list = MedalData.getReachingTotalBonus(true);
+				List<MedalData.RowTotalBonus> list = MedalData.getReachingTotalBonus(true);
 				if (list.Count == 0)
 				{
 					// 取得可能なメダルボーナスがないのに通知がついていたら補正して消しておく
@@ -220,7 +220,7 @@ public class Seq_Room : SeqBase
 		// different track is playing.
 		if (!FlagManager.IsEventCleared("A19088"))
 		{
-			if (SoundUtil.PlayingBGM != SoundUtil.BGM.ROOM)
+			if (SoundUtil.PlayingBGM != (int)SoundUtil.BGM.ROOM)
 			{
 				SoundUtil.FadeoutBGM(1);
 				yield return new WaitForSeconds(1);
@@ -229,7 +229,7 @@ public class Seq_Room : SeqBase
 		}
 		else
 		{
-			if (SoundUtil.PlayingBGM != SoundUtil.BGM.bgm007)
+			if (SoundUtil.PlayingBGM != (int)SoundUtil.BGM.bgm007)
 			{
 				SoundUtil.FadeoutBGM(1);
 				yield return new WaitForSeconds(1);
