@@ -3,29 +3,33 @@ using System;
 
 namespace UnityEngine
 {
+    // Nothing is drawn. Stand-in defaults: not looping, duration 1 s, lifetime 1 s, so effects end by themselves;
+    // with playOnAwake (default) a system counts as playing from its creation until Play/Stop/Pause is called.
     public class ParticleSystem : Component
     {
         Color m_startColor = Color.white;
-        float m_startSize = 1f, m_startSpeed = 5f, m_gravityModifier, m_startLifetime = 5f, m_duration = 5f, m_playbackSpeed = 1f;
-        bool m_loop = true, m_playOnAwake = true;
-        [NonSerialized] bool m_playing, m_paused;
-        [NonSerialized] float m_playStart;
+        float m_startSize = 1f, m_startSpeed = 5f, m_gravityModifier, m_startLifetime = 1f, m_duration = 1f, m_playbackSpeed = 1f;
+        bool m_loop, m_playOnAwake = true;
+        [NonSerialized] bool m_controlled, m_playing, m_paused;
+        [NonSerialized] float m_playStart = Time.time;
 
         public Color startColor { get => m_startColor; set => m_startColor = value; }
         public float startSize { get => m_startSize; set => m_startSize = value; }
         public float startSpeed { get => m_startSpeed; set => m_startSpeed = value; }
         public float startLifetime { get => m_startLifetime; set => m_startLifetime = value; }
         public float gravityModifier { get => m_gravityModifier; set => m_gravityModifier = value; }
-        public float duration => m_duration;
+        public float duration { get => m_duration; set => m_duration = value; }
         public bool loop { get => m_loop; set => m_loop = value; }
         public bool playOnAwake { get => m_playOnAwake; set => m_playOnAwake = value; }
         public float playbackSpeed { get => m_playbackSpeed; set => m_playbackSpeed = value; }
         public bool enableEmission { get; set; } = true;
         public int particleCount => 0;
-        public float time => m_playing ? Time.time - m_playStart : 0f;
+        public float time => Running ? Time.time - m_playStart : 0f;
+
+        bool Running => m_controlled ? m_playing : m_playOnAwake && !IsNull(gameObject) && gameObject.activeInHierarchy;
 
         // a non-looping system stops by itself once duration + startLifetime have passed
-        public bool isPlaying => m_playing && !m_paused && (m_loop || Time.time - m_playStart < m_duration + m_startLifetime);
+        public bool isPlaying => Running && !m_paused && (m_loop || Time.time - m_playStart < m_duration + m_startLifetime);
         public bool isPaused => m_paused;
         public bool isStopped => !isPlaying && !m_paused;
         public bool IsAlive() => isPlaying;
@@ -34,7 +38,8 @@ namespace UnityEngine
         public void Play() => Play(true);
         public void Play(bool withChildren)
         {
-            if (!m_paused || !m_playing) m_playStart = Time.time;
+            if (!m_paused || !Running) m_playStart = Time.time;
+            m_controlled = true;
             m_playing = true;
             m_paused = false;
             if (withChildren) foreach (var p in ChildSystems()) p.Play(false);
@@ -43,6 +48,7 @@ namespace UnityEngine
         public void Stop() => Stop(true);
         public void Stop(bool withChildren)
         {
+            m_controlled = true;
             m_playing = false;
             m_paused = false;
             if (withChildren) foreach (var p in ChildSystems()) p.Stop(false);
@@ -51,7 +57,9 @@ namespace UnityEngine
         public void Pause() => Pause(true);
         public void Pause(bool withChildren)
         {
-            if (m_playing) m_paused = true;
+            if (Running) m_paused = true;
+            m_playing = Running;
+            m_controlled = true;
             if (withChildren) foreach (var p in ChildSystems()) p.Pause(false);
         }
 
