@@ -8,9 +8,9 @@ namespace UnityEngine
     {
         [NonSerialized] internal GameObject m_gameObject;
 
-        public GameObject gameObject => m_gameObject;
+        public GameObject gameObject { get { ThrowIfDestroyed(); return m_gameObject; } }
 
-        public Transform transform => ReferenceEquals(m_gameObject, null) ? null : m_gameObject.transform;
+        public Transform transform { get { ThrowIfDestroyed(); return ReferenceEquals(m_gameObject, null) ? null : m_gameObject.m_transform; } }
 
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 

@@ -11,7 +11,7 @@ namespace UnityEngine
         [NonSerialized] internal bool m_activeSelf = true;
         [NonSerialized] internal bool m_isAsset;
         [NonSerialized] internal Collider m_standInCollider;
-        [NonSerialized] readonly Transform m_transform;
+        [NonSerialized] internal readonly Transform m_transform;
         string m_tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
@@ -29,7 +29,7 @@ namespace UnityEngine
                 foreach (var t in components) AddComponent(t);
         }
 
-        public Transform transform => m_transform;
+        public Transform transform { get { ThrowIfDestroyed(); return m_transform; } }
         public GameObject gameObject => this;
 
         public int layer { get; set; }
@@ -55,6 +55,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            ThrowIfDestroyed();
             if (m_activeSelf == value) return;
             Engine.ChangeHierarchy(this, () => m_activeSelf = value);
         }
@@ -83,6 +84,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            ThrowIfDestroyed();
             if (componentType == null) throw new ArgumentNullException(nameof(componentType));
             if (!typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract || componentType.ContainsGenericParameters)
             {
@@ -112,6 +114,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
+            ThrowIfDestroyed();
             foreach (var c in m_components)
                 if (c is T t && !IsNull(c)) return t;
             return default;
@@ -119,6 +122,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            ThrowIfDestroyed();
             foreach (var c in m_components)
                 if (type.IsInstanceOfType(c) && !IsNull(c)) return c;
             return null;
@@ -126,6 +130,7 @@ namespace UnityEngine
 
         public Component GetComponent(string type)
         {
+            ThrowIfDestroyed();
             foreach (var c in m_components)
                 if (!IsNull(c) && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
             return null;
@@ -140,6 +145,7 @@ namespace UnityEngine
 
         public void GetComponents<T>(List<T> results)
         {
+            ThrowIfDestroyed();
             results.Clear();
             foreach (var c in m_components)
                 if (c is T t && !IsNull(c)) results.Add(t);
@@ -147,6 +153,7 @@ namespace UnityEngine
 
         public Component[] GetComponents(Type type)
         {
+            ThrowIfDestroyed();
             var list = new List<Component>();
             foreach (var c in m_components)
                 if (type.IsInstanceOfType(c) && !IsNull(c)) list.Add(c);

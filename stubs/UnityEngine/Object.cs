@@ -36,6 +36,14 @@ namespace UnityEngine
 
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
 
+        // Unity throws this when engine members of a destroyed object are used
+        internal void ThrowIfDestroyed()
+        {
+            if (m_destroyed)
+                throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.\n"
+                    + "Your script should either check if it is null or you should not destroy the object.");
+        }
+
         public static implicit operator bool(Object exists) => !IsNull(exists);
 
         public static bool operator ==(Object x, Object y)
