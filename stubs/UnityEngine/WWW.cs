@@ -17,6 +17,7 @@ namespace UnityEngine
         {
             AutomaticDecompression = DecompressionMethods.All,
             UseCookies = false,
+            Proxy = new LoopbackBypassProxy(HttpClient.DefaultProxy),
         })
         { Timeout = TimeSpan.FromSeconds(60) };
 
@@ -211,6 +212,16 @@ namespace UnityEngine
             int start = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
             return Encoding.UTF8.GetString(b, start, b.Length - start);
         }
+    }
+
+    // the environment's proxy, except for 127.0.0.1 / localhost (the game's stand-in servers)
+    internal sealed class LoopbackBypassProxy : IWebProxy
+    {
+        readonly IWebProxy m_inner;
+        public LoopbackBypassProxy(IWebProxy inner) { m_inner = inner; }
+        public ICredentials Credentials { get => m_inner?.Credentials; set { if (m_inner != null) m_inner.Credentials = value; } }
+        public Uri GetProxy(Uri destination) => m_inner?.GetProxy(destination);
+        public bool IsBypassed(Uri host) => host.IsLoopback || m_inner == null || m_inner.IsBypassed(host);
     }
 
     public sealed class WWWForm
