@@ -47,6 +47,7 @@ namespace UnityEngine
 
         internal static void SetPersistentDataPath(string path)
         {
+            PlayerPrefs.Flush();
             Directory.CreateDirectory(path);
             s_persistentDataPath = path;
             PlayerPrefs.Reload();

@@ -266,6 +266,7 @@ namespace UnityEngine
             Coroutines.Run(true);
             ProcessDestroyQueue();
             Input.EndFrame();
+            PlayerPrefs.Flush();
 
             if (WWW.InFlight > 0) System.Threading.Thread.Sleep(2);
         }

@@ -50,6 +50,7 @@ namespace UnityEngine
         public static void Reset()
         {
             Engine.Reset();
+            PlayerPrefs.Flush();
             Resources.ResetRegistry();
             Caching.Reset();
             Input.Reset();

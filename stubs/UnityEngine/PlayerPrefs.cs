@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): PlayerPrefs, kept as JSON in Application.persistentDataPath/PlayerPrefs.json.
+// Stand-in for the Unity engine (UnityEngine): PlayerPrefs, kept as JSON in Application.persistentDataPath/PlayerPrefs.json
+// (written on Save, at the end of every frame with changes, on Host.Reset / SetPersistentDataPath and at process exit).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +17,23 @@ namespace UnityEngine
         }
 
         static Dictionary<string, Entry> s_values;
+        static bool s_dirty;
         static readonly object s_lock = new object();
+
+        static PlayerPrefs()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Flush();
+        }
+
+        internal static void Flush()
+        {
+            lock (s_lock)
+            {
+                if (!s_dirty || s_values == null) return;
+                try { Write(); }
+                catch (Exception e) { Console.WriteLine("Warning: PlayerPrefs not written: " + e.Message); }
+            }
+        }
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
@@ -29,10 +46,12 @@ namespace UnityEngine
             }
         }
 
+        // reads the file of the current persistentDataPath (changes not yet written are dropped)
         internal static void Reload()
         {
             lock (s_lock)
             {
+                s_dirty = false;
                 s_values = new Dictionary<string, Entry>();
                 try
                 {
@@ -51,7 +70,7 @@ namespace UnityEngine
             lock (s_lock)
             {
                 Values[key] = new Entry { t = type, v = value };
-                Write();
+                s_dirty = true;
             }
         }
 
@@ -71,6 +90,7 @@ namespace UnityEngine
             string tmp = FilePath + ".tmp";
             File.WriteAllText(tmp, JsonSerializer.Serialize(Values));
             File.Move(tmp, FilePath, true);
+            s_dirty = false;
         }
 
         public static void SetInt(string key, int value) => Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
@@ -93,7 +113,7 @@ namespace UnityEngine
         {
             lock (s_lock)
             {
-                if (key != null && Values.Remove(key)) Write();
+                if (key != null && Values.Remove(key)) s_dirty = true;
             }
         }
 
@@ -102,7 +122,7 @@ namespace UnityEngine
             lock (s_lock)
             {
                 Values.Clear();
-                Write();
+                s_dirty = true;
             }
         }
 
