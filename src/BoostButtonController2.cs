@@ -17,6 +17,12 @@ public class BoostButtonController2 : MonoBehaviour
 		MAGIC_BOOK,
 	}
 	private KIND kind = KIND.NONE;
+
+	// Button numbers from the button names: 0-3 choose a count, a name without digits is 99.
+	public enum BTN_NO
+	{
+		select_0 = 0, select_1 = 1, select_2 = 2, select_3 = 3, book_close = 4, cancel = 5, book_open = 99,
+	}
 	
 	public delegate void OnClickButton(KIND _kind, int _index);
 	public OnClickButton on_click_button = null;

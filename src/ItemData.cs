@@ -63,6 +63,7 @@ public class ItemData : MonoBehaviour
         EQUIP_BOX = 16,     //アイテムボックス
 
         EVENT = 20,
+        TBOX_CLOSE = 21,    // 何もない・取得済み（宝箱は開封済み）
 
         TICKET = 70,
         COLLECTION = 80,

@@ -91,7 +91,8 @@ public class MapData : MonoBehaviour
         BO_ORB = 13,//オーブボス扉
         BO_HAZURE = 14,//外れボス扉
         TREASURE = 15,//宝箱扉
-        PASSED_THROUGH = 16 //開かれた扉
+        PASSED_THROUGH = 16, //開かれた扉
+        NO_DOOR = NONE,
     }
     public enum RoomKind
     {
@@ -108,6 +109,7 @@ public class MapData : MonoBehaviour
         BO_HAZURE = 10,
         BO_MIX = 11,//ランダムボス部屋
         TREASURE = 12,//宝部屋
+        NO_ROOM = NONE,
     };
 
 
