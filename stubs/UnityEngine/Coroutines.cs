@@ -81,6 +81,7 @@ namespace UnityEngine
             var c = new Coroutine { m_owner = owner, m_root = routine, m_methodName = methodName };
             c.m_stack.Push(routine);
             s_all.Add(c);
+            owner.m_coroutines.Add(c);
             Step(c);
             return c;
         }
@@ -165,6 +166,7 @@ namespace UnityEngine
 
         static void Finish(Coroutine c)
         {
+            if (!c.m_done && !ReferenceEquals(c.m_owner, null)) c.m_owner.m_coroutines.Remove(c);
             c.m_done = true;
             c.m_stack.Clear();
             c.m_waitUntil = null;
@@ -204,20 +206,22 @@ namespace UnityEngine
 
         internal static void StopByName(MonoBehaviour owner, string name)
         {
-            foreach (var c in s_all.ToArray())
-                if (!c.m_done && ReferenceEquals(c.m_owner, owner) && c.m_methodName == name) Finish(c);
+            if (owner.m_coroutines.Count == 0) return;
+            foreach (var c in owner.m_coroutines.ToArray())
+                if (!c.m_done && c.m_methodName == name) Finish(c);
         }
 
         internal static void StopByRoutine(MonoBehaviour owner, IEnumerator routine)
         {
-            foreach (var c in s_all.ToArray())
-                if (!c.m_done && ReferenceEquals(c.m_owner, owner) && ReferenceEquals(c.m_root, routine)) Finish(c);
+            if (owner.m_coroutines.Count == 0) return;
+            foreach (var c in owner.m_coroutines.ToArray())
+                if (!c.m_done && ReferenceEquals(c.m_root, routine)) Finish(c);
         }
 
         internal static void StopAll(MonoBehaviour owner)
         {
-            foreach (var c in s_all.ToArray())
-                if (!c.m_done && ReferenceEquals(c.m_owner, owner)) Finish(c);
+            if (owner.m_coroutines.Count == 0) return;
+            foreach (var c in owner.m_coroutines.ToArray()) Finish(c);
         }
 
         internal static void Clear()
@@ -247,6 +251,7 @@ namespace UnityEngine
 
         internal static void Cancel(MonoBehaviour mb, string method)
         {
+            if (s_entries.Count == 0) return;
             s_entries.RemoveAll(e => ReferenceEquals(e.target, mb) && (method == null || e.method == method));
         }
 

@@ -27,11 +27,25 @@ namespace UnityEngine
             if (c is MonoBehaviour mb) s_behaviours.Add(mb);
         }
 
-        // Scene objects (not destroyed, not assets), in creation order; a snapshot, safe to modify the scene while iterating.
+        static int s_destroyedInList;
+
+        // Scene objects (not destroyed, not assets), in creation order (objects made while iterating are included).
+        internal static List<GameObject> AllObjects => s_objects;
+
         internal static IEnumerable<GameObject> SceneObjects()
         {
-            foreach (var go in s_objects.ToArray())
+            for (int i = 0; i < s_objects.Count; i++)
+            {
+                var go = s_objects[i];
                 if (!go.m_destroyed && !go.m_isAsset) yield return go;
+            }
+        }
+
+        static void CompactObjects()
+        {
+            if (s_destroyedInList == 0) return;
+            s_objects.RemoveAll(g => g.m_destroyed);
+            s_destroyedInList = 0;
         }
 
         internal static bool IsLive(GameObject go) => !ReferenceEquals(go, null) && !go.m_isAsset && !go.m_destroyed && s_buildDepth == 0;
@@ -200,8 +214,9 @@ namespace UnityEngine
                     c.m_destroyed = true;
                 }
                 go.m_destroyed = true;
-                s_objects.Remove(go);
+                s_destroyedInList++;
             }
+            if (s_destroyedInList > 4096) CompactObjects();
         }
 
         static void DestroyComponent(Component c)
@@ -265,6 +280,7 @@ namespace UnityEngine
 
             Coroutines.Run(true);
             ProcessDestroyQueue();
+            CompactObjects();
             Input.EndFrame();
             PlayerPrefs.Flush();
 
@@ -279,6 +295,7 @@ namespace UnityEngine
             foreach (var go in s_objects.ToArray())
                 if (!go.m_destroyed) DestroyNow(go);
             s_objects.Clear();
+            s_destroyedInList = 0;
             s_behaviours.Clear();
             s_destroyQueue.Clear();
             s_buildDepth = 0;

@@ -289,9 +289,11 @@ namespace UnityEngine
             int slash = path.IndexOf('/');
             string first = slash < 0 ? path : path.Substring(0, slash);
             string rest = slash < 0 ? null : path.Substring(slash + 1);
-            foreach (var go in Engine.SceneObjects())
+            var all = Engine.AllObjects;
+            for (int i = 0; i < all.Count; i++)
             {
-                if (go.m_objectName != first) continue;
+                var go = all[i];
+                if (go.m_destroyed || go.m_isAsset || go.m_objectName != first) continue;
                 if (rooted && !ReferenceEquals(go.m_transform.m_parent, null)) continue;
                 if (!go.activeInHierarchy) continue;
                 if (rest == null) return go;

@@ -13,6 +13,7 @@ namespace UnityEngine
         [NonSerialized] internal bool m_started;
         [NonSerialized] internal bool m_enableCalled;
         [NonSerialized] internal bool m_destroyCalled;
+        [NonSerialized] internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
         public bool useGUILayout { get; set; } = true;
 
