@@ -27,8 +27,11 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory;
         public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), "unity-standin-cache");
 
+        internal static string s_streamingAssetsPath;
+
+        // Host.SetStreamingAssetsPath, else $UNITY_STREAMING_ASSETS_PATH, else StreamingAssets beside the program
         public static string streamingAssetsPath =>
-            Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH") ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            s_streamingAssetsPath ?? Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH") ?? Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static string persistentDataPath
         {

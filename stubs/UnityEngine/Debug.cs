@@ -16,7 +16,7 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
 
-        public static void LogError(object message) => Error(ToText(message) + Environment.NewLine + Environment.StackTrace);
+        public static void LogError(object message) => Error(ToText(message) + Environment.NewLine + new System.Diagnostics.StackTrace(1, true));
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 

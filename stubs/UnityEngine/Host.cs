@@ -105,6 +105,9 @@ namespace UnityEngine
         /// <summary>Sets Application.persistentDataPath (created if missing) and reloads PlayerPrefs from it.</summary>
         public static void SetPersistentDataPath(string path) => Application.SetPersistentDataPath(path);
 
+        /// <summary>Sets Application.streamingAssetsPath (default: $UNITY_STREAMING_ASSETS_PATH, else StreamingAssets beside the program).</summary>
+        public static void SetStreamingAssetsPath(string path) => Application.s_streamingAssetsPath = path;
+
         public static void SetPlatform(RuntimePlatform platform) => Application.s_platform = platform;
 
         public static void SetInternetReachability(NetworkReachability reachability) => Application.s_reachability = reachability;
