@@ -93,7 +93,7 @@ public class BottomMenu : MonoBehaviour {
 							GotoQuestSelect();
 						}
 					);
-					cmd.ExecCmd();
+					cmd.ExecCmd(false);
 				}, true);
 			}, null);
 		} );
@@ -137,9 +137,9 @@ public class BottomMenu : MonoBehaviour {
 							// ガチャメニューへ
 							ChangeSequence("GachaMenu");
 						}, null);
-						cmd2.ExecCmd();
+						cmd2.ExecCmd(true);
 					},null);
-					cmd.ExecCmd();
+					cmd.ExecCmd(true);
 				}, true);
 			}, null);
 		} );

@@ -110,7 +110,7 @@ public class PaymentManager : MonoBehaviour
 			pay.ExecCmd( product_id, gem_count, price, receipt, signed_data, signature,true );
 
 
-			while( pay.IsFinished() == false ) {
+			while( pay.IsFinished() == false && pay.IsError() == false ) {
 				yield return null;
 			}
 
@@ -187,7 +187,7 @@ public class PaymentManager : MonoBehaviour
 					NwCmdPurchaseBuyGem pay = nm.GetCmd<NwCmdPurchaseBuyGem>();
 					pay.ExecCmd( pi.product_id, pi.gem_count, pi.price, pi.receipt, pi.signed_data, pi.signature, true );
 					
-					while( pay.IsFinished() == false ) {
+					while( pay.IsFinished() == false && pay.IsError() == false ) {
 						yield return null;
 					}
 					

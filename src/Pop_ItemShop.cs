@@ -179,11 +179,11 @@ public class Pop_ItemShop : SeqPopup
                     }, delegate(NetworkError err) {
                         rtn.Close();
                     });
-                    cmd2.ExecCmd();
+                    cmd2.ExecCmd(true);
                 }, delegate(NetworkError err) {
                     rtn.Close();
                 });
-                cmd1.ExecCmd();
+                cmd1.ExecCmd(true);
             }
         });
     }
@@ -336,15 +336,13 @@ public class Pop_ItemShop : SeqPopup
                                 _window.Close();
                                 SequenceManager.Instance.CanResumeReboot = true;
                             });
-                            // beSave false keeps the refresh from saving again; saveStatus has
-                            // just run.
-                            cmd2.ExecCmd(beSave:false);
+                            cmd2.ExecCmd(true);
                                 
                         }, delegate(NetworkError err) {
                             _window.Close();
                             SequenceManager.Instance.CanResumeReboot = true;
                         });
-                        cmd1.ExecCmd(beSave:false);
+                        cmd1.ExecCmd(true);
                     }
                     else
                     {

@@ -108,7 +108,7 @@ public class Pop_WindowNowTransfer : SeqPopup
 		var nc_login = nm.GetCmd<NwCmdLogin>();
 		nc_login.SetCallBack(NwSuccessCallback, NwFailedCallback);
 		comm_result = 0;
-		nc_login.ExecCmd();
+		nc_login.ExecCmd(false);
 		while (comm_result == 0) yield return null;
 
 		if (comm_result == 1)
@@ -118,7 +118,7 @@ public class Pop_WindowNowTransfer : SeqPopup
 			var nc_get_ver = nm.GetCmd<NwCmdGetVersions>();
 			nc_get_ver.SetCallBack(NwSuccessCallback, NwFailedCallback);
 			comm_result = 0;
-			nc_get_ver.ExecCmd();
+			nc_get_ver.ExecCmd(false);
 			while (comm_result == 0) yield return null;
 
 			if (comm_result == 1)
@@ -151,7 +151,7 @@ public class Pop_WindowNowTransfer : SeqPopup
 						var nc_ud_get = nm.GetCmd<NwCmdUserDataGet>();
 						nc_ud_get.SetCallBack(NwSuccessCallback, NwFailedCallback);
 						comm_result = 0;
-						nc_ud_get.ExecCmd();
+						nc_ud_get.ExecCmd(false);
 						while (comm_result == 0) yield return null;
 
 						if (comm_result == 1)

@@ -168,8 +168,8 @@ public class Seq_Ending : SeqBase
             // success, 2 means failure. It must be reset before ExecCmd so a result from an
             // earlier run cannot end the wait straight away.
             comm_result = 0;
-			NwManager.Result result = nc.ExecCmd(round);
-			if (result == NwManager.Result.SUCCESS)
+			NwCmdBase.NwCmdRequestResult result = nc.ExecCmd(round);
+			if (result == NwCmdBase.NwCmdRequestResult.Requested)
 			{
 				// This only waits if the request was actually accepted. Otherwise neither callback
 				// would ever fire, and the loop would never end.

@@ -43,8 +43,8 @@ public class Seq_GachaMenu : SeqBase
 				comm_error = 1;
 			}
 		);
-		ConnectType result_type = nw_cmd.ExecCmd(true, true);
-		if (result_type != ConnectType.SUCCESS)
+		NwCmdBase.NwCmdRequestResult result_type = nw_cmd.ExecCmd(true, true);
+		if (result_type != NwCmdBase.NwCmdRequestResult.Requested)
 		{
 			comm_error = 2;
 		}
