@@ -1,6 +1,4 @@
 using UnityEngine;
-using Tentacle;
-using Datas;
 
 public class DungeonHUD : MonoBehaviour
 {

@@ -562,7 +562,7 @@ public class DungeonRoomFloorPanelController : MonoBehaviour
 	//----------------------------------------
 	// 波紋表示.
 	//----------------------------------------
-	public void StartTapEffect(bool _back){
+	public void StartTapEffect(bool _back = false){
 		if (null != go_tap_effect) {
 			TapEffectManager tap_effect = go_tap_effect.GetComponent<TapEffectManager>();
 			if( null!=tap_effect ) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Master;
 
 public class EquipCardIllust : MonoBehaviour
 {

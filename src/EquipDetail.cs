@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.Assertions;
 using System.Collections.Generic;
-using Master;
 
 public class EquipDetail : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using My.Device;
 using UnityEngine;
 
 public class EquipIcon : MonoBehaviour

@@ -37,7 +37,7 @@ public class EquipIconStatus : MonoBehaviour
 			MoveReset();
 		}
 		EquipIconStatusType equipIconStatusType = status[nowIndex];
-		if (equipIconStatusType == EquipIconStatusType.EQUIP)
+		if (equipIconStatusType == EquipIconStatusType.Equipping)
 		{
 			label.text = "装備中";
 		}

@@ -1,4 +1,3 @@
-using My.Device;
 using UnityEngine;
 
 public class MonsterIcon : MonoBehaviour

@@ -447,7 +447,7 @@ public class QuestData : MonoBehaviour
 
 		foreach (var row in QuestData.getRows())
 		{
-			if (row.quest_type != QuestType.MAIN)
+			if (row.quest_type != QuestType.Main)
 			{
 				continue;
 			}

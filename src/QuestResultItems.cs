@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Master;
 using UnityEngine;
 
 public class QuestResultItems : QuestResultParts

@@ -1,5 +1,4 @@
 using System;
-using Master;
 using UnityEngine;
 
 public class QuestResultLevelup : QuestResultParts

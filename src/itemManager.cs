@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Network;
 
 /// <summary>
 /// アイテム所持状態管理用の静的クラス。
