@@ -76,6 +76,7 @@ public class MapData : MonoBehaviour
     public enum DoorKind
     {
         NONE = 0,
+        NO_DOOR = NONE,
         OPEN = 1,
         LOCK = 2,// 鍵
         IRON = 3,// 鋼鉄
@@ -96,6 +97,7 @@ public class MapData : MonoBehaviour
     public enum RoomKind
     {
         NONE = 0,
+        NO_ROOM = NONE,
         NORMAL = 1,// 普通の部屋
         START = 2,
         GOAL = 3,

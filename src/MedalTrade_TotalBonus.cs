@@ -26,7 +26,7 @@ public class MedalTrade_TotalBonus : MedalTradeParts
 		// total_gift holds a numeric id; when it matches an equip row the equip panel shows,
 		// otherwise the item panel.
 		int gift_id = int.Parse(nowBonus.total_gift);
-		ItemData.EquipRow erow = ItemData.getEquipData(gift_id);
+		ItemData.EquipData erow = ItemData.getEquipData(gift_id);
 		if( null != erow )
 		{
 			itemStatus.gameObject.SetActive(false);

@@ -115,7 +115,7 @@ public class Seq_EquipEnhance : SeqBase
 				// Materials of a different kind than the target give 80%: a row giving 100 exp
 				// adds 80, truncated toward zero.
 				addExp += (int)(row.nowGiveExp() * ((row.getKindType() != targetItem.getKindType()) ? 0.8f : 1f));
-				isRare |= (row.getItemData().GetRarity() >= ItemData.RARITY.RARE);
+				isRare |= (row.getItemData().GetRarity() >= ItemData.Row.Rarity.R);
 			}
 			else
 			{

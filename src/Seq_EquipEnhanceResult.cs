@@ -90,7 +90,7 @@ public class Seq_EquipEnhanceResult : SeqBase
 		target = ItemManager.addItem( target.EvolNextItem().item_id );
         {
             ItemData.Row	item_data	= target.getItemData();
-            if( item_data.GetRarity() >= ItemData.RARITY.RARE )
+            if( item_data.GetRarity() >= ItemData.Row.Rarity.R )
             {
                 GameLog.AddLog( GameLogType.AddEquipItem, target.item_id, 1, string.Empty );
             }

@@ -100,7 +100,7 @@ public class Seq_EquipEvolution : SeqBase
 				}, false);
 				icon.ShowManagedItem(row, row.IsNew());
 				itemList.Add(row);
-				isRare |= (row.getItemData().GetRarity() >= ItemData.RARITY.RARE);
+				isRare |= (row.getItemData().GetRarity() >= ItemData.Row.Rarity.R);
 			}
 			else
 			{

@@ -241,9 +241,9 @@ public class Seq_PresentBox : SeqBase {
 					|| kind == ItemData.ITEM_KIND.EQ_HELM) {
 					if( addItemRow != null ) {
 						ItemData.Row rowData = addItemRow.getItemData();
-						// Equipment is logged only when the added row exists and its rarity is C
+						// Equipment is logged only when the added row exists and its rarity is R
 						// or higher.
-						if( ItemData.RARITY.C <= rowData.GetRarity() ){
+						if( ItemData.Row.Rarity.R <= rowData.GetRarity() ){
 							GameLog.AddLog(GameLogType.AddEquipItem, data.item_id, data.count);
 						}
 					}
@@ -370,7 +370,7 @@ public class Seq_PresentBox : SeqBase {
 									|| kind == ItemData.ITEM_KIND.EQ_HELM) {
 									if( addItemRow != null ) {
 										ItemData.Row rowData = addItemRow.getItemData();
-										if( ItemData.RARITY.C <= rowData.GetRarity() ){
+										if( ItemData.Row.Rarity.R <= rowData.GetRarity() ){
 											GameLog.AddLog(GameLogType.AddEquipItem, item.item_id, item.count);
 										}
 									}	
