@@ -122,14 +122,14 @@ public class DataManager : MonoBehaviour
 		CharacterData.loadCSV(csv["character"]);
 		TowerBgData.loadCSV(csv["tower_bg"]);
 
-		// 固定ダンジョンのマップ: クエストごとに "map_クエストID" (map_id はクエストIDの番号)
+		// 固定ダンジョンのマップ: クエストごとに "map_クエストID" を、そのクエストの id で
 		MapData.resetMap();
 		foreach (QuestData.Row quest in QuestData.getRows())
 		{
 			TextAsset map = loader.GetObject("map_" + quest.quest_id.rawString) as TextAsset;
 			if (null != map)
 			{
-				MapData.loadMap(quest.quest_id.id, map.text);
+				MapData.loadMap(quest.id, map.text);
 			}
 		}
 

@@ -54,7 +54,7 @@ public class ItemData : MonoBehaviour
         KEY = 7,
         SHOES = 8,
         TREASURE_BOX = 9,   //宝箱
-        TBOX_CLOSE = 17,    //開けた宝箱の状態
+        TBOX_CLOSE = 17,    //取った(開けた)後の状態
         ORB = 10,
         MEAT = 11,
         MEAT_GEM = 12,

@@ -177,7 +177,7 @@ public class MiniMapRoomManager : MonoBehaviour {
 
 		}else if( _floor_panel.item.kind != ItemData.ITEM_KIND.NONE ) {// アイテムあり
 			// 今の仕様ではアイテムがあれば取得できる
-			if( _floor_panel.item.state != ItemData.ITEM_KIND.NONE ) {
+			if( _floor_panel.item.state != ItemData.ITEM_KIND.TBOX_CLOSE ) {
 				panel_sp_index = 2;	// floor_item
 			}
 
