@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using My;
-using My.Device;
 using UnityEngine;
 
 public class AssetBundleManager : MonoBehaviour

@@ -5,8 +5,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using FileStreamLoad;
-using MultiLanguage;
 
 #endregion // using statements
 
