@@ -52,6 +52,7 @@ public class ItemData : MonoBehaviour
         KEY = 7,
         SHOES = 8,
         TREASURE_BOX = 9,   //宝箱
+        TBOX_CLOSE = 17,    //取った(開けた)後の状態
         ORB = 10,
         MEAT = 11,
         MEAT_GEM = 12,
@@ -61,7 +62,6 @@ public class ItemData : MonoBehaviour
         EQUIP_BOX = 16,     //アイテムボックス
 
         EVENT = 20,
-        TBOX_CLOSE = 21,    // 何もない・取得済み（宝箱は開封済み）
 
         TICKET = 70,
         COLLECTION = 80,
