@@ -1,4 +1,5 @@
 using UnityEngine;
+using TalkScriptEnums;
 
 /// <summary>
 /// One chat row; speech goes on the left side, while Talk2 lines and choices go on the right.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using TalkScriptEnums;
 
 /// <summary>
 /// Debug panel for talk-window speeds, quest unlocking, currency grants, level setting and starting

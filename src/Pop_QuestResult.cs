@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
+using TalkScriptEnums;
 
 /// <summary>
 /// Paged quest result: each page sits 1280 units to the right of the last, and the window slides

@@ -1,4 +1,5 @@
 using UnityEngine;
+using TalkScriptEnums;
 
 public class QuestResultComment : QuestResultParts
 {

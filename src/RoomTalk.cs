@@ -1,4 +1,5 @@
 using UnityEngine;
+using TalkScriptEnums;
 using System.Collections.Generic;
 
 /// <summary>

@@ -204,7 +204,7 @@ public class RoomTalkModel : MonoBehaviour
 	
 	public void Emoticon( TalkCommand cmd )
 	{
-		model.StartEmoticon( cmd.emoType, cmd.emoPos );
+		model.StartEmoticon( cmd.emoType, cmd.emoPos, true );
 	}
 	
 	void Update()

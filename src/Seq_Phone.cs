@@ -1,4 +1,5 @@
 using UnityEngine;
+using TalkScriptEnums;
 using System.Collections;
 using System.Collections.Generic;
 
