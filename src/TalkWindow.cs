@@ -51,8 +51,7 @@ public class TalkWindow : MonoBehaviour
 	{
 		IsMove = true;
 		// another speaker gets a window of its own
-		if( IsActive && speaker != character_id ) yield return StartCoroutine( coClose( null ) );
-		IsMove     = true;
+		if( IsActive && speaker != character_id ) yield return StartCoroutine( Shut() );
 		speaker    = character_id;
 		speakerPos = pos;
 		if( !IsActive )
@@ -75,13 +74,18 @@ public class TalkWindow : MonoBehaviour
 	private IEnumerator coClose( System.Action onClosed )
 	{
 		IsMove = true;
+		yield return StartCoroutine( Shut() );
+		IsMove = false;
+		if( onClosed != null ) onClosed();
+	}
+
+	private IEnumerator Shut()
+	{
 		yield return StartCoroutine( Scroll( 0f, label.height, finishTextTime ) );
 		label.text = string.Empty;
 		yield return StartCoroutine( Stretch( 1f, 0f, closeTime ) );
 		speakerPos = null;
 		IsActive   = false;
-		IsMove     = false;
-		if( onClosed != null ) onClosed();
 	}
 
 	private IEnumerator Scroll( float from, float to, int frames )
