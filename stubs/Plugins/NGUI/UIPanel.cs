@@ -1,4 +1,4 @@
-// Stand-in for NGUI: UIPanel (alpha, depth) and SpringPanel (moves a panel toward a target position).
+// Stand-in for NGUI: UIPanel (alpha, depth, clip region) and SpringPanel (moves a panel toward a target position).
 using UnityEngine;
 
 public class UIPanel : UIRect
@@ -17,6 +17,12 @@ public class UIPanel : UIRect
         get { return mDepth; }
         set { mDepth = value; }
     }
+
+    /// <summary>The clip rectangle: center x, y, then width and height.</summary>
+    public Vector4 baseClipRegion;
+
+    /// <summary>How far the clip rectangle is moved (a scroll view moves it against the content).</summary>
+    public Vector2 clipOffset;
 }
 
 public class SpringPanel : MonoBehaviour
