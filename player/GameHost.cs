@@ -1,0 +1,114 @@
+// The Unity player's part, for the player program and the tests: the boot scene, the prefabs, the server address.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+public static class GameHost
+{
+	/// <summary>The boot scene's managers, each on its own object under RootMain (those not in the build are skipped).</summary>
+	public static readonly string[] Managers = {
+		"SequenceManager", "SoundUtil", "FadeManager", "WarningManager", "NwManager", "NwCommCheck", "AssetBundleManager",
+		"MasterDataLoader", "BgmDataLoaderManager", "SeDataLoader", "CardDataLoaderManager", "MonsterDataLoaderManager",
+		"BattleFieldDataLoaderManager", "TowerFieldDataLoaderManager", "PaymentManager", "PurchaseListener", "PushNotifyManager",
+		"PartyTrackManager", "CameraManager", "BuyGemManager", "BuyGemRecoveryManager", "TutorialManager",
+	};
+
+	/// <summary>The in-process game-server stand-in (null when the player uses a running one).</summary>
+	public static GameServer.Server Server { get; private set; }
+	public static int Port { get; private set; }
+	public static GameObject Root { get; private set; }
+	/// <summary>Manager names not in the build (their components were not added).</summary>
+	public static readonly List<string> Missing = new();
+
+	/// <summary>
+	/// Resets the engine, points the persistent path at dataDir (a fresh temp folder when null), starts the
+	/// server stand-in on a free port (or uses the one on port), points NwConfig at it, registers the prefab
+	/// factory and builds the boot scene. Run frames (Host.Frame) to start the game.
+	/// </summary>
+	public static void Boot(string dataDir = null, int port = 0)
+	{
+		Stop();
+		Host.Reset();
+		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
+		if (port == 0)
+		{
+			Server = new GameServer.Server();
+			port = GameServer.Server.FreePort();
+			Server.Start(port);
+		}
+		Port = port;
+		NwConfig.host = NwConfig.host_cdn = "127.0.0.1:" + port + "/";
+		Host.ResourceFactory = Prefabs.Load;
+		BuildScene();
+	}
+
+	/// <summary>Destroys the scene and stops the in-process server.</summary>
+	public static void Stop()
+	{
+		Host.Reset();
+		Server?.Stop();
+		Server = null;
+		Root = null;
+	}
+
+	static GameObject Add(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform t = parent.transform.Find(name);
+			if (t == null)
+			{
+				t = new GameObject(name).transform;
+				t.parent = parent.transform;
+			}
+			parent = t.gameObject;
+		}
+		return parent;
+	}
+
+	/// <summary>The boot scene: built inactive, then activated so every Awake runs before the first Start.</summary>
+	static void BuildScene()
+	{
+		Missing.Clear();
+		Root = new GameObject("RootMain");
+		Root.SetActive(false);
+		GameObject cam = Add(Root, "UI Root (2D)/Camera");
+		cam.AddComponent<Camera>();
+		Add(cam, "Anchor/Panel").AddComponent<UIPanel>();
+		Add(cam, "Anchor/Panel/DialogCamera").AddComponent<Camera>();
+		Add(Root, "CameraDialog").AddComponent<Camera>();
+		Add(Root, "3Dobject/Opening");
+		Add(Root, "Ending");
+		foreach (string name in Managers)
+		{
+			Type t = Prefabs.Find(name);
+			if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) { Missing.Add(name); continue; }
+			Prefabs.Fill(Add(Root, name).AddComponent(t), 0);
+		}
+		Type main = Prefabs.Find("main");
+		if (main == null) Missing.Add("main");
+		else Prefabs.Fill(Root.AddComponent(main), 0);
+		Root.SetActive(true);
+	}
+
+	/// <summary>The first active object of the scene named nameOrPath (or whose path ends with it), preferring one a tap can reach.</summary>
+	public static GameObject Find(string nameOrPath)
+	{
+		GameObject found = null;
+		foreach (GameObject go in Host.SceneObjects())
+		{
+			if (!go.activeInHierarchy || !EndsWith(go.transform, nameOrPath.Trim('/').Split('/'))) continue;
+			if (NGUIHost.CanTap(go)) return go;
+			found ??= go;
+		}
+		return found;
+	}
+
+	static bool EndsWith(Transform t, string[] parts)
+	{
+		for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+			if (t == null || t.name != parts[i]) return false;
+		return true;
+	}
+}
