@@ -82,8 +82,9 @@ public static class GameHost
 		Add(Root, "Ending");
 		foreach (string name in Managers)
 		{
-			Type t = Prefabs.Find(name);
-			if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) { Missing.Add(name); continue; }
+			Type t = typeof(NwConfig).Assembly.GetType(name);
+			if (t == null) Missing.Add(name);
+			if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) continue;	// a plain class makes its own Instance
 			Prefabs.Fill(Add(Root, name).AddComponent(t), 0);
 		}
 		Type main = Prefabs.Find("main");

@@ -30,6 +30,7 @@ public static class Prefabs
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
 	{
+		["SoundUtil"] = new[] { "seList*127", "jingleList*7" },
 		["Pop_SystemMessage"] = new[] { "buttons0/Label:UILabel", "buttons1/Label:UILabel", "buttons2/Label:UILabel", "buttons3/Label:UILabel" },
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
@@ -43,8 +44,18 @@ public static class Prefabs
 		string name = path.Substring(path.LastIndexOf('/') + 1);
 		Type type = TypeFor(path, name);
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
-		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return null;
+		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
 		return Host.BuildAsset(() => Build(name, type));
+	}
+
+	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>
+	public static string DataDir = GameServer.Cdn.FindDataDir();
+
+	static TextAsset Text(string name)
+	{
+		string file = System.IO.Directory.Exists(DataDir) ? System.IO.Directory.GetFiles(DataDir, "*", System.IO.SearchOption.AllDirectories)
+			.FirstOrDefault(f => System.IO.Path.GetFileName(f) == name || System.IO.Path.GetFileNameWithoutExtension(f) == name) : null;
+		return file == null ? null : new TextAsset(System.IO.File.ReadAllText(file)) { name = name };
 	}
 
 	static Type TypeFor(string path, string name)
@@ -91,15 +102,16 @@ public static class Prefabs
 			{
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || f.GetValue(c) is UnityEngine.Object) continue;
 				Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+				if (ft == typeof(string)) { f.SetValue(c, f.GetValue(c) ?? ""); continue; }
 				if (et == null)
 				{
 					var v = Placeholder(go, f.Name, ft, depth, prefabs);
 					if (v != null) f.SetValue(c, v);
 					continue;
 				}
-				if (et != typeof(GameObject) && !Placeable(et)) continue;
+				if (f.GetValue(c) != null) continue;
 				string count = parts.FirstOrDefault(p => p.StartsWith(f.Name + "*"));
-				int n = count != null ? int.Parse(count.Substring(f.Name.Length + 1)) : 4;
+				int n = et != typeof(GameObject) && !Placeable(et) && Blank(et) == null ? 0 : count != null ? int.Parse(count.Substring(f.Name.Length + 1)) : 4;
 				var list = (IList)(ft.IsArray ? Array.CreateInstance(et, n) : Activator.CreateInstance(ft));
 				for (int i = 0; i < n; i++)
 				{
@@ -121,10 +133,18 @@ public static class Prefabs
 			return p;
 		}
 		if (ft == typeof(Transform)) return Child(parent, name).transform;
-		if (!Placeable(ft)) return null;
+		if (!Placeable(ft)) return Blank(ft);
 		var c = Child(parent, name).AddComponent(ft);
 		Fill(c, depth + 1);
 		return c;
+	}
+
+	/// <summary>A blank asset of a non-component Object type (an empty clip, texture, material), or null.</summary>
+	static UnityEngine.Object Blank(Type t)
+	{
+		if (t == typeof(Texture) || t == typeof(Texture2D)) return new Texture2D(1, 1);
+		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(TextAsset) || t.GetConstructor(Type.EmptyTypes) == null) return null;
+		return (UnityEngine.Object)Activator.CreateInstance(t);
 	}
 
 	static GameObject Child(GameObject parent, string name)

@@ -246,9 +246,9 @@ public class SoundUtil : MonoBehaviour
 		_bgm_audio_i = gameObject.AddComponent<AudioSource> ();
 		_bgm_audio_i.volume = bgm_volume;
 		
-		// This adds bgm_name.Length - 1 placeholder slots, and PlayBGM checks numbers against that
-		// count. For example, a Length of 8 gives 7 slots, so BGM 1..7 are accepted.
-		for (int i = 1; i < BgmDataLoaderManager.bgm_name.Length; i++) {
+		// One placeholder slot per bgm_name entry (LoadBgmData fills slot i from bgm_name[i]), and
+		// PlayBGM checks numbers against that count. For example, a Length of 7 gives 7 slots, so BGM 1..7 are accepted.
+		for (int i = 0; i < BgmDataLoaderManager.bgm_name.Length; i++) {
 			bgmClip.Add (new AudioClip ());
 			bgmClip_I.Add (new AudioClip ());
 		}
