@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class GameHost
@@ -93,11 +94,11 @@ public static class GameHost
 		Root.SetActive(true);
 	}
 
-	/// <summary>The first active object of the scene named nameOrPath (or whose path ends with it), preferring one a tap can reach.</summary>
+	/// <summary>The newest (top-most) active object of the scene named nameOrPath (or whose path ends with it), preferring one a tap can reach.</summary>
 	public static GameObject Find(string nameOrPath)
 	{
 		GameObject found = null;
-		foreach (GameObject go in Host.SceneObjects())
+		foreach (GameObject go in Host.SceneObjects().Reverse())
 		{
 			if (!go.activeInHierarchy || !EndsWith(go.transform, nameOrPath.Trim('/').Split('/'))) continue;
 			if (NGUIHost.CanTap(go)) return go;

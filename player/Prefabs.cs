@@ -21,6 +21,7 @@ public static class Prefabs
 		["Prefabs/UI_Popup/SystemMessage"] = "Pop_SystemMessage",
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
+		["Prefabs/Adventure/Chara/"] = "Animator",
 	};
 
 	/// <summary>
