@@ -11,7 +11,7 @@ public static class GameHost
 	public static readonly string[] Managers = {
 		"SequenceManager", "SoundUtil", "FadeManager", "WarningManager", "NwManager", "NwCommCheck", "AssetBundleManager",
 		"MasterDataLoader", "BgmDataLoaderManager", "SeDataLoader", "CardDataLoaderManager", "MonsterDataLoaderManager",
-		"BattleFieldDataLoaderManager", "TowerFieldDataLoaderManager", "PaymentManager", "PurchaseListener", "PushNotifyManager",
+		"BattleFieldDataLoaderManager", "TowerFieldDataLoaderManager", "PaymentManager", "PushNotifyManager",
 		"PartyTrackManager", "CameraManager", "BuyGemManager", "BuyGemRecoveryManager", "TutorialManager",
 	};
 
