@@ -22,6 +22,7 @@ public static class Prefabs
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
+		["Prefabs/Common/EquipIcon"] = "EquipIcon",
 	};
 
 	/// <summary>
@@ -36,6 +37,10 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
+		["Pop_GachaSystemMessage"] = new[] { "buttons1/singleButton/Label:UILabel", "buttons1/multiButton/Label:UILabel", "buttons1/longButton/Label:UILabel",
+			"buttons2/singleButton/Label:UILabel", "buttons2/multiButton/Label:UILabel", "buttons2/longButton/Label:UILabel" },
+		["Seq_GachaAnim"] = new[] { "capsules*6", "KoA_Root:GachaShadowController", "Master_Root:GachaShadowController", "KoA_Prefab:ModelEquipControllerHero",
+			"KoA_Prefab/Bone Pelvis", "KoA_Prefab/circleShadow", "Master_Prefab:ModelEquipControllerMaster", "Master_Prefab/Bone Pelvis", "Master_Prefab/circleShadow" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -104,6 +109,14 @@ public static class Prefabs
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || f.GetValue(c) is UnityEngine.Object) continue;
 				Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 				if (ft == typeof(string)) { f.SetValue(c, f.GetValue(c) ?? ""); continue; }
+				if (ft.IsClass && ft.Assembly == Game && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
+				{	// a serializable class field: Unity makes the instance; its Object fields are children of a child named after the field
+					object o = f.GetValue(c) ?? Activator.CreateInstance(ft);
+					foreach (var g in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
+						if (g.GetValue(o) == null && Placeholder(Child(go, f.Name), g.Name, g.FieldType, depth, prefabs) is object v) g.SetValue(o, v);
+					f.SetValue(c, o);
+					continue;
+				}
 				if (et == null)
 				{
 					var v = Placeholder(go, f.Name, ft, depth, prefabs);

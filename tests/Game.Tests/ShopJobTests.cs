@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static GameKit;
+
+// Jobs 12-19: gacha, equipment, items and shop, gems, presents, medals; each from the room of a player past the tutorial.
+public class ShopJobTests : IDisposable
+{
+	public void Dispose() => GameHost.Stop();
+
+	/// <summary>A player past the tutorial with gems on the server: the app restarts and loads them at boot.</summary>
+	static GameServer.User ToRoomWithGems(int gems)
+	{
+		ToRoom();
+		TutorialManager.Instance.AllFinishTutorial();	// as the tutorial's last quest does: FinishTutorial makes the account
+		Assert.True(Until(() => Seq == "MyRoom" && TutorialManager.GetProgress == TutorialManager.PROGRESS.COMPLETE && FadeManager.Instance.IsFinish, 6000), Seq);
+		GameServer.User u;
+		lock (GameHost.Server.State) { u = GameHost.Server.State.Users.Values.Single(); u.Gem = gems; }
+		GameHost.Boot(Application.persistentDataPath, GameHost.Port);
+		Tap("SystemMessageL_Help/buttons1");
+		Tap("Title/go_root/TapArea");
+		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000), "the room was not reached: " + Seq);
+		Assert.Equal(gems, HeroData.userData.gem);
+		return u;
+	}
+
+	/// <summary>Opens a screen as its menu button does (the room talk that enables the bottom menu is job 4's).</summary>
+	static void Open(string seq)
+	{
+		SequenceManager.Instance.CurSeq.ChangeSequence(seq);
+		Assert.True(Until(() => Seq == seq && FadeManager.Instance.IsFinish, 600), "not opened: " + seq + ", at " + Seq);
+	}
+
+	[Fact]
+	public void Job12_Gacha()
+	{
+		var u = ToRoomWithGems(1000);
+		Open("GachaMenu");
+		WebViewObject web = null;
+		Assert.True(Until(() => (web = UnityEngine.Object.FindObjectOfType<WebViewObject>())?.url != null), Seq);
+		Assert.NotEmpty(NwManager.Instance.GetCmd<NwCmdGachaGetBoxList>().boxList);
+		// the page the web view shows links each gacha; a tap on the first (gems) sends its link to the game
+		string page = new System.Net.Http.HttpClient().GetStringAsync(web.url).Result;
+		web.CallFromJS(System.Text.RegularExpressions.Regex.Match(page, "href=\"([^\"]*)\"").Groups[1].Value);
+		Tap("buttons2/singleButton");
+		Assert.True(Until(() => Seq == "GachaAnim"), Seq);
+		Assert.True(Until(() => Seq == "GachaResult", 3000), Seq);
+		int[] drawn = NwManager.Instance.GetCmd<NwCmdGachaDo>().result_get_item_id;
+		Assert.Single(drawn);
+		lock (GameHost.Server.State) Assert.Equal(700, u.Gem);
+		Assert.Equal(700, HeroData.userData.gem);
+		Assert.Contains(ItemManager.getItemList(), r => r.item_id == drawn[0]);
+		Assert.Empty(Host.Errors);
+	}
+}
