@@ -23,6 +23,8 @@ public static class Prefabs
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/Common/EquipIcon"] = "EquipIcon",
+		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
+		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
 	};
 
 	/// <summary>
@@ -51,7 +53,8 @@ public static class Prefabs
 		Type type = TypeFor(path, name);
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
-		return Host.BuildAsset(() => Build(name, type));
+		if (!path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase)) return Host.BuildAsset(() => Build(name, type));
+		return Host.BuildAsset(() => { var go = Build(name, type); go.AddComponent<UIWidget>().height = 100; return go; });	// a list row: its widget gives the row height
 	}
 
 	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>

@@ -53,4 +53,41 @@ public class ShopJobTests : IDisposable
 		Assert.Contains(ItemManager.getItemList(), r => r.item_id == drawn[0]);
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>Taps the button of the list row (ButtonItem) labelled text.</summary>
+	static void TapRow(string text)
+	{
+		ButtonItem row = null;
+		Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<ButtonItem>().LastOrDefault(b => b.label.text == text)) != null, 600), "no row " + text);
+		Assert.True(NGUIHost.Click(row.button.gameObject), "the tap on " + text + " did nothing");
+	}
+
+	[Fact]
+	public void Job16_ItemsAndShop()
+	{
+		var u = ToRoomWithGems(150);
+		int meat = ItemManager.getMeatItemCnt();
+		Open("Setting");
+		TapRow("ショップ");
+		ItemShopItem row = null;
+		Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<ItemShopItem>().FirstOrDefault(r => r.itemNameLabel.text == "冒険肉")) != null), "no shop list");
+		Assert.Equal("価格：100ジェム", row.costLabel.text);
+		Assert.True(NGUIHost.Click(row.button.button.gameObject));
+		Tap("SystemMessageL_Money/buttons0");	// 購入する
+		Assert.True(Until(() => ItemManager.getMeatItemCnt() == meat + 1), "no meat bought");
+		lock (GameHost.Server.State) Assert.Equal(50, u.Gem);
+		Assert.Equal(50, HeroData.userData.gem);
+
+		// too few gems: the window offers the gem shop instead, and nothing is spent
+		Assert.True(Until(() => SequenceManager.Instance.CurPopup is Pop_ItemShop));
+		Assert.True(NGUIHost.Click(row.button.button.gameObject));
+		Pop_SystemMessage window = null;
+		Assert.True(Until(() => (window = SequenceManager.Instance.CurPopup as Pop_SystemMessage) != null && window.titleLabel.text != ""));
+		Assert.StartsWith("ジェムが不足しています", window.titleLabel.text);
+		Tap("SystemMessageL_Money/buttons1");	// キャンセル
+		Assert.True(Until(() => SequenceManager.Instance.CurPopup is Pop_ItemShop));
+		Assert.Equal(meat + 1, ItemManager.getMeatItemCnt());
+		lock (GameHost.Server.State) Assert.Equal(50, u.Gem);
+		Assert.Empty(Host.Errors);
+	}
 }
