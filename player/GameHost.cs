@@ -91,6 +91,8 @@ public static class GameHost
 		Type main = Prefabs.Find("main");
 		if (main == null) Missing.Add("main");
 		else Prefabs.Fill(Root.AddComponent(main), 0);
+		// the billing plug-in hands a paid purchase to PaymentManager, with the user id the game gave as its payload
+		Message.PurchaseManager.onPaid = (id, data, sig) => PaymentManager.Instance.Start_android(id, data, sig, SystemSaveDataManager.SystemData.user_id.ToString("d"));
 		Root.SetActive(true);
 	}
 

@@ -32,10 +32,14 @@ namespace Message
 			PurchaseListener.Instance.IsReadyToPurchase = true;
 		}
 
+		/// <summary>Where the store hands a paid purchase's receipt (product id, signed data, signature): the game's receiver, wired by the host.</summary>
+		public static Action<string, string, string> onPaid;
+
 		public void Purchase(string productId)
 		{
 			int result = next_purchase_paid ? 0 : 1;
 			next_purchase_paid = false;
+			if (result == 0 && onPaid != null) onPaid(productId, "{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid() + "\"}", "");
 			if (onPurchaseFinish != null) onPurchaseFinish(result);
 		}
 

@@ -17,6 +17,7 @@ public class ShopJobTests : IDisposable
 		Assert.True(Until(() => Seq == "MyRoom" && TutorialManager.GetProgress == TutorialManager.PROGRESS.COMPLETE && FadeManager.Instance.IsFinish, 6000), Seq);
 		GameServer.User u;
 		lock (GameHost.Server.State) { u = GameHost.Server.State.Users.Values.Single(); u.Gem = gems; }
+		if (gems == 0) return u;
 		GameHost.Boot(Application.persistentDataPath, GameHost.Port);
 		Tap("SystemMessageL_Help/buttons1");
 		Tap("Title/go_root/TapArea");
@@ -88,6 +89,32 @@ public class ShopJobTests : IDisposable
 		Assert.True(Until(() => SequenceManager.Instance.CurPopup is Pop_ItemShop));
 		Assert.Equal(meat + 1, ItemManager.getMeatItemCnt());
 		lock (GameHost.Server.State) Assert.Equal(50, u.Gem);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void Job17_BuyingGems()
+	{
+		var u = ToRoomWithGems(0);
+		Open("Setting");
+		TapRow("ショップ");
+		ItemShopItem row = null;
+		Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<ItemShopItem>().FirstOrDefault(r => r.itemNameLabel.text == "冒険肉")) != null), "no shop list");
+		Assert.True(NGUIHost.Click(row.button.button.gameObject));
+		Tap("SystemMessageL_Money/buttons0");	// too few gems: 購入する opens the gem shop
+		for (int paid = 0; paid < 2; paid++)
+		{
+			Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<ItemShopItem>().FirstOrDefault(r => r.itemNameLabel.text == "ジェム100個")) != null), "no gem shop");
+			Message.PurchaseManager.TestSetNextPurchasePaid(paid == 1);
+			Assert.True(NGUIHost.Click(row.button.button.gameObject));
+			Tap("SystemMessageL_Money/buttons0");	// 購入する
+			Pop_SystemMessage window = null;
+			Assert.True(Until(() => (window = SequenceManager.Instance.CurPopup as Pop_SystemMessage) != null && window.titleLabel.text != "" && !window.titleLabel.text.Contains("円")), "no answer");
+			Assert.Equal(paid == 1 ? "ありがとう" : "購入不可", window.titleLabel.text);
+			Tap("buttons0");	// 確認
+			Assert.True(Until(() => HeroData.userData.gem == paid * 100, 600), "gems " + HeroData.userData.gem);
+			lock (GameHost.Server.State) Assert.Equal(paid * 100, u.Gem);
+		}
 		Assert.Empty(Host.Errors);
 	}
 }
