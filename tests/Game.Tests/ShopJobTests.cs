@@ -117,4 +117,23 @@ public class ShopJobTests : IDisposable
 		}
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void Job18_PresentBox()
+	{
+		var u = ToRoomWithGems(0);
+		lock (GameHost.Server.State)
+			foreach (int item in new[] { 7000, 1401 })
+				u.Presents.Add(new GameServer.Present { Id = GameHost.Server.State.NextPresentId++, ItemId = item, Count = 1, Title = "おくりもの", Date = "2026/01/01 12:00:00" });
+		((Seq_Room)SequenceManager.Instance.CurSeq).PresentButton();	// the room's present button
+		Assert.True(Until(() => Seq == "PresentBox"), Seq);
+		string ticket = ItemData.getRowData(7000).item_name;
+		PresentListItem row = null;
+		Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<PresentListItem>().FirstOrDefault(r => r.itemNameLabel.text == ticket)) != null), "not listed");
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PresentListItem>().Length);
+		Assert.True(NGUIHost.Click(row.button.button.gameObject));	// 受信
+		Assert.True(Until(() => ItemManager.getItemCount(7000) == 1), "not received");
+		lock (GameHost.Server.State) Assert.Equal(1401, u.Presents.Single().ItemId);
+		Assert.Empty(Host.Errors);
+	}
 }
