@@ -43,6 +43,9 @@ public static class Prefabs
 			"buttons2/singleButton/Label:UILabel", "buttons2/multiButton/Label:UILabel", "buttons2/longButton/Label:UILabel" },
 		["Seq_GachaAnim"] = new[] { "capsules*6", "KoA_Root:GachaShadowController", "Master_Root:GachaShadowController", "KoA_Prefab:ModelEquipControllerHero",
 			"KoA_Prefab/Bone Pelvis", "KoA_Prefab/circleShadow", "Master_Prefab:ModelEquipControllerMaster", "Master_Prefab/Bone Pelvis", "Master_Prefab/circleShadow" },
+		["Seq_MedalTradeList"] = new[] { "totalBonus:MedalTrade_TotalBonus", "tradeList:MedalTrade_TradeList", "totalList:MedalTrade_TotalList" },
+		["EquipIcon"] = new[] { "button:BoxCollider" },
+		["EquipDetail"] = Enumerable.Range(0, 11).Select(i => $"buttons{i}/Label:UILabel").Prepend("buttons*11").ToArray(),
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -122,7 +125,9 @@ public static class Prefabs
 				}
 				if (et == null)
 				{
-					var v = Placeholder(go, f.Name, ft, depth, prefabs);
+					string typed = !ft.IsAbstract ? null : parts.FirstOrDefault(p => p.StartsWith(f.Name + ":"));	// an abstract field: the part names its type
+					var v = typed != null ? Placeholder(go, f.Name, Find(typed.Substring(f.Name.Length + 1)), depth, prefabs)
+						: typeof(SeqBase).IsAssignableFrom(ft) ? Up(go, ft) : Placeholder(go, f.Name, ft, depth, prefabs);	// a screen: the one the part belongs to
 					if (v != null) f.SetValue(c, v);
 					continue;
 				}
@@ -151,6 +156,7 @@ public static class Prefabs
 		}
 		if (ft == typeof(Transform)) return Child(parent, name).transform;
 		if (!Placeable(ft)) return Blank(ft);
+		if (depth >= 2 && ft.Assembly == Game) return null;	// past the depth the factory fills: left unset, not half-made
 		var c = Child(parent, name).AddComponent(ft);
 		Fill(c, depth + 1);
 		return c;
@@ -162,6 +168,13 @@ public static class Prefabs
 		if (t == typeof(Texture) || t == typeof(Texture2D)) return new Texture2D(1, 1);
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(TextAsset) || t.GetConstructor(Type.EmptyTypes) == null) return null;
 		return (UnityEngine.Object)Activator.CreateInstance(t);
+	}
+
+	static Component Up(GameObject go, Type t)
+	{
+		for (Transform tr = go.transform; tr != null; tr = tr.parent)
+			if (tr.gameObject.GetComponent(t) is Component c) return c;
+		return null;
 	}
 
 	static GameObject Child(GameObject parent, string name)

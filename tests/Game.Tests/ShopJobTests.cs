@@ -136,4 +136,27 @@ public class ShopJobTests : IDisposable
 		lock (GameHost.Server.State) Assert.Equal(1401, u.Presents.Single().ItemId);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void Job19_MedalTrade()
+	{
+		var u = ToRoomWithGems(0);
+		HeroData.addMedal(40);	// as a battle's medals: the first total bonus (10) is reached
+		((Seq_Room)SequenceManager.Instance.CurSeq).MedalButton();	// the room's medal button
+		Seq_MedalTradeList trade = null;
+		Assert.True(Until(() => (trade = SequenceManager.Instance.CurSeq as Seq_MedalTradeList) != null && !trade.blocker.activeSelf), Seq);
+		trade.BackButton();	// on the total bonus screen: receive it
+		Assert.True(Until(() => !trade.blocker.activeSelf && trade.tradeList.tf.localPosition == Vector3.zero), "no trade list");
+		lock (GameHost.Server.State) Assert.Equal(new[] { 1 }, u.TotalBonus);
+		Assert.Empty(MedalData.getReachingTotalBonus(true));	// received once: not offered again
+		Assert.False(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_Medal));
+
+		MedalTradeListItem row = UnityEngine.Object.FindObjectsOfType<MedalTradeListItem>().First(r => r.itemNameLabel.text == ItemData.getRowData(1100).item_name);
+		Assert.True(NGUIHost.Click(row.button.button.gameObject));	// 説明
+		Tap("EquipDetail(Clone)/buttons1");	// 10枚と交換する
+		Assert.True(Until(() => HeroData.userData.medal == 30 && !(SequenceManager.Instance.CurPopup is Pop_ItemDetail)), "not traded");
+		Assert.Contains(1100, ItemManager.getPresentIds());	// the traded item goes out with the next command
+		lock (GameHost.Server.State) Assert.Contains(u.Presents, p => p.ItemId == 1100);	// the total bonus went with this one
+		Assert.Empty(Host.Errors);
+	}
 }
