@@ -32,6 +32,8 @@ public static class GameHost
 		if (Server != null && Server.Port == port) Host.Reset();	// a restart against the same in-process server
 		else Stop();
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
+		// each start is a new process for the game: the system save it caches in a static is read again
+		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
 		if (port == 0)
 		{
 			Server = new GameServer.Server();
