@@ -43,7 +43,7 @@ public class Seq_GachaMenu : SeqBase
 				comm_error = 1;
 			}
 		);
-		ConnectType result_type = (ConnectType)nw_cmd.ExecCmd(true, true);
+		ConnectType result_type = nw_cmd.ExecCmd(true, true);
 		if (result_type != ConnectType.SUCCESS)
 		{
 			comm_error = 2;
