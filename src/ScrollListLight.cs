@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// 縦スクロールのリスト(ScrollListGenerator が Prefabs/UI_Scroll/ScrollList から作る).
-/// 行は Prefabs/UI_Scroll/(行の名前) を view の下に上から並べる. 行の高さは行の UIWidget の高さ.
+/// 行は Prefabs/UI_Scroll/(行の名前) を view の下に上から並べる. 行の高さは行の中で一番高い UIWidget の高さ.
 /// スクロールは view を上へ動かし, その分 panel の clipOffset を戻す(NGUI のスクロールと同じ).
 /// </summary>
 public class ScrollListLight : MonoBehaviour
@@ -27,8 +27,12 @@ public class ScrollListLight : MonoBehaviour
 	public void Init(int count, string item_name, Action<int, GameObject> _on_create, Action on_finish = null)
 	{
 		InitMutableMode(0, item_name, _on_create);
+		int height = 0;
+		foreach (UIWidget w in prefab.GetComponentsInChildren<UIWidget>(true)) {
+			height = Mathf.Max(height, w.height);
+		}
 		for (int i = 0; i < count; i++) {
-			AddItem(false, prefab.GetComponent<UIWidget>().height);
+			AddItem(false, height);
 		}
 		if (on_finish != null) {
 			on_finish();
