@@ -76,6 +76,7 @@ public class MapData : MonoBehaviour
     public enum DoorKind
     {
         NONE = 0,
+        NO_DOOR = NONE,
         OPEN = 1,
         LOCK = 2,// 鍵
         IRON = 3,// 鋼鉄
@@ -92,11 +93,11 @@ public class MapData : MonoBehaviour
         BO_HAZURE = 14,//外れボス扉
         TREASURE = 15,//宝箱扉
         PASSED_THROUGH = 16, //開かれた扉
-        NO_DOOR = NONE,
     }
     public enum RoomKind
     {
         NONE = 0,
+        NO_ROOM = NONE,
         NORMAL = 1,// 普通の部屋
         START = 2,
         GOAL = 3,
@@ -109,7 +110,6 @@ public class MapData : MonoBehaviour
         BO_HAZURE = 10,
         BO_MIX = 11,//ランダムボス部屋
         TREASURE = 12,//宝部屋
-        NO_ROOM = NONE,
     };
 
 

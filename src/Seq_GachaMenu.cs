@@ -43,8 +43,8 @@ public class Seq_GachaMenu : SeqBase
 				comm_error = 1;
 			}
 		);
-		NwCmdBase.NwCmdRequestResult result_type = nw_cmd.ExecCmd(true, true);
-		if (result_type != NwCmdBase.NwCmdRequestResult.Requested)
+		ConnectType result_type = (ConnectType)nw_cmd.ExecCmd(true, true);
+		if (result_type != ConnectType.SUCCESS)
 		{
 			comm_error = 2;
 		}
