@@ -21,6 +21,8 @@ public static class Prefabs
 		["Prefabs/UI_Popup/SystemMessage"] = "Pop_SystemMessage",
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
+		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the master's and the hero's models carry their equipment
+		["Prefabs/Adventure/Chara/ModelNS002"] = "ModelEquipControllerHero",
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/Common/EquipIcon"] = "EquipIcon",
 		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
@@ -46,6 +48,11 @@ public static class Prefabs
 		["Seq_MedalTradeList"] = new[] { "totalBonus:MedalTrade_TotalBonus", "tradeList:MedalTrade_TradeList", "totalList:MedalTrade_TotalList" },
 		["EquipIcon"] = new[] { "button:BoxCollider" },
 		["EquipDetail"] = Enumerable.Range(0, 11).Select(i => $"buttons{i}/Label:UILabel").Prepend("buttons*11").ToArray(),
+		["ModelEquipControllerHero"] = new[] { "model:Animator" },
+		["ModelEquipControllerMaster"] = new[] { "model:Animator" },
+		["Seq_EquipBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
+			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
+			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -188,6 +195,14 @@ public static class Prefabs
 
 	static void AddPart(Component c, string spec, Dictionary<string, GameObject> prefabs, int depth)
 	{
+		if (spec.Contains('#'))
+		{	// "child#field=value": an inspector value of the child's component
+			string[] a = spec.Split('#', '=');
+			foreach (Component k in Child(c.gameObject, a[0]).GetComponents<Component>())
+				if (k.GetType().GetField(a[1]) is FieldInfo f) f.SetValue(k, Convert.ChangeType(a[2], f.FieldType));
+				else if (k.GetType().GetProperty(a[1]) is PropertyInfo q) q.SetValue(k, Convert.ChangeType(a[2], q.PropertyType));
+			return;
+		}
 		string method = null, type = null;
 		int i = spec.IndexOf('=');
 		if (i >= 0) { method = spec.Substring(i + 1); spec = spec.Substring(0, i); }

@@ -159,4 +159,36 @@ public class ShopJobTests : IDisposable
 		lock (GameHost.Server.State) Assert.Contains(u.Presents, p => p.ItemId == 1100);	// the total bonus went with this one
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>Taps the icon (EquipIcon) showing the held item row.</summary>
+	static void TapIcon(ItemManager.ItemRow row)
+	{
+		EquipIcon icon = null;
+		Assert.True(Until(() => (icon = UnityEngine.Object.FindObjectsOfType<EquipIcon>().LastOrDefault(i => i.nowStatus == row && NGUIHost.CanTap(i.button.gameObject))) != null, 600), "no icon of " + row.item_id);
+		Assert.True(NGUIHost.Click(icon.button.gameObject));
+	}
+
+	[Fact]
+	public void Job13_EquipmentBoxAndChange()
+	{
+		ToRoomWithGems(0);
+		ItemManager.ItemRow sword = ItemManager.addItem(10002, 1);	// as a gacha or present gives it
+		ItemManager.ItemRow worn = ItemManager.getEquippingItem(ItemData.ITEM_KIND.EQ_WEAPON);
+		int atk = HeroData.getAtk();
+		Open("EquipChange");
+		TapIcon(worn);
+		Tap("EquipDetail(Clone)/buttons7");	// 装備変更する
+		Assert.True(Until(() => Seq == "EquipBox"), Seq);
+		ItemManager.ItemRow[] shown = null;
+		Until(() => (shown = ((Seq_EquipBox)SequenceManager.Instance.CurSeq).itemGrid.GetComponentsInChildren<EquipIcon>()
+			.Where(i => i.gameObject.activeSelf && i.nowStatus != null).Select(i => i.nowStatus).ToArray()).Length > 0, 60);
+		Assert.Equal(new[] { sword, worn }, shown);	// the weapons, newest first
+		TapIcon(sword);
+		Tap("EquipDetail(Clone)/buttons1");	// このアイテムを装備する
+		Assert.True(Until(() => Seq == "EquipChange"), Seq);
+		Assert.Same(sword, ItemManager.getEquippingItem(ItemData.ITEM_KIND.EQ_WEAPON));
+		Assert.Equal(atk - worn.nowAtk() + sword.nowAtk(), HeroData.getAtk());
+		Assert.True(sword.nowAtk() > worn.nowAtk());
+		Assert.Empty(Host.Errors);
+	}
 }
