@@ -52,7 +52,10 @@ public static class Prefabs
 		["ModelEquipControllerMaster"] = new[] { "model:Animator" },
 		["Seq_EquipBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
 			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
-			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab" },
+			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab", "okButton=OkButton" },
+		["Seq_EquipSell"] = new[] { "sellButton=SellButton" },
+		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
+		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 

@@ -191,4 +191,43 @@ public class ShopJobTests : IDisposable
 		Assert.True(sword.nowAtk() > worn.nowAtk());
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void Job14_EnhanceEvolveSell()
+	{
+		ToRoomWithGems(0);
+		ItemManager.ItemRow worn = ItemManager.getEquippingItem(ItemData.ITEM_KIND.EQ_WEAPON);
+		ItemManager.ItemRow sold = ItemManager.addItem(10001, 1), material = ItemManager.addItem(10001, 1);
+		int orb = HeroData.userData.orb, money = sold.nowSellMoney();
+
+		// sell: from the box, an item's 売る, then the seller's confirmation
+		Seq_KoARoom.EquipBox();	// the KoA room's equipment box button
+		TapIcon(sold);
+		Tap("EquipDetail(Clone)/buttons6");	// 売る
+		Assert.True(Until(() => SequenceManager.Instance.CurSeq is Seq_EquipSell sell && sell.haveOrb.text != ""), Seq);
+		Tap("sellButton");
+		Tap("MoneyCheck/buttons0");	// お願いします
+		Assert.True(Until(() => HeroData.userData.orb == orb + money), "not paid");
+		Assert.DoesNotContain(sold, ItemManager.getEquipList());
+
+		// enhance the worn sword with the other one
+		Open("EquipChange");
+		TapIcon(worn);
+		Tap("EquipDetail(Clone)/buttons8");	// 強化する
+		Seq_EquipEnhance enhance = null;
+		Assert.True(Until(() => (enhance = SequenceManager.Instance.CurSeq as Seq_EquipEnhance) != null && enhance.haveOrbLabel.text != ""), Seq);
+		Assert.True(NGUIHost.Click(enhance.itemGrid.GetComponentInChildren<EquipIcon>().button.gameObject));	// an empty material slot
+		TapIcon(material);
+		Tap("EquipBox/okButton");
+		Assert.True(Until(() => (enhance = SequenceManager.Instance.CurSeq as Seq_EquipEnhance) != null && enhance.addExpLabel.text != "" && enhance.addExpLabel.text != "0"), Seq);
+		int exp = worn.exp, add = int.Parse(enhance.addExpLabel.text), cost = worn.nowEnhanceCost(1);
+		Host.SetRandomSeed(1);	// a plain success, not a great one
+		Tap("EquipEnhance/okButton");
+		Assert.True(Until(() => Seq == "EquipEnhanceResult"), Seq);
+		Assert.Equal(exp + add, worn.exp);
+		Assert.True(add > 0);
+		Assert.Equal(orb + money - cost, HeroData.userData.orb);
+		Assert.DoesNotContain(material, ItemManager.getEquipList());
+		Assert.Empty(Host.Errors);
+	}
 }
