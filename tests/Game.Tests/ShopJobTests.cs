@@ -18,12 +18,18 @@ public class ShopJobTests : IDisposable
 		GameServer.User u;
 		lock (GameHost.Server.State) { u = GameHost.Server.State.Users.Values.Single(); u.Gem = gems; }
 		if (gems == 0) return u;
+		Restart();
+		Assert.Equal(gems, HeroData.userData.gem);
+		return u;
+	}
+
+	/// <summary>The app starts again on its saves and the same server, through the title to the room.</summary>
+	static void Restart()
+	{
 		GameHost.Boot(Application.persistentDataPath, GameHost.Port);
 		Tap("SystemMessageL_Help/buttons1");
 		Tap("Title/go_root/TapArea");
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000), "the room was not reached: " + Seq);
-		Assert.Equal(gems, HeroData.userData.gem);
-		return u;
 	}
 
 	/// <summary>Opens a screen as its menu button does (the room talk that enables the bottom menu is job 4's).</summary>
@@ -228,6 +234,35 @@ public class ShopJobTests : IDisposable
 		Assert.True(add > 0);
 		Assert.Equal(orb + money - cost, HeroData.userData.orb);
 		Assert.DoesNotContain(material, ItemManager.getEquipList());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void Job15_Libraries()
+	{
+		ToRoomWithGems(0);
+		ItemManager.addItem(10002, 1);	// seen: as a gacha gives it
+		EnemyData.Row slime = EnemyData.data_list.First(e => e.guide_flag != 0);
+		Seq_MonsterLibrary.EncountMonster(slime);	// as a battle meets it
+		SaveDataManager.saveStatus();
+		Restart();
+
+		Open("EquipLibrary");
+		EquipIcon[] icons = null;
+		Assert.True(Until(() => (icons = ((Seq_EquipLibrary)SequenceManager.Instance.CurSeq).itemGrid.GetComponentsInChildren<EquipIcon>()
+			.Where(i => i.gameObject.activeSelf && i.nowMaster != null).ToArray()).Length > 0 && icons.All(i => i.button.enabled == (i.nowMaster.item_id != 10003)), 60),
+			"seen swords open, the unseen one a question");
+		Assert.Equal(new[] { 10001, 10002, 10003 }, icons.Select(i => i.nowMaster.item_id));
+		Assert.True(NGUIHost.Click(icons[1].button.gameObject));
+		Assert.True(Until(() => SequenceManager.Instance.CurPopup is Pop_ItemDetail));
+		SequenceManager.Instance.CurPopup.Close();
+
+		Open("MonsterLibrary");
+		MonsterIcon[] monsters = null;
+		Assert.True(Until(() => (monsters = UnityEngine.Object.FindObjectsOfType<MonsterIcon>().Where(i => i.gameObject.activeInHierarchy && i.nowData != null).ToArray()).Length > 0, 60));
+		Assert.Equal(new[] { "icon_mob001", "icon_item_99999", "icon_item_99999" }, monsters.OrderBy(m => m.nowData.guide_flag).Select(m => m.enemyTex.mainTexture.name));
+		Assert.True(NGUIHost.Click(monsters.Single(m => m.nowData.monster_id == slime.monster_id).button.gameObject));
+		Assert.True(Until(() => SequenceManager.Instance.CurPopup is Pop_MonsterDetail), "no detail of the slime");
 		Assert.Empty(Host.Errors);
 	}
 }
