@@ -57,6 +57,7 @@ public static class Prefabs
 			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
 			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab" },
 		["Seq_MonsterLibrary"] = new[] { "itemGrid#maxPerLine=5" },
+		["EquipSeriesListItem"] = new[] { "go_buttons3=OnClickEquip" },	// the OK state's button equips the set
 		["Seq_EquipSell"] = new[] { "sellButton=SellButton" },
 		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
@@ -143,6 +144,11 @@ public static class Prefabs
 					var v = typed != null ? Placeholder(go, f.Name, Find(typed.Substring(f.Name.Length + 1)), depth, prefabs)
 						: typeof(SeqBase).IsAssignableFrom(ft) ? Up(go, ft) : Placeholder(go, f.Name, ft, depth, prefabs);	// a screen: the one the part belongs to
 					if (v != null) f.SetValue(c, v);
+					continue;
+				}
+				if (f.GetValue(c) is Array sized && ft.IsArray && sized.Length > 0 && sized.GetValue(0) == null && typeof(UnityEngine.Object).IsAssignableFrom(et))
+				{	// an array the script sizes itself: the prefab fills its entries
+					for (int i = 0; i < sized.Length; i++) sized.SetValue(Placeholder(go, f.Name + i, et, depth, prefabs), i);
 					continue;
 				}
 				if (f.GetValue(c) != null) continue;

@@ -263,6 +263,12 @@ public class ShopJobTests : IDisposable
 		Assert.Equal(new[] { "icon_mob001", "icon_item_99999", "icon_item_99999" }, monsters.OrderBy(m => m.nowData.guide_flag).Select(m => m.enemyTex.mainTexture.name));
 		Assert.True(NGUIHost.Click(monsters.Single(m => m.nowData.monster_id == slime.monster_id).button.gameObject));
 		Assert.True(Until(() => SequenceManager.Instance.CurPopup is Pop_MonsterDetail), "no detail of the slime");
+		SequenceManager.Instance.CurPopup.Close();
+
+		Open("EquipSeriesList");	// the equipment screen's series button
+		string[] series = null;
+		Assert.True(Until(() => (series = UnityEngine.Object.FindObjectsOfType<EquipSeriesListItem>().Select(r => r.itemNameLabel.text).ToArray()).Length == 2, 60));
+		Assert.Equal(new[] { "はじまりセット", "鉄のセット" }, series.OrderBy(n => n));	// the iron set is named: its sword was seen
 		Assert.Empty(Host.Errors);
 	}
 }
