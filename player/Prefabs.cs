@@ -60,6 +60,7 @@ public static class Prefabs
 		["EquipSeriesListItem"] = new[] { "go_buttons3=OnClickEquip" },	// the OK state's button equips the set
 		["Seq_EquipSell"] = new[] { "sellButton=SellButton" },
 		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
+		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton" },
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};

@@ -234,6 +234,23 @@ public class ShopJobTests : IDisposable
 		Assert.True(add > 0);
 		Assert.Equal(orb + money - cost, HeroData.userData.orb);
 		Assert.DoesNotContain(material, ItemManager.getEquipList());
+
+		// evolve the sword, enhanced to its top level, with another wooden sword
+		worn.addExp(1000);
+		Assert.True(worn.IsMaxLevel());
+		material = ItemManager.addItem(10001, 1);
+		orb = HeroData.userData.orb;
+		Open("EquipChange");
+		Assert.True(Until(() => SequenceManager.Instance.CurSeq is Seq_EquipChange change && change.seriesName.text != ""));
+		TapIcon(worn);
+		Tap("EquipDetail(Clone)/buttons9");	// 進化させる
+		Assert.True(Until(() => SequenceManager.Instance.CurSeq is Seq_EquipEvolution evo && evo.haveOrbLabel.text != ""), Seq);
+		Tap("EquipEvolution/okButton");
+		Assert.True(Until(() => Seq == "EquipEnhanceResult"), Seq);
+		Assert.Equal(10002, ItemManager.getEquippingItem(ItemData.ITEM_KIND.EQ_WEAPON).item_id);	// the evolved sword, worn
+		Assert.Equal(orb - 100, HeroData.userData.orb);
+		Assert.DoesNotContain(material, ItemManager.getEquipList());
+		Assert.DoesNotContain(worn, ItemManager.getEquipList());
 		Assert.Empty(Host.Errors);
 	}
 
