@@ -1,0 +1,91 @@
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// A run of quest A0001 on its fixed map (src/Data/master_data/map_A0001.csv). Floor 1: room 1 (0,0)
+/// has START at (2,5), a key at (2,3) and an open door on the right wall (cell (6,2)); room 2 (1,0)
+/// has the door back at (-1,2), stairs up at (3,4) and a locked door on the right wall (cell (6,3));
+/// room 3 (2,0) a hammer. Floor 2: room 2 with stairs down at (3,4) and the goal door.
+/// </summary>
+public class DungeonTests
+{
+	static string Csv(string name)
+	{
+		return File.ReadAllText(Path.Combine(GameServer.Cdn.FindDataDir(), name + ".csv"));
+	}
+
+	static void StartQuest()
+	{
+		QuestData.loadCSV(Csv("quest"), Csv("quest_ex"));
+		MapData.loadRandomMap(Csv("random_map"));
+		MapData.resetMap();
+		MapData.loadMap(QuestData.getRowData("A0001").id, Csv("map_A0001"));
+		TeacherData.InitData();
+		TowerData.InitData("A0001");
+		Seq_Adventure.BuildDungeon("A0001");
+	}
+
+	static void Walk(int _x, int _y)
+	{
+		TeacherData.TeachPosX = _x;
+		TeacherData.TeachPosY = _y;
+	}
+
+	[Fact]
+	public void TheQuestsFixedMapIsBuiltAndTheGuideStandsOnStart()
+	{
+		StartQuest();
+		Assert.False(Seq_Adventure.IsRandomDungeon);
+		Assert.Equal(2, Seq_Adventure.dungeon.floorList.Count);
+		Assert.Equal(3, Seq_Adventure.dungeon.floorList[0].mapData.Count);
+		Assert.Equal(new[] { 0, 0, 0, 2, 5 }, new[] { TeacherData.TeachF, TeacherData.TeachRoomX, TeacherData.TeachRoomY, TeacherData.TeachPosX, TeacherData.TeachPosY });
+		Assert.Equal(Seq_Adventure.RoomState.SEARCHED, Seq_Adventure.CurrentRoom.room_state);
+		Assert.Equal(ItemData.ITEM_KIND.NONE, Seq_Adventure.GetPanel(0, 0).item.kind);
+		Assert.Equal(ItemData.ITEM_KIND.KEY, Seq_Adventure.GetPanel(2, 3).item.state);
+	}
+
+	[Fact]
+	public void DoorsLeadToTheNextRoomsAndStairsToTheNextFloor()
+	{
+		StartQuest();
+		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(6, 2)));
+		Assert.Equal(new[] { 1, 0, 0, 2 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachRoomY, TeacherData.TeachPosX, TeacherData.TeachPosY });
+		Assert.Equal(MapData.DoorKind.PASSED_THROUGH, Seq_Adventure.GetDoorAt(-1, 2).state);
+
+		Seq_Adventure.DoorData locked = Seq_Adventure.GetDoorAt(6, 3);
+		Assert.False(Seq_Adventure.PassDoor(locked));
+		TeacherData.adventureTeacherData.keyCount = 1;
+		Assert.True(Seq_Adventure.PassDoor(locked));
+		Assert.Equal(0, TeacherData.adventureTeacherData.keyCount);
+		Assert.Equal(new[] { 2, 0, 3 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
+
+		Walk(0, 3);
+		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(-1, 3)));
+		Assert.True(Seq_Adventure.UseStairOrWarp(Seq_Adventure.GetPanel(3, 4)));
+		Assert.Equal(new[] { 1, 1, 3, 4 }, new[] { TeacherData.TeachF, TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
+		Assert.Equal(2, Seq_Adventure.ArrivedFloor);
+		Assert.Equal(MapData.DoorKind.GOAL, Seq_Adventure.GetDoorAt(2, -1).kind);
+		Assert.Null(Seq_Adventure.RoomBehind(Seq_Adventure.GetDoorAt(2, -1)));
+	}
+
+	[Fact]
+	public void ATreasureIsTakenOnceAndTheRunResumesFromItsSave()
+	{
+		StartQuest();
+		Seq_Adventure.RoomFloorItem box = Seq_Adventure.GetPanel(0, 0).item;
+		box.kind = box.state = ItemData.ITEM_KIND.TREASURE_BOX;
+		box.item_id = 10001;
+		Assert.Same(box, Seq_Adventure.PickUpItem(Seq_Adventure.GetPanel(0, 0)));
+		Assert.Null(Seq_Adventure.PickUpItem(Seq_Adventure.GetPanel(0, 0)));
+		Assert.Equal(10001, TowerData.getHeroState().treasure_list[0].item_id);
+
+		Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(6, 2));
+		string json = Seq_Adventure.SaveTemporary(false);
+		StartQuest();
+		Seq_Adventure.LoadTemporary(json, false);
+		Assert.Equal(new[] { 1, 0, 2 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
+		Assert.Equal(MapData.DoorKind.PASSED_THROUGH, Seq_Adventure.GetRoom(0, 0, 0).right_door[2].state);
+		Assert.Equal(ItemData.ITEM_KIND.TBOX_CLOSE, Seq_Adventure.GetRoom(0, 0, 0).floor_panels[0].item.state);
+		Assert.Equal(ItemData.ITEM_KIND.KEY, Seq_Adventure.GetRoom(0, 0, 0).floor_panels[20].item.kind);
+	}
+}
