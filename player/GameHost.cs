@@ -12,7 +12,7 @@ public static class GameHost
 		"SequenceManager", "SoundUtil", "FadeManager", "WarningManager", "NwManager", "NwCommCheck", "AssetBundleManager",
 		"MasterDataLoader", "BgmDataLoaderManager", "SeDataLoader", "CardDataLoaderManager", "MonsterDataLoaderManager",
 		"BattleFieldDataLoaderManager", "TowerFieldDataLoaderManager", "PaymentManager", "PushNotifyManager",
-		"PartyTrackManager", "CameraManager", "BuyGemManager", "BuyGemRecoveryManager", "TutorialManager",
+		"PartyTrackManager", "CameraManager", "BuyGemManager", "BuyGemRecoveryManager", "TutorialManager", "ItemData",
 	};
 
 	/// <summary>The in-process game-server stand-in (null when the player uses a running one).</summary>

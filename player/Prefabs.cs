@@ -36,6 +36,20 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
+		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
+			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
+			"PanelTower/HUD/Panel_Near/BattleHUDs/GUTSGauge/guts:MeshRenderer",
+			"PanelTower/HUD/Panel_Near/UpperHUDs/ItemsCount", "PanelTower/HUD/Panel_Near/UpperHUDs/TreasureCount",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step1:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step2:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countOrb:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countHammer:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countKey:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_A:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_B:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_C:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countHammer:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countGem:UILabel" },
+		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow" },
+		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
+			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
+		["DungeonNPCManager"] = new[] { "prefab_npc:DungeonNPCController" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -93,7 +107,7 @@ public static class Prefabs
 	/// <summary>Fills the inspector fields of c (public or [SerializeField] of Object types) with blank placeholders, then adds its parts.</summary>
 	public static void Fill(Component c, int depth)
 	{
-		if (c == null || c.GetType().Assembly != Game || depth > 2) return;
+		if (c == null || c.GetType().Assembly != Game || depth > 3) return;
 		var go = c.gameObject;
 		Parts.TryGetValue(c.GetType().Name, out var parts);
 		parts ??= Array.Empty<string>();

@@ -271,7 +271,7 @@ public class Seq_Adventure : SeqBase
 		ItemData.ITEM_KIND kind = ItemData.IdToKind(item.item_id);
 		if (item.kind == ItemData.ITEM_KIND.TREASURE_BOX && kind != ItemData.ITEM_KIND.GEM || kind >= ItemData.ITEM_KIND.EQ_WEAPON) {
 			TowerData.getHeroState().treasure_list.Add(new ItemManager.ItemRow() { item_id = item.item_id });
-		} else if (null != ItemData.Instance) {
+		} else {
 			ItemData.Instance.getItemEffect(item.item_id, 1 < TeacherData.Combo);
 		}
 		if (!string.IsNullOrEmpty(item.event_id)) {
@@ -395,13 +395,15 @@ public class Seq_Adventure : SeqBase
 			SaveDataManager.loadDungeonTemporaryDungeon(random);
 			TeacherData.adventureTeacherData = SaveDataManager.loadDungeonTemporaryTeacher();
 			SaveDataManager.loadDungeonTemporaryTower();
-			if (!random) SaveDataManager.loadDungeonEvent();
 		} else {
 			TowerData.InitData(_quest_id);
 			BuildDungeon(_quest_id);
 			SaveDataManager.saveDungeonTemporary1st(_quest_id);
 			SaveDataManager.saveDungeonTemporary(random);
 		}
+		// a memory quest's room events (kept under "E" + its number; loads the saved ones)
+		QuestData.Row row = QuestData.getRowData(_quest_id);
+		if (QuestType.Memory == row.quest_type) AdventureEventManager.Load(row.number);
 		return resume;
 	}
 
@@ -722,7 +724,7 @@ public class Seq_Adventure : SeqBase
 		if (is_finished) return;
 		is_finished = true;
 		UpdateTrace();
-		main.Instance.returnTower(!IsRandomDungeon, _is_success);
+		main.Instance.returnTower(QuestType.Memory == QuestData.getRowData(current_quest_id).quest_type, _is_success);
 	}
 
 	public static void OnFinishAdventure()
