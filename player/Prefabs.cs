@@ -50,6 +50,11 @@ public static class Prefabs
 		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
 			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
 		["DungeonNPCManager"] = new[] { "prefab_npc:DungeonNPCController" },
+		["Pop_DungeonTalk"] = new[] { "ButtonClose/Button", "ButtonOK/Button", "go_face:UISprite" },
+		["Pop_DungeonMessage"] = new[] { "ButtonClose/Button", "ButtonOK/Button" },
+		["Pop_DungeonMenu"] = new[] { "ButtonClose/Button", "Contents/01_item", "Contents/02_exit", "Contents/debug_enemy_death" },
+		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
+		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -7,8 +10,10 @@ using Xunit;
 /// has the door back at (-1,2), stairs up at (3,4) and a locked door on the right wall (cell (6,3));
 /// room 3 (2,0) a hammer. Floor 2: room 2 with stairs down at (3,4) and the goal door.
 /// </summary>
-public class DungeonTests
+public class DungeonTests : IDisposable
 {
+	public void Dispose() => GameHost.Stop();
+
 	static string Csv(string name)
 	{
 		return File.ReadAllText(Path.Combine(GameServer.Cdn.FindDataDir(), name + ".csv"));
@@ -87,5 +92,43 @@ public class DungeonTests
 		Assert.Equal(MapData.DoorKind.PASSED_THROUGH, Seq_Adventure.GetRoom(0, 0, 0).right_door[2].state);
 		Assert.Equal(ItemData.ITEM_KIND.TBOX_CLOSE, Seq_Adventure.GetRoom(0, 0, 0).floor_panels[0].item.state);
 		Assert.Equal(ItemData.ITEM_KIND.KEY, Seq_Adventure.GetRoom(0, 0, 0).floor_panels[20].item.kind);
+	}
+
+	/// <summary>The guide walks the drawn route (the panels under the finger) as the room's floor hands it on.</summary>
+	static void Walk(params int[] _xy)
+	{
+		DungeonRoomFloorManager fm = Seq_Adventure.Instance.room_man.floor_man;
+		List<GameObject> route = new List<GameObject>();
+		for (int i = 0; i < _xy.Length; i += 2)
+			route.Add(fm.go_panels_root.transform.Find((_xy[i + 1] < 0 ? "-1" : _xy[i + 1].ToString("d2")) + "_" + (_xy[i] < 0 ? "-1" : _xy[i].ToString("d2"))).gameObject);
+		Seq_Adventure.Instance.moveRoomFloor(route, fm);
+		Assert.True(GameKit.Until(() => TowerData.getHeroState().canUserInput || 0 == Seq_Adventure.DungeonState, 600));
+	}
+
+	[Fact]
+	public void Job07_DungeonRun()
+	{
+		GameKit.ToRoom();
+		main.Instance.GotoTower("A0001", true, false);
+		Assert.True(GameKit.Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000));
+		Walk(2, 5, 2, 4, 2, 3, 3, 2, 4, 2, 5, 2, 6, 2);		// over the key, through the door
+		Assert.Equal(1, TeacherData.adventureTeacherData.keyCount);
+		Assert.Equal(new[] { 1, 0, 2 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
+
+		GameHost.Boot(Application.persistentDataPath);		// the app is closed mid-run and started again
+		TeacherData.InitData();
+		GameKit.Tap("SystemMessageL_Help/buttons1");
+		GameKit.Tap("Title/go_root/TapArea");
+		Assert.True(GameKit.Until(() => 1 == Seq_Adventure.DungeonState && null != Seq_Adventure.Instance, 3000));
+		Assert.Equal(new[] { 1, 0, 2, 1 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY, TeacherData.adventureTeacherData.keyCount });
+
+		Walk(0, 2, 1, 3, 2, 3, 3, 3, 4, 3, 5, 3, 6, 3);		// the locked door takes the key
+		Assert.Equal(new[] { 2, 0 }, new[] { TeacherData.TeachRoomX, TeacherData.adventureTeacherData.keyCount });
+		Walk(0, 3, -1, 3);
+		Walk(5, 3, 4, 4, 3, 4);								// stairs up
+		Assert.Equal(1, TeacherData.TeachF);
+		Assert.Empty(Host.Errors);
+		Walk(3, 4, 3, 3, 3, 2, 3, 1, 3, 0, 2, -1);			// the goal door
+		Assert.True(GameKit.Until(() => "QuestMap" == GameKit.Seq, 600));
 	}
 }
