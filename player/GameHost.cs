@@ -78,6 +78,10 @@ public static class GameHost
 		cam.AddComponent<Camera>();
 		Add(cam, "Anchor/Panel").AddComponent<UIPanel>();
 		Add(cam, "Anchor/Panel/DialogCamera").AddComponent<Camera>();
+		GameObject failure = Add(cam, "Anchor/Panel/YuusyaQuestFailure");	// the defeat screen of a run (main.failedReturnDungeon)
+		Add(failure, "fadepanel").AddComponent<UISprite>();
+		failure.AddComponent<Animator>();
+		failure.SetActive(false);
 		Add(Root, "CameraDialog").AddComponent<Camera>();
 		Add(Root, "3Dobject/Opening");
 		Add(Root, "Ending");

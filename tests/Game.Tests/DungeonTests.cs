@@ -105,6 +105,13 @@ public class DungeonTests : IDisposable
 		Assert.True(GameKit.Until(() => TowerData.getHeroState().canUserInput || 0 == Seq_Adventure.DungeonState, 600));
 	}
 
+	/// <summary>A popup wires its buttons when it starts: waits for that, then taps.</summary>
+	static void TapButton(string _path)
+	{
+		Assert.True(GameKit.Until(() => null != GameHost.Find(_path)?.GetComponent<UIButton>(), 60), "no button at " + _path);
+		GameKit.Tap(_path);
+	}
+
 	[Fact]
 	public void Job07_DungeonRun()
 	{
@@ -122,6 +129,11 @@ public class DungeonTests : IDisposable
 		Assert.True(GameKit.Until(() => 1 == Seq_Adventure.DungeonState && null != Seq_Adventure.Instance, 3000));
 		Assert.Equal(new[] { 1, 0, 2, 1 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY, TeacherData.adventureTeacherData.keyCount });
 
+		GameKit.Tap("UnderHUDs/ButtonMenu");				// the menu and its item window open and close
+		TapButton("WindowDungeonMenu/Contents/01_item");
+		TapButton("WindowDungeonItem/ButtonClose/Button");
+		TapButton("WindowDungeonMenu/ButtonClose/Button");
+		Assert.True(GameKit.Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 60));
 		Walk(0, 2, 1, 3, 2, 3, 3, 3, 4, 3, 5, 3, 6, 3);		// the locked door takes the key
 		Assert.Equal(new[] { 2, 0 }, new[] { TeacherData.TeachRoomX, TeacherData.adventureTeacherData.keyCount });
 		Walk(0, 3, -1, 3);
