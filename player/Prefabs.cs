@@ -38,7 +38,7 @@ public static class Prefabs
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
 		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
 			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
-			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Frame:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Mask:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
 			"PanelTower/HUD/Panel_Near/BattleHUDs/GUTSGauge/guts:MeshRenderer",
 			"PanelTower/HUD/Panel_Near/UpperHUDs/ItemsCount", "PanelTower/HUD/Panel_Near/UpperHUDs/TreasureCount",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step1:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step2:UILabel",
@@ -46,7 +46,7 @@ public static class Prefabs
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countKey:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_A:UILabel",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_B:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_C:UILabel",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countHammer:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countGem:UILabel" },
-		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow" },
+		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset" },
 		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
 			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
 		["DungeonNPCManager"] = new[] { "prefab_npc:DungeonNPCController" },
@@ -55,6 +55,7 @@ public static class Prefabs
 		["Pop_DungeonMenu"] = new[] { "ButtonClose/Button", "Contents/01_item", "Contents/02_exit", "Contents/debug_enemy_death/Image/Label:UILabel" },
 		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
 		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
+		["BoostMenuWindowManager"] = new[] { "ButtonDecide=OnDecide" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -154,6 +155,9 @@ public static class Prefabs
 		}
 		if (ft == typeof(Transform)) return Child(parent, name).transform;
 		if (!Placeable(ft)) return Blank(ft);
+		if (ft.Name.StartsWith("Pop_") || ft.Name.StartsWith("Seq_"))	// a screen's parts refer to the screen they are on
+			for (Transform t = parent.transform; t != null; t = t.parent)
+				if (t.GetComponent(ft) is Component own) return own;
 		var c = Child(parent, name).AddComponent(ft);
 		Fill(c, depth + 1);
 		return c;
