@@ -44,6 +44,13 @@ public static class GameHost
 		BuildScene();
 	}
 
+	/// <summary>The app started again: a new boot scene on the same save folder, against the same server.</summary>
+	public static void Reboot()
+	{
+		Host.Reset();
+		BuildScene();
+	}
+
 	/// <summary>Destroys the scene and stops the in-process server.</summary>
 	public static void Stop()
 	{

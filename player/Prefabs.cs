@@ -35,8 +35,15 @@ public static class Prefabs
 		["Pop_SystemMessage"] = new[] { "buttons0/Label:UILabel", "buttons1/Label:UILabel", "buttons2/Label:UILabel", "buttons3/Label:UILabel" },
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
+		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
+	};
+
+	/// <summary>Per component type: inspector references between its parts (field.member = other field), e.g. the label an input shows its text in.</summary>
+	static readonly Dictionary<string, (string Field, string Member, string Value)[]> Links = new()
+	{
+		["Pop_NameEntry"] = new[] { ("input", "label", "myName") },
 	};
 
 	/// <summary>Host.ResourceFactory: the asset for a Resources path, or null.</summary>
@@ -122,6 +129,12 @@ public static class Prefabs
 				f.SetValue(c, list);
 			}
 		foreach (string p in parts) if (!p.Contains('*')) AddPart(c, p, prefabs, depth);
+		if (Links.TryGetValue(c.GetType().Name, out var links))
+			foreach (var (field, member, value) in links)
+			{
+				object target = c.GetType().GetField(field).GetValue(c);
+				target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
+			}
 	}
 
 	static object Placeholder(GameObject parent, string name, Type ft, int depth, Dictionary<string, GameObject> prefabs)

@@ -3,6 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Job 1: main.Start -> notice -> title -> boot against the game-server stand-in, as the player does it (GameHost).
+// A new player's boot does no Entry/Login (Seq_FinishTutorial registers at the tutorial's end); a returning player's does Login.
 public class BootTests : IDisposable
 {
 	public void Dispose() => GameHost.Stop();
@@ -31,6 +32,22 @@ public class BootTests : IDisposable
 		NGUIHost.Type(GameHost.Find("NameEntry/input").GetComponent<UIInput>(), "ユウシャ");
 		Assert.True(NGUIHost.Click(GameHost.Find("NameEntry/okButton")));
 		Assert.True(Until(() => SequenceManager.Instance.CurPrefabName == "Opening", 600));
+		Assert.True(Until(() => SequenceManager.Instance.CurPrefabName == "MyRoom", 6000));
+		lock (GameHost.Server.State) Assert.Empty(GameHost.Server.State.Users);
+		Assert.Empty(Host.Errors);
+
+		// returning (registered) player: boot again on the same save folder -> Login -> Opening -> MyRoom
+		GameServer.User user = RoomJobTests.ToRegisteredRoom();
+		lock (GameHost.Server.State) user.InviteCount = 2;
+		GameHost.Reboot();
+		GameKit.Tap("SystemMessageL_Help/buttons1");
+		GameKit.Tap("Title/go_root/TapArea");
+		Assert.True(Until(() => SequenceManager.Instance.CurPrefabName == "Opening", 3000));
+		Assert.False(Seq_Opening.is_first);
+		Assert.Equal(2, NwManager.Instance.GetCmd<NwCmdLogin>().invite_count);	// the server's Login answer for this user
+		Assert.Equal(user.Id, NwManager.Instance.user_id);
+		Assert.True(Until(() => SequenceManager.Instance.CurPrefabName == "MyRoom", 6000));
+		Assert.Equal("ユウシャ", HeroData.userData.name);
 		Assert.Empty(Host.Errors);
 	}
 }

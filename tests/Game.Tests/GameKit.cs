@@ -21,6 +21,7 @@ public static class GameKit
 	{
 		GameObject go = null;
 		Assert.True(Until(() => (go = GameHost.Find(path)) != null, 600), "no input at " + path);
+		Host.Frame();	// its screen's Start (which sets the validator) runs before a person can type
 		NGUIHost.Type(go.GetComponent<UIInput>(), text);
 	}
 
