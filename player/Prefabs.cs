@@ -20,14 +20,18 @@ public static class Prefabs
 		["Prefabs/UI_Popup/ConnectingPopup"] = "Pop_ConnectingPopup",
 		["Prefabs/UI_Popup/SystemMessage"] = "Pop_SystemMessage",
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
+		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
+		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
+		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
+		["Prefabs/Emoticon/emoticon0"] = "Animator",	// the sheet animations emoticon01, 02 (not emoticonPos)
 	};
 
 	/// <summary>
-	/// Per component type: what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
+	/// Per component type (or name of a prefab without one): what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
 	/// carrying Type, "path=Method" a child button whose onClick calls Method of the component, "field*N" N entries
-	/// for an array field (default 4). A first segment naming a field starts at that field's placeholder or prefab.
+	/// for an array field (default 4), ":Type" Type on the prefab itself. A first segment naming a field starts at that field's placeholder or prefab.
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
 	{
@@ -35,8 +39,11 @@ public static class Prefabs
 		["Pop_SystemMessage"] = new[] { "buttons0/Label:UILabel", "buttons1/Label:UILabel", "buttons2/Label:UILabel", "buttons3/Label:UILabel" },
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
+		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
+		["emoticonPos"] = new[] { "emoticon_TopTL", "emoticon_TopTR", "emoticon_TopML", "emoticon_SideTL", "emoticon_SideTR", "emoticon_SideML" },
+		["ButtonItem"] = new[] { ":UIWidget" },	// a list row: its height is the widget's
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -94,6 +101,8 @@ public static class Prefabs
 			if (type.Name.StartsWith("Pop_") || type.Name.StartsWith("Seq_")) go.AddComponent<UIPanel>();
 			Fill(go.AddComponent(type), 0);
 		}
+		else if (Parts.TryGetValue(name, out var parts))
+			foreach (string p in parts) Child(go, p);
 		return go;
 	}
 
@@ -178,7 +187,7 @@ public static class Prefabs
 		i = spec.IndexOf(':');
 		if (i >= 0) { type = spec.Substring(i + 1); spec = spec.Substring(0, i); }
 		var segs = spec.Split('/');
-		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : Child(c.gameObject, segs[0]);
+		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : spec.Length == 0 ? c.gameObject : Child(c.gameObject, segs[0]);
 		for (int k = 1; k < segs.Length; k++) go = Child(go, segs[k]);
 		if (type != null)
 		{

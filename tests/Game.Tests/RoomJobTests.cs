@@ -13,7 +13,8 @@ public class RoomJobTests : IDisposable
 	internal static GameServer.User ToRegisteredRoom(string name = "ユウシャ")
 	{
 		ToRoom(name);
-		TutorialManager.Instance.AllFinishTutorial();	// what clearing the tutorial quest calls
+		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);	// what clearing the tutorial quest does (Pop_QuestResult)
+		TutorialManager.Instance.AllFinishTutorial();
 		Assert.True(Until(() => Seq == "FinishTutorial", 300));
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 3000), "no room after FinishTutorial: " + Seq);
 		lock (GameHost.Server.State) return GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id];
@@ -52,6 +53,78 @@ public class RoomJobTests : IDisposable
 		Assert.Equal("ユウシャ", JsonUtil.ToObject<HeroData.Data>(PlayerPrefs.GetString("hero_json")).name);	// saved
 		lock (GameHost.Server.State)
 			Assert.Equal("ユウシャ", GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id].Fields["chara_name"]);
+		Assert.Empty(Host.Errors);
+	}
+
+	static readonly string[] SaveKeys = { "hero_json", "tutorial", "flags_other", "cleared_event", "item_json", "known_item_list", "medal_total_bonus_receipted", "log_data" };
+
+	[Fact]
+	public void Job03_SaveLoadAndResume()
+	{
+		ToRoom();
+		ItemManager.addItem(10001);
+		FlagManager.SetOtherFlag(OtherFlagList.NewAlert_Phone, true);
+		FlagManager.SetEventCleared("A00002");
+		MedalData.receiveTotalItem(MedalData.getTotalBonus(1));
+		GameLog.AddLog(GameLogType.AddEquipItem, 10001, -1, false);
+		HeroData.userData.exp += 7;
+		SaveDataManager.saveStatus();
+		string[] saved = SaveKeys.Select(k => PlayerPrefs.GetString(k)).ToArray();
+		int swords = ItemManager.getItemCount(10001);
+		ItemManager.addItem(10001);	// not saved: gone after the restart
+		FlagManager.SetOtherFlag(OtherFlagList.NewAlert_Phone, false);
+
+		GameHost.Reboot();
+		Tap("SystemMessageL_Help/buttons1");
+		Tap("Title/go_root/TapArea");
+		Assert.True(Until(() => Seq == "Opening", 3000));
+		Assert.Equal(swords, ItemManager.getItemCount(10001));
+		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_Phone));
+		SaveDataManager.saveStatus();
+		Assert.Equal(saved, SaveKeys.Select(k => PlayerPrefs.GetString(k)).ToArray());
+
+		// an unfinished run: the next start goes back into it (GotoTower is_resume, no meat paid)
+		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000));
+		main.Instance.GotoTower("A0001");
+		Assert.Empty(Host.Errors);
+		Assert.True(Until(() => SaveDataManager.checkUnderAdventure() == "A0001", 3000), "the run was not saved: " + Seq);
+		int meat = HeroData.userData.meat_stamina;
+		GameHost.Reboot();
+		Tap("SystemMessageL_Help/buttons1");
+		Tap("Title/go_root/TapArea");
+		Assert.True(Until(() => Seq == "Adventure", 6000), "no resume: " + Seq);
+		Assert.Equal(meat, HeroData.userData.meat_stamina);
+	}
+
+	[Fact]
+	public void Job04_MyRoom()
+	{
+		GameServer.User user = ToRegisteredRoom();
+		var said = new System.Collections.Generic.List<string>();
+		Assert.True(Until(() => {
+			string text = GameHost.Find("MyRoom/talk/talkWindow/label")?.GetComponent<UILabel>().text;
+			if (!string.IsNullOrEmpty(text) && !said.Contains(text)) said.Add(text);
+			if (GameHost.Find("MyRoom/talk/blocker") == null) return true;
+			Host.Click(Vector2.zero);
+			return false;
+		}, 3000), "the room talk did not end");
+		Assert.NotEmpty(said);	// R00000 of talk_room.txt
+		Assert.NotNull(GameHost.Find("MyRoom/talk/師匠"));
+
+		TapLabel("閉じる");	// the news page the server names (CheckNews), shown before the bonus
+		Tap("WindowLoginBonus/closeButton", 1200);	// the day's bonus, fetched from the server
+		lock (GameHost.Server.State)
+		{
+			Assert.Equal(1, user.BonusDay);
+			Assert.Single(user.Presents);
+		}
+		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_Present));
+		Assert.Equal(1, NwManager.Instance.GetCmd<NwCmdLoginBonus>().status);
+
+		Tap("BottomMenu/settingButton");
+		Assert.True(Until(() => Seq == "Setting", 300));
+		Tap("BottomMenu/roomButton");
+		Assert.True(Until(() => Seq == "MyRoom", 300));
 		Assert.Empty(Host.Errors);
 	}
 }
