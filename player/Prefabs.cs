@@ -22,6 +22,7 @@ public static class Prefabs
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
 		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Scroll/KoARoomButtonItem"] = "ButtonItem",
 		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",

@@ -20,10 +20,27 @@ public class RoomJobTests : IDisposable
 		lock (GameHost.Server.State) return GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id];
 	}
 
-	/// <summary>Taps the screen until the room talk has ended (its blocker is off).</summary>
-	static void TalkThrough(string blocker)
+	/// <summary>Taps the screen until the talk of the screen (MyRoom, KoARoom) has ended (its blocker is off); returns what was said.</summary>
+	static System.Collections.Generic.List<string> TalkThrough(string screen)
 	{
-		Assert.True(Until(() => { if (GameHost.Find(blocker) == null) return true; Host.Click(Vector2.zero); return false; }, 3000), "the talk did not end");
+		var said = new System.Collections.Generic.List<string>();
+		Assert.True(Until(() => {
+			string text = GameHost.Find(screen + "/talk/talkWindow/label")?.GetComponent<UILabel>().text;
+			if (!string.IsNullOrEmpty(text) && !said.Contains(text)) said.Add(text);
+			if (GameHost.Find(screen + "/talk/blocker") == null) return true;
+			Host.Click(Vector2.zero);
+			return false;
+		}, 3000), "the talk did not end in " + screen);
+		return said;
+	}
+
+	/// <summary>The room after entering: its talk, the server's news page and the day's login bonus, each closed.</summary>
+	static System.Collections.Generic.List<string> SettleRoom()
+	{
+		var said = TalkThrough("MyRoom");
+		TapLabel("閉じる");	// the news page the server names (CheckNews), shown before the bonus
+		Tap("WindowLoginBonus/closeButton", 1200);
+		return said;
 	}
 
 	/// <summary>Taps the button whose label reads text (a list item made at run time).</summary>
@@ -100,19 +117,8 @@ public class RoomJobTests : IDisposable
 	public void Job04_MyRoom()
 	{
 		GameServer.User user = ToRegisteredRoom();
-		var said = new System.Collections.Generic.List<string>();
-		Assert.True(Until(() => {
-			string text = GameHost.Find("MyRoom/talk/talkWindow/label")?.GetComponent<UILabel>().text;
-			if (!string.IsNullOrEmpty(text) && !said.Contains(text)) said.Add(text);
-			if (GameHost.Find("MyRoom/talk/blocker") == null) return true;
-			Host.Click(Vector2.zero);
-			return false;
-		}, 3000), "the room talk did not end");
-		Assert.NotEmpty(said);	// R00000 of talk_room.txt
+		Assert.NotEmpty(SettleRoom());	// R00000 of talk_room.txt is said, then the bonus is fetched
 		Assert.NotNull(GameHost.Find("MyRoom/talk/師匠"));
-
-		TapLabel("閉じる");	// the news page the server names (CheckNews), shown before the bonus
-		Tap("WindowLoginBonus/closeButton", 1200);	// the day's bonus, fetched from the server
 		lock (GameHost.Server.State)
 		{
 			Assert.Equal(1, user.BonusDay);
@@ -125,6 +131,27 @@ public class RoomJobTests : IDisposable
 		Assert.True(Until(() => Seq == "Setting", 300));
 		Tap("BottomMenu/roomButton");
 		Assert.True(Until(() => Seq == "MyRoom", 300));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void Job05_KoARoom()
+	{
+		ToRegisteredRoom();
+		FlagManager.SetOtherFlag(OtherFlagList.NewAlert_EquipBox, false);
+		FlagManager.SetOtherFlag(OtherFlagList.NewAlert_ItemBox, false);
+		ItemManager.addItem(8001);	// a new item (the smith's hammer): the item box gets its alert
+		SettleRoom();
+		Tap("BottomMenu/koaButton");
+		Assert.True(Until(() => Seq == "KoARoom", 300));
+		Assert.NotEmpty(TalkThrough("KoARoom"));	// its talk (K00000) runs, then the list is built
+		Assert.True(Until(() => GameHost.Find("アイテムBOX/alert") != null, 300), "no alert on the item box row");
+		Assert.Null(GameHost.Find("装備BOX/alert"));
+		Assert.Equal(6, Host.SceneObjects().Count(g => g.activeInHierarchy && g.GetComponent<ButtonItem>() != null));
+
+		Tap("アイテムBOX/button");
+		Assert.True(Until(() => Seq == "ItemBox", 300));
+		Assert.False(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_ItemBox));
 		Assert.Empty(Host.Errors);
 	}
 }
