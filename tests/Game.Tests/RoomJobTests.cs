@@ -50,7 +50,7 @@ public class RoomJobTests : IDisposable
 		Assert.True(Until(() => (label = Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UILabel>())
 			.LastOrDefault(l => l != null && l.text == text)) != null, 600), "no button " + text);
 		for (Transform t = label.transform; t != null; t = t.parent)
-			if (NGUIHost.Click(t.gameObject)) return;
+			if (NGUIHost.Click(t.GetComponent<ButtonItem>()?.button.gameObject ?? t.gameObject)) return;
 		Assert.Fail("the tap on " + text + " did nothing");
 	}
 
@@ -152,6 +152,42 @@ public class RoomJobTests : IDisposable
 		Tap("アイテムBOX/button");
 		Assert.True(Until(() => Seq == "ItemBox", 300));
 		Assert.False(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_ItemBox));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void Job22_OptionsSettingsHelpWebPages()
+	{
+		GameServer.User user = ToRegisteredRoom();
+		SettleRoom();
+		GcmEvents.m_regid = "reg-22";	// the push plug-in has registered the device
+		Tap("BottomMenu/settingButton");
+		Tap("オプション/button");
+		Assert.True(Until(() => Seq == "Option", 300));
+		Host.Frame();	// its Start wires the switches
+		Tap("Option/bgmFlg/button");
+		Tap("Option/seFlg/button");
+		Tap("Option/pushFlg/button");
+		Assert.True(Until(() => { lock (GameHost.Server.State) return user.RegistrationId == "reg-22"; }, 300), "push setting not sent");
+		lock (GameHost.Server.State) Assert.Equal(0, user.PushEnabled);
+		var saved = JsonUtil.ToObject<SystemSaveDataManager.Data>(PlayerPrefs.GetString("system_json"));
+		Assert.Equal((0, 0, 0), (saved.bgm, saved.se, saved.push_notifi));
+		Assert.Equal(0f, SoundUtil.bgm_volume);
+		Assert.Equal(0f, SoundUtil.se_volume);
+
+		Tap("BottomMenu/settingButton");
+		Tap("ヘルプ/button");
+		Assert.True(Until(() => Seq == "Help", 300));
+		Host.Frames(60);	// the topic list slides in
+		TapLabel("装備");	// a topic of help.csv, then its page
+		Host.Frames(60);
+		TapLabel("装備の強化");
+		Assert.True(Until(() => Host.SceneObjects().Any(g => g.activeInHierarchy && g.GetComponent<UILabel>()?.text == "素材を合成して装備を強くしよう"), 300));
+
+		Tap("BottomMenu/settingButton");
+		Tap("利用規約/button");
+		Assert.True(Until(() => Seq == "WebView", 300));
+		Assert.Equal(WebViewManager.GetUrl(WebViewManager.KIND.TERMS_OF_USE), (SequenceManager.Instance.CurSeq as Seq_WebView).webview.url);
 		Assert.Empty(Host.Errors);
 	}
 }
