@@ -109,7 +109,7 @@ public class Cdn
 		}
 		// bgm/bgmNNN holds "bgmNNN", battle_field/BgBattle_NN holds "BgBattle_NN"; a monster bundle's textures are named
 		// after the prefab's materials, which are not known here, so it (like any other) gets its own name.
-		if (names.Count == 0) names.Add(name);
+		if (names.Count == 0) names.Add(folder == "bgm" ? name + ".ogg" : name);	// a BGM bundle holds the clip
 		return names;
 	}
 

@@ -190,4 +190,31 @@ public class RoomJobTests : IDisposable
 		Assert.Equal(WebViewManager.GetUrl(WebViewManager.KIND.TERMS_OF_USE), (SequenceManager.Instance.CurSeq as Seq_WebView).webview.url);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void Job29_Sound()
+	{
+		ToRegisteredRoom();
+		SettleRoom();
+		AudioSource bgm = SoundUtil.soundUtil.bgm_audio;
+		Assert.True(Until(() => SoundUtil.PlayingBGM == (int)SoundUtil.BGM.ROOM && bgm.isPlaying, 300), "no room BGM");
+		Assert.Equal("bgm001", BgmDataLoaderManager.bgm_name[(int)SoundUtil.BGM.ROOM - 1]);
+		Assert.Same(BgmDataLoaderManager.Instance.GetObject((int)SoundUtil.BGM.ROOM), bgm.clip);	// from the CDN's bgm bundle
+		Assert.True(bgm.volume > 0f);
+		AudioSource se = SoundUtil.soundUtil.PlaySe(SoundUtil.SE.se021);
+		Assert.True(se.isPlaying && se.volume > 0f);
+
+		Tap("BottomMenu/settingButton");	// BGM and SE off
+		Tap("オプション/button");
+		Assert.True(Until(() => Seq == "Option", 300));
+		Host.Frame();
+		Tap("Option/bgmFlg/button");
+		Tap("Option/seFlg/button");
+		Assert.Equal(0f, bgm.volume);
+		Assert.Equal(0f, SoundUtil.soundUtil.PlaySe(SoundUtil.SE.se021).volume);
+
+		SoundUtil.FadeoutBGM(0.5f);
+		Assert.True(Until(() => !bgm.isPlaying && SoundUtil.PlayingBGM == -1, 60), "the fade-out did not stop the BGM");
+		Assert.Empty(Host.Errors);
+	}
 }
