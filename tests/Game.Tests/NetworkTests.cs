@@ -7,23 +7,25 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-// A command's round trip through NwManager to an HTTP listener on 127.0.0.1, and its error paths.
+// A command's round trip through the scene's NwManager (the player's host set-up, GameHost) to an HTTP listener on
+// 127.0.0.1 that gives the answers the game-server stand-in never gives, and its error paths.
 public class NetworkTests : IDisposable
 {
 	readonly HttpListener listener = new HttpListener();
 	readonly List<string> requests = new List<string>();	// "METHOD path body"
 	string answer;	// null: the listener never answers
+	readonly float timeout = NwConfig.timeoutSeconds, wait = NwConfig.waitConnectingSeconds;
 
 	public NetworkTests()
 	{
-		Host.Reset();
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		listener.Start();
-		NwConfig.host = "127.0.0.1:" + port + "/";
+		GameHost.Boot(null, port);	// the scene's NwManager talks to this listener
+		Host.Frame();
 		NwConfig.timeoutSeconds = 0.5f;
 		NwConfig.waitConnectingSeconds = 0f;
 		Task.Run(Serve);
@@ -32,7 +34,9 @@ public class NetworkTests : IDisposable
 	public void Dispose()
 	{
 		listener.Close();
-		Host.Reset();
+		GameHost.Stop();
+		NwConfig.timeoutSeconds = timeout;
+		NwConfig.waitConnectingSeconds = wait;
 	}
 
 	async Task Serve()
@@ -53,8 +57,7 @@ public class NetworkTests : IDisposable
 	(NwCmdCheckNews cmd, NetworkError? error) Send(string server_answer)
 	{
 		answer = server_answer;
-		NwManager nm = new GameObject("NwManager").AddComponent<NwManager>();
-		Host.Frame();
+		NwManager nm = NwManager.Instance;
 		NwCmdCheckNews cmd = nm.GetCmd<NwCmdCheckNews>();
 		cmd.SetHideIndicator();
 		NetworkError? error = null;
@@ -95,6 +98,7 @@ public class NetworkTests : IDisposable
 	{
 		Assert.Equal(NetworkError.ParseFailed, Send("<html>busy</html>").error);
 		Assert.Single(requests);
+		Assert.True(GameKit.Until(() => GameHost.Find("WindowWarning/label_title")?.GetComponent<UILabel>().text == "通信エラー", 30));
 	}
 
 	[Fact]
