@@ -32,6 +32,8 @@ public static class GameHost
 		Stop();
 		Host.Reset();
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
+		// a new process: the system data is read again from this folder's PlayerPrefs
+		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		if (port == 0)
 		{
 			Server = new GameServer.Server();

@@ -77,7 +77,10 @@ public class PushNotifyManager : MonoBehaviour
 				  	return;
 				}
 			);
-			nwCmd.ExecCmd( device_token, registration_id, true );
+			// During the tutorial the command is not sent and never calls back, so there is nothing to wait for.
+			if( nwCmd.ExecCmd( device_token, registration_id, true ) != NwCmdBase.NwCmdRequestResult.Requested ) {
+				is_comm_finished = true;
+			}
 			
 			while ( is_comm_finished == false ) {
 				yield return null;

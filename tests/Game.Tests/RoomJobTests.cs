@@ -7,7 +7,11 @@ using static GameKit;
 // Jobs 2, 3, 4, 5, 22 and 29 of JOBS.md (job 1 is BootTests.Job01_BootAndTitle), as the player does them (GameHost).
 public class RoomJobTests : IDisposable
 {
-	public void Dispose() => GameHost.Stop();
+	public void Dispose()
+	{
+		GameHost.Stop();
+		GcmEvents.m_regid = "";
+	}
 
 	/// <summary>A new player through the tutorial's end: FinishTutorial registers (Entry, Login, MakeUserData) and returns to the room.</summary>
 	internal static GameServer.User ToRegisteredRoom(string name = "ユウシャ")
@@ -158,9 +162,10 @@ public class RoomJobTests : IDisposable
 	[Fact]
 	public void Job22_OptionsSettingsHelpWebPages()
 	{
+		GcmEvents.m_regid = "reg-22";	// the push plug-in has registered the device (the tutorial's end must not wait for its push)
 		GameServer.User user = ToRegisteredRoom();
 		SettleRoom();
-		GcmEvents.m_regid = "reg-22";	// the push plug-in has registered the device
+		Assert.True(Until(() => { lock (GameHost.Server.State) return user.PushEnabled == 1 && user.RegistrationId == "reg-22"; }, 300));	// sent after the login bonus
 		Tap("BottomMenu/settingButton");
 		Tap("オプション/button");
 		Assert.True(Until(() => Seq == "Option", 300));
@@ -168,8 +173,7 @@ public class RoomJobTests : IDisposable
 		Tap("Option/bgmFlg/button");
 		Tap("Option/seFlg/button");
 		Tap("Option/pushFlg/button");
-		Assert.True(Until(() => { lock (GameHost.Server.State) return user.RegistrationId == "reg-22"; }, 300), "push setting not sent");
-		lock (GameHost.Server.State) Assert.Equal(0, user.PushEnabled);
+		Assert.True(Until(() => { lock (GameHost.Server.State) return user.PushEnabled == 0; }, 300), "push setting not sent");
 		var saved = JsonUtil.ToObject<SystemSaveDataManager.Data>(PlayerPrefs.GetString("system_json"));
 		Assert.Equal((0, 0, 0), (saved.bgm, saved.se, saved.push_notifi));
 		Assert.Equal(0f, SoundUtil.bgm_volume);
