@@ -40,6 +40,7 @@ public static class Prefabs
 		["Pop_SystemMessage"] = new[] { "buttons0/Label:UILabel", "buttons1/Label:UILabel", "buttons2/Label:UILabel", "buttons3/Label:UILabel" },
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
+		["Seq_Room"] = new[] { "medalButton=MedalButton", "phoneButton=PhoneButton", "presentButton=PresentButton", "noticeButton=NoticeButton" },
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
@@ -52,6 +53,8 @@ public static class Prefabs
 	static readonly Dictionary<string, (string Field, string Member, string Value)[]> Links = new()
 	{
 		["Pop_NameEntry"] = new[] { ("input", "label", "myName") },
+		// "parent": the field's object sits under the child named by the value (the room's badges on their buttons)
+		["Seq_Room"] = new[] { ("alertMedal", "parent", "medalButton"), ("alertPhone", "parent", "phoneButton"), ("alertPresent", "parent", "presentButton"), ("alertNotice", "parent", "noticeButton") },
 	};
 
 	/// <summary>Host.ResourceFactory: the asset for a Resources path, or null.</summary>
@@ -143,7 +146,8 @@ public static class Prefabs
 			foreach (var (field, member, value) in links)
 			{
 				object target = c.GetType().GetField(field).GetValue(c);
-				target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
+				if (member == "parent") ((GameObject)target).transform.parent = Child(go, value).transform;
+				else target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
 			}
 	}
 

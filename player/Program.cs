@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class Program
 {
-	const string Help = "commands: tap <name or path> | type <name or path> <text> | buttons | scene | frames <n> | wait <name> [frames] | errors | quit";
+	const string Help = "commands: tap <name or path> | tap (the screen, e.g. to go on in a talk) | type <name or path> <text> | buttons | scene | frames <n> | wait <name> [frames] | errors | quit";
 
 	public static void Main(string[] args)
 	{
@@ -52,6 +52,10 @@ public static class Program
 		string arg = w.Length > 1 ? w[1].Trim() : "";
 		switch (w[0])
 		{
+			case "tap" when arg.Length == 0:
+				Host.Click(new Vector2(Screen.width / 2f, Screen.height / 2f));
+				Console.WriteLine("player: tapped the screen");
+				break;
 			case "tap":
 				GameObject go = GameHost.Find(arg);
 				Console.WriteLine(go == null ? "player: no active " + arg : NGUIHost.Click(go) ? "player: tapped " + Path(go) : "player: tapped " + Path(go) + " (nothing acted)");
