@@ -68,6 +68,9 @@ public class RoomJobTests : IDisposable
 		Tap("NameEntry/okButton", 3000);
 		Assert.Equal("ユウシャ", HeroData.userData.name);
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000));
+		TalkThrough("MyRoom");	// the new player's first room: the present and other buttons stay off in the tutorial
+		Assert.True(Until(() => GameHost.Find("BottomMenu/gachaButton") != null && NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")), 300));
+		Assert.False(NGUIHost.CanTap(GameHost.Find("MyRoom/presentButton")));
 
 		TutorialManager.Instance.AllFinishTutorial();
 		Assert.True(Until(() => Seq == "MyRoom" && TutorialManager.GetProgress == TutorialManager.PROGRESS.COMPLETE, 3000));
