@@ -12,7 +12,7 @@ public static class GameHost
 		"SequenceManager", "SoundUtil", "FadeManager", "WarningManager", "NwManager", "NwCommCheck", "AssetBundleManager",
 		"MasterDataLoader", "BgmDataLoaderManager", "SeDataLoader", "CardDataLoaderManager", "MonsterDataLoaderManager",
 		"BattleFieldDataLoaderManager", "TowerFieldDataLoaderManager", "PaymentManager", "PushNotifyManager",
-		"PartyTrackManager", "CameraManager", "BuyGemManager", "BuyGemRecoveryManager", "TutorialManager",
+		"PartyTrackManager", "CameraManager", "BuyGemManager", "BuyGemRecoveryManager", "TutorialManager", "ItemData",
 	};
 
 	/// <summary>The in-process game-server stand-in (null when the player uses a running one).</summary>
@@ -32,8 +32,8 @@ public static class GameHost
 		if (Server != null && Server.Port == port) Host.Reset();	// a restart against the same in-process server
 		else Stop();
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
-		// each start is a new process for the game: the system save it caches in a static is read again
-		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, null);
+		// a new process: the system data is read again from this folder's PlayerPrefs
+		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		if (port == 0)
 		{
 			Server = new GameServer.Server();
@@ -43,6 +43,13 @@ public static class GameHost
 		Port = port;
 		NwConfig.host = NwConfig.host_cdn = "127.0.0.1:" + port + "/";
 		Host.ResourceFactory = Prefabs.Load;
+		BuildScene();
+	}
+
+	/// <summary>The app started again: a new boot scene on the same save folder, against the same server.</summary>
+	public static void Reboot()
+	{
+		Host.Reset();
 		BuildScene();
 	}
 
@@ -80,9 +87,12 @@ public static class GameHost
 		cam.AddComponent<Camera>();
 		Add(cam, "Anchor/Panel").AddComponent<UIPanel>();
 		Add(cam, "Anchor/Panel/DialogCamera").AddComponent<Camera>();
+		GameObject failure = Add(cam, "Anchor/Panel/YuusyaQuestFailure");	// the defeat screen of a run (main.failedReturnDungeon)
+		Add(failure, "fadepanel").AddComponent<UISprite>();
+		failure.AddComponent<Animator>();
+		failure.SetActive(false);
 		Add(Root, "CameraDialog").AddComponent<Camera>();
 		Add(Root, "3Dobject/Opening");
-		Add(Root, "Ending");
 		foreach (string name in Managers)
 		{
 			Type t = typeof(NwConfig).Assembly.GetType(name);

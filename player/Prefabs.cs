@@ -20,19 +20,22 @@ public static class Prefabs
 		["Prefabs/UI_Popup/ConnectingPopup"] = "Pop_ConnectingPopup",
 		["Prefabs/UI_Popup/SystemMessage"] = "Pop_SystemMessage",
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
+		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
+		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Scroll/KoARoomButtonItem"] = "ButtonItem",
+		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the master's and the hero's models carry their equipment
 		["Prefabs/Adventure/Chara/ModelNS002"] = "ModelEquipControllerHero",
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/Common/EquipIcon"] = "EquipIcon",
-		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
-		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
+		["Prefabs/Emoticon/emoticon0"] = "Animator",	// the sheet animations emoticon01, 02 (not emoticonPos)
 	};
 
 	/// <summary>
-	/// Per component type: what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
+	/// Per component type (or name of a prefab without one): what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
 	/// carrying Type, "path=Method" a child button whose onClick calls Method of the component, "field*N" N entries
-	/// for an array field (default 4). A first segment naming a field starts at that field's placeholder or prefab.
+	/// for an array field (default 4), ":Type" Type on the prefab itself. A first segment naming a field starts at that field's placeholder or prefab.
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
 	{
@@ -40,6 +43,9 @@ public static class Prefabs
 		["Pop_SystemMessage"] = new[] { "buttons0/Label:UILabel", "buttons1/Label:UILabel", "buttons2/Label:UILabel", "buttons3/Label:UILabel" },
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
+		["Seq_Room"] = new[] { "medalButton=MedalButton", "phoneButton=PhoneButton", "presentButton=PresentButton", "noticeButton=NoticeButton" },
+		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
+		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
 		["Pop_GachaSystemMessage"] = new[] { "buttons1/singleButton/Label:UILabel", "buttons1/multiButton/Label:UILabel", "buttons1/longButton/Label:UILabel",
 			"buttons2/singleButton/Label:UILabel", "buttons2/multiButton/Label:UILabel", "buttons2/longButton/Label:UILabel" },
@@ -62,7 +68,37 @@ public static class Prefabs
 		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
 		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton" },
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
+		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
+			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Frame:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Mask:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
+			"PanelTower/HUD/Panel_Near/BattleHUDs/GUTSGauge/guts:MeshRenderer",
+			"PanelTower/HUD/Panel_Near/UpperHUDs/ItemsCount", "PanelTower/HUD/Panel_Near/UpperHUDs/TreasureCount",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step1:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step2:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countOrb:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countHammer:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countKey:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_A:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_B:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_C:UILabel",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countHammer:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countGem:UILabel" },
+		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset" },
+		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
+			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
+		["DungeonNPCManager"] = new[] { "prefab_npc:DungeonNPCController" },
+		["Pop_DungeonTalk"] = new[] { "ButtonClose/Button", "ButtonOK/Button", "go_face:UISprite" },
+		["Pop_DungeonMessage"] = new[] { "ButtonClose/Button", "ButtonOK/Button" },
+		["Pop_DungeonMenu"] = new[] { "ButtonClose/Button", "Contents/01_item", "Contents/02_exit", "Contents/debug_enemy_death/Image/Label:UILabel" },
+		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
+		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
+		["BoostMenuWindowManager"] = new[] { "ButtonDecide=OnDecide" },
+		["emoticonPos"] = new[] { "emoticon_TopTL", "emoticon_TopTR", "emoticon_TopML", "emoticon_SideTL", "emoticon_SideTR", "emoticon_SideML" },
+		["ButtonItem"] = new[] { ":UIWidget" },	// a list row: its height is the widget's
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
+	};
+
+	/// <summary>Per component type: inspector references between its parts (field.member = other field), e.g. the label an input shows its text in.</summary>
+	static readonly Dictionary<string, (string Field, string Member, string Value)[]> Links = new()
+	{
+		["Pop_NameEntry"] = new[] { ("input", "label", "myName") },
+		// "parent": the field's object sits under the child named by the value (the room's badges on their buttons)
+		["Seq_Room"] = new[] { ("alertMedal", "parent", "medalButton"), ("alertPhone", "parent", "phoneButton"), ("alertPresent", "parent", "presentButton"), ("alertNotice", "parent", "noticeButton") },
 	};
 
 	/// <summary>Host.ResourceFactory: the asset for a Resources path, or null.</summary>
@@ -73,7 +109,7 @@ public static class Prefabs
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
 		if (!path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase)) return Host.BuildAsset(() => Build(name, type));
-		return Host.BuildAsset(() => { var go = Build(name, type); go.AddComponent<UIWidget>().height = 100; return go; });	// a list row: its widget gives the row height
+		return Host.BuildAsset(() => { var go = Build(name, type); if (go.GetComponent<UIWidget>() == null) go.AddComponent<UIWidget>(); return go; });	// a list row: its widget gives the row height
 	}
 
 	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>
@@ -114,13 +150,15 @@ public static class Prefabs
 			if (type.Name.StartsWith("Pop_") || type.Name.StartsWith("Seq_")) go.AddComponent<UIPanel>();
 			Fill(go.AddComponent(type), 0);
 		}
+		else if (Parts.TryGetValue(name, out var parts))
+			foreach (string p in parts) Child(go, p);
 		return go;
 	}
 
 	/// <summary>Fills the inspector fields of c (public or [SerializeField] of Object types) with blank placeholders, then adds its parts.</summary>
 	public static void Fill(Component c, int depth)
 	{
-		if (c == null || c.GetType().Assembly != Game || depth > 2) return;
+		if (c == null || c.GetType().Assembly != Game || depth > 3) return;
 		var go = c.gameObject;
 		Parts.TryGetValue(c.GetType().Name, out var parts);
 		parts ??= Array.Empty<string>();
@@ -142,8 +180,7 @@ public static class Prefabs
 				if (et == null)
 				{
 					string typed = !ft.IsAbstract ? null : parts.FirstOrDefault(p => p.StartsWith(f.Name + ":"));	// an abstract field: the part names its type
-					var v = typed != null ? Placeholder(go, f.Name, Find(typed.Substring(f.Name.Length + 1)), depth, prefabs)
-						: typeof(SeqBase).IsAssignableFrom(ft) ? Up(go, ft) : Placeholder(go, f.Name, ft, depth, prefabs);	// a screen: the one the part belongs to
+					var v = Placeholder(go, f.Name, typed != null ? Find(typed.Substring(f.Name.Length + 1)) : ft, depth, prefabs);
 					if (v != null) f.SetValue(c, v);
 					continue;
 				}
@@ -164,6 +201,13 @@ public static class Prefabs
 				f.SetValue(c, list);
 			}
 		foreach (string p in parts) if (!p.Contains('*')) AddPart(c, p, prefabs, depth);
+		if (Links.TryGetValue(c.GetType().Name, out var links))
+			foreach (var (field, member, value) in links)
+			{
+				object target = c.GetType().GetField(field).GetValue(c);
+				if (member == "parent") ((GameObject)target).transform.parent = Child(go, value).transform;
+				else target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
+			}
 	}
 
 	static object Placeholder(GameObject parent, string name, Type ft, int depth, Dictionary<string, GameObject> prefabs)
@@ -177,6 +221,9 @@ public static class Prefabs
 		}
 		if (ft == typeof(Transform)) return Child(parent, name).transform;
 		if (!Placeable(ft)) return Blank(ft);
+		if (ft.Name.StartsWith("Pop_") || ft.Name.StartsWith("Seq_"))	// a screen's parts refer to the screen they are on
+			for (Transform t = parent.transform; t != null; t = t.parent)
+				if (t.GetComponent(ft) is Component own) return own;
 		if (depth >= 2 && ft.Assembly == Game) return null;	// past the depth the factory fills: left unset, not half-made
 		var c = Child(parent, name).AddComponent(ft);
 		Fill(c, depth + 1);
@@ -189,13 +236,6 @@ public static class Prefabs
 		if (t == typeof(Texture) || t == typeof(Texture2D)) return new Texture2D(1, 1);
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(TextAsset) || t.GetConstructor(Type.EmptyTypes) == null) return null;
 		return (UnityEngine.Object)Activator.CreateInstance(t);
-	}
-
-	static Component Up(GameObject go, Type t)
-	{
-		for (Transform tr = go.transform; tr != null; tr = tr.parent)
-			if (tr.gameObject.GetComponent(t) is Component c) return c;
-		return null;
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -223,7 +263,7 @@ public static class Prefabs
 		i = spec.IndexOf(':');
 		if (i >= 0) { type = spec.Substring(i + 1); spec = spec.Substring(0, i); }
 		var segs = spec.Split('/');
-		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : Child(c.gameObject, segs[0]);
+		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : spec.Length == 0 ? c.gameObject : Child(c.gameObject, segs[0]);
 		for (int k = 1; k < segs.Length; k++) go = Child(go, segs[k]);
 		if (type != null)
 		{

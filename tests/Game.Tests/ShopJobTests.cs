@@ -26,7 +26,7 @@ public class ShopJobTests : IDisposable
 	/// <summary>The app starts again on its saves and the same server, through the title to the room.</summary>
 	static void Restart()
 	{
-		GameHost.Boot(Application.persistentDataPath, GameHost.Port);
+		GameHost.Reboot();
 		Tap("SystemMessageL_Help/buttons1");
 		Tap("Title/go_root/TapArea");
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000), "the room was not reached: " + Seq);
@@ -146,6 +146,7 @@ public class ShopJobTests : IDisposable
 	[Fact]
 	public void Job19_MedalTrade()
 	{
+		MedalData.ReSetReceiptedTotalBonus(new int[0]);	// a new install's (an earlier test in this process may have left its own)
 		var u = ToRoomWithGems(0);
 		HeroData.addMedal(40);	// as a battle's medals: the first total bonus (10) is reached
 		((Seq_Room)SequenceManager.Instance.CurSeq).MedalButton();	// the room's medal button
@@ -162,7 +163,7 @@ public class ShopJobTests : IDisposable
 		Tap("EquipDetail(Clone)/buttons1");	// 10枚と交換する
 		Assert.True(Until(() => HeroData.userData.medal == 30 && !(SequenceManager.Instance.CurPopup is Pop_ItemDetail)), "not traded");
 		Assert.Contains(1100, ItemManager.getPresentIds());	// the traded item goes out with the next command
-		lock (GameHost.Server.State) Assert.Contains(u.Presents, p => p.ItemId == 1100);	// the total bonus went with this one
+		Assert.True(Until(() => { lock (GameHost.Server.State) return u.Presents.Any(p => p.ItemId == 1100); }, 300), "the total bonus did not reach the present box");	// it went with this command
 		Assert.Empty(Host.Errors);
 	}
 
