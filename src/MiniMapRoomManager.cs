@@ -175,7 +175,7 @@ public class MiniMapRoomManager : MonoBehaviour {
 		}else if( _show && _floor_panel.panel_kind == MapData.RoomFloorPanelKind.WARP_P && _floor_panel.panel_state == MapData.RoomFloorPanelKind.WARP_P ) {// ワープ紫
 			panel_sp_index = 4;	// floor_warp
 
-		}else if( _floor_panel.item.kind != ItemData.ITEM_KIND.NONE ) {// アイテムあり
+		}else if( _floor_panel.item.kind != ItemData.ITEM_KIND.TBOX_CLOSE ) {// アイテムあり
 			// 今の仕様ではアイテムがあれば取得できる
 			if( _floor_panel.item.state != ItemData.ITEM_KIND.TBOX_CLOSE ) {
 				panel_sp_index = 2;	// floor_item

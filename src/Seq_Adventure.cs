@@ -17,12 +17,12 @@ public class Seq_Adventure : SeqBase
 	}
 
 	/// <summary>
-	/// kind is what lies on the panel (NONE: nothing), state what is left of it (TBOX_CLOSE once
-	/// taken, or when nothing is there).
+	/// kind is what lies on the panel (TBOX_CLOSE: nothing, as DungeonRoomFloorPanelController reads it),
+	/// state what is left of it (TBOX_CLOSE once taken, or when nothing is there).
 	/// </summary>
 	public class RoomFloorItem
 	{
-		public ItemData.ITEM_KIND kind = ItemData.ITEM_KIND.NONE;
+		public ItemData.ITEM_KIND kind = ItemData.ITEM_KIND.TBOX_CLOSE;
 		public ItemData.ITEM_KIND state = ItemData.ITEM_KIND.TBOX_CLOSE;
 		public int item_id = 0;
 		public string event_id = string.Empty;

@@ -45,7 +45,7 @@ public class DungeonTests : IDisposable
 		Assert.Equal(3, Seq_Adventure.dungeon.floorList[0].mapData.Count);
 		Assert.Equal(new[] { 0, 0, 0, 2, 5 }, new[] { TeacherData.TeachF, TeacherData.TeachRoomX, TeacherData.TeachRoomY, TeacherData.TeachPosX, TeacherData.TeachPosY });
 		Assert.Equal(Seq_Adventure.RoomState.SEARCHED, Seq_Adventure.CurrentRoom.room_state);
-		Assert.Equal(ItemData.ITEM_KIND.NONE, Seq_Adventure.GetPanel(0, 0).item.kind);
+		Assert.Equal(ItemData.ITEM_KIND.TBOX_CLOSE, Seq_Adventure.GetPanel(0, 0).item.kind);
 		Assert.Equal(ItemData.ITEM_KIND.KEY, Seq_Adventure.GetPanel(2, 3).item.state);
 	}
 
