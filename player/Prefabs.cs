@@ -22,6 +22,7 @@ public static class Prefabs
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
+		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
 	};
 
 	/// <summary>
@@ -36,6 +37,7 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
+		["Seq_Room"] = new[] { "noticeButton=NoticeButton", "talk/phoneButton=PhoneButton" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -46,7 +48,11 @@ public static class Prefabs
 		Type type = TypeFor(path, name);
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
-		return Host.BuildAsset(() => Build(name, type));
+		return Host.BuildAsset(() => {
+			var go = Build(name, type);
+			if (path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase) && go.GetComponent<UIWidget>() == null) go.AddComponent<UIWidget>();	// a list row: its height
+			return go;
+		});
 	}
 
 	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>
