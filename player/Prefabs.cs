@@ -23,6 +23,8 @@ public static class Prefabs
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
+		["Prefabs/Emoticon/emoticon"] = "Animator",
+		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
 	};
 
 	/// <summary>
@@ -38,6 +40,8 @@ public static class Prefabs
 		["Seq_Boot"] = new[] { "EventRoot" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
 		["Seq_Room"] = new[] { "noticeButton=NoticeButton", "talk/phoneButton=PhoneButton" },
+		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button" },
+		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -51,6 +55,9 @@ public static class Prefabs
 		return Host.BuildAsset(() => {
 			var go = Build(name, type);
 			if (path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase) && go.GetComponent<UIWidget>() == null) go.AddComponent<UIWidget>();	// a list row: its height
+			if (name == "emoticonPos")	// the anchors ModelManager.StartEmoticon finds by view and position
+				foreach (string view in new[] { "Top", "Side" })
+					foreach (string pos in Enum.GetNames(Game.GetType("EmoticonPosition"))) Child(go, "emoticon_" + view + pos);
 			return go;
 		});
 	}

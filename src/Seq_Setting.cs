@@ -41,6 +41,8 @@ public class Seq_Setting : SeqBase {
 		new ButtonData(5, "資金決済法に基づく表示",		MoneyLaw),				// 資金決済法に基づく表示
 		new ButtonData(5, "特定商取引法に基づく表示",	SpecialLaw),			// 特定商取引法に基づく表示
 		new ButtonData(5, "コピーライト表示",			CopyRight),				// コピーライト表示
+		new ButtonData(5, "ゲーム招待",					Invite),				// ゲーム招待
+		new ButtonData(5, "シリアルコード",				SerialCode),			// シリアルコード入力
 		new ButtonData(5, "タイトルへ",					GotoTitle),				// タイトルへ戻る
 		new ButtonData(5, "デバッグ",					DebugMenu),				// デバッグメニュー
 	};

@@ -20,11 +20,35 @@ public class ServiceJobTests : IDisposable
 		TutorialManager.Instance.AllFinishTutorial();
 		Assert.True(Until(() => Seq == "FinishTutorial", 300));
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish && !TutorialManager.IsTutorial, 6000), "no room after the tutorial: " + Seq);
+		TalkThrough();
+	}
+
+	/// <summary>Taps the screen through the room talk (and the news and login bonus windows it leads to) until the bottom menu can be used.</summary>
+	static void TalkThrough()
+	{
+		for (int i = 0; i < 400 && !NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")); i++)
+		{
+			var msg = All<Pop_SystemMessage>().LastOrDefault();
+			if (msg != null && msg.buttons[0].gameObject.activeInHierarchy) NGUIHost.Click(msg.buttons[0].gameObject);
+			if (GameHost.Find("WindowLoginBonus/closeButton") is GameObject close) NGUIHost.Click(close);
+			Host.Click(Vector2.zero);
+			Host.Frames(10);
+		}
+		Assert.True(NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")), "the room talk did not end");
 	}
 
 	static T[] All<T>() where T : Component => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
 
 	void Dump() { o.WriteLine(Host.DescribeScene()); foreach (var e in Host.Errors) o.WriteLine("ERR " + e); }
+
+	[Fact]
+	public void Explore()
+	{
+		ToRoomAfterTutorial();
+		Host.Frames(300);
+		o.WriteLine(string.Join(",", Seq_NewsList.viewedNewsIds()));
+		Dump();
+	}
 
 	[Fact]
 	public void Job26_OpeningTutorialEnding()
@@ -66,6 +90,102 @@ public class ServiceJobTests : IDisposable
 		Assert.Equal(new[] { 2 }, Seq_NewsList.viewedNewsIds());
 		Assert.Contains(All<WebViewObject>().SelectMany(w => w.loadedUrls), u => u.EndsWith("news/2"));
 		Dump();
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>Waits for a system message starting with text, then taps its first button (OK).</summary>
+	static void Ok(string text)
+	{
+		Pop_SystemMessage m = null;
+		Assert.True(Until(() => (m = All<Pop_SystemMessage>().LastOrDefault(p => p.messageLabel != null && p.messageLabel.text.StartsWith(text))) != null, 300),
+			"no message " + text + "; shown: " + string.Join(" | ", All<Pop_SystemMessage>().Select(p => p.messageLabel?.text)));
+		Assert.True(NGUIHost.Click(m.buttons[0].gameObject));
+		Host.Frames(2);
+	}
+
+	/// <summary>Types a code once the code input window has started.</summary>
+	static void Code(string text)
+	{
+		Assert.True(Until(() => GameHost.Find("CodeInput/input") != null, 600));
+		Host.Frames(2);
+		Type("CodeInput/input", text);
+	}
+
+	static void ToSetting(string row)
+	{
+		Tap("BottomMenu/settingButton");
+		Tap(row + "/button");
+	}
+
+	[Fact]
+	public void Job24_InviteAndSerialCode()
+	{
+		ToRoomAfterTutorial();
+		var inviter = new GameServer.User { Id = 99999, Id3 = "INVITER00001", Password = "x" };
+		lock (GameHost.Server.State) GameHost.Server.State.Users[inviter.Id] = inviter;
+		ToSetting("ゲーム招待");
+		Assert.True(Until(() => Seq == "Invite" && All<InviteItem>().Length > 0, 600), "no invite screen: " + Seq);
+		Host.Frames(2);
+		string code = SystemSaveDataManager.SystemData.user_id3;
+		Assert.Equal(code, All<InviteItem>()[0].label_code.text);
+		Tap("copyBtn");
+		Assert.Equal(code, SocialWrapper.ClipBoard.Text);
+		Ok("招待コードをコピーしました");
+		Tap("sendBtn");
+		Assert.Contains("招待コード【" + code + "】", SocialWrapper.SocialConnector.LastSharedText);
+
+		Tap("codeInputBtn");
+		Code("SHORT");
+		Tap("CodeInput/okButton");
+		Ok("正しいコードを入力してください");
+		Code("INVITER00001");
+		Tap("CodeInput/okButton");
+		Ok("招待コードを受け付けました");
+		Assert.Equal(1, SystemSaveDataManager.SystemData.invited);
+		lock (GameHost.Server.State) Assert.Equal(1, inviter.InviteCount);
+
+		Tap("BottomMenu/settingButton");
+		Tap("シリアルコード/button");
+		Code("SERIAL0000000009");
+		Tap("CodeInput/okButton");
+		Ok("正しいコードを入力してください");
+		Code("SERIAL0000000001");
+		Tap("CodeInput/okButton");
+		Ok("招待コードを受け付けました");
+		lock (GameHost.Server.State)
+		{
+			var u = GameHost.Server.State.Users[NwManager.Instance.user_id];
+			Assert.Equal("SERIAL0000000001", u.SerialCode);
+			Assert.Contains(u.Presents, p => p.ItemId == 1401 && p.Count == 100);
+		}
+		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_Present));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void Job25_SupportForm()
+	{
+		ToRoomAfterTutorial();
+		ToSetting("サポート");
+		Tap("Support/supportButton");
+		Assert.True(Until(() => Seq == "SupportForm" && All<SupportFormItem>().Length > 0, 600), "no form: " + Seq);
+		Type("mailAddr", "yuusha@example.com");
+		Type("userForm", "ログインできません\n助けて");
+		Tap("confirmButton");
+		SupportFormItemConfirm shown = null;
+		Assert.True(Until(() => (shown = All<SupportFormItemConfirm>().FirstOrDefault()) != null, 300));
+		Assert.Equal("yuusha@example.com", shown.mailAddr.text);
+		Assert.Equal("ログインできません\r\n助けて", shown.userForm.text);
+		Assert.Equal(SystemSaveDataManager.SystemData.user_id3, shown.userId.text);
+		Tap("WindowSupportFormConfirm/confirmBtn");
+		Assert.True(Until(() => GameHost.Find("WindowConfirm") != null, 600), "no sent message");
+		lock (GameHost.Server.State)
+		{
+			var q = GameHost.Server.State.LastInquiry;
+			Assert.Equal("yuusha@example.com", q.MailAddress);
+			Assert.Equal("ログインできません\r\n助けて", q.Text);
+			Assert.Equal(SystemInfo.deviceModel, q.Phone);
+		}
 		Assert.Empty(Host.Errors);
 	}
 }
