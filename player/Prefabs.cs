@@ -42,6 +42,8 @@ public static class Prefabs
 		["Seq_Room"] = new[] { "noticeButton=NoticeButton", "talk/phoneButton=PhoneButton" },
 		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button" },
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
+		["Pop_WindowWriteReview"] = new[] { "okButton=OnClickOK", "noButton=OnClickNO" },
+		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 

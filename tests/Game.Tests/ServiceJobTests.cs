@@ -188,4 +188,31 @@ public class ServiceJobTests : IDisposable
 		}
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void Job28_ReviewAndStore()
+	{
+		const string store = "https://play.google.com/store/apps/details?id=";
+		ToRoomAfterTutorial();
+		main.Instance.ShowReviewWindow();	// what clearing event A03046 (the ending) does
+		Tap("WindowWriteReview/okButton");
+		Assert.StartsWith(store, Assert.Single(Host.OpenedUrls));
+		Assert.Contains("レビューのお礼", ItemManager.getPresentTitles());
+		Assert.Equal(7100, ItemManager.getPresentIds()[Array.IndexOf(ItemManager.getPresentTitles(), "レビューのお礼")]);
+		Assert.True(Until(() => GameHost.Find("WindowWriteReview") == null, 60));
+		Assert.Empty(Host.Errors);
+		GameHost.Stop();
+
+		NwConfig.client_ver = GameServer.Server.ClientVersion - 1;	// an installed app older than the server accepts
+		try
+		{
+			GameHost.Boot();
+			Tap("SystemMessageL_Help/buttons1");
+			Tap("Title/go_root/TapArea", 300);
+			Tap("WindowWarning/button_confirm");
+			Assert.StartsWith(store, Assert.Single(Host.OpenedUrls));
+			Assert.True(Host.QuitRequested);
+		}
+		finally { NwConfig.client_ver = GameServer.Server.ClientVersion; }
+	}
 }
