@@ -24,13 +24,13 @@ public static class GameHost
 
 	/// <summary>
 	/// Resets the engine, points the persistent path at dataDir (a fresh temp folder when null), starts the
-	/// server stand-in on a free port (or uses the one on port), points NwConfig at it, registers the prefab
+	/// server stand-in on a free port (or uses the one on port, kept if it is the in-process one), points NwConfig at it, registers the prefab
 	/// factory and builds the boot scene. Run frames (Host.Frame) to start the game.
 	/// </summary>
 	public static void Boot(string dataDir = null, int port = 0)
 	{
-		Stop();
-		Host.Reset();
+		if (Server != null && Server.Port == port) Host.Reset();	// a restart against the same in-process server
+		else Stop();
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
 		if (port == 0)
 		{

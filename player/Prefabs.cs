@@ -29,7 +29,7 @@ public static class Prefabs
 
 	/// <summary>
 	/// Per component type: what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
-	/// carrying Type, "path=Method" a child button whose onClick calls Method of the component, "field*N" N entries
+	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit) calls Method of the component, "field*N" N entries
 	/// for an array field (default 4). A first segment naming a field starts at that field's placeholder or prefab.
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
@@ -44,6 +44,12 @@ public static class Prefabs
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWriteReview"] = new[] { "okButton=OnClickOK", "noButton=OnClickNO" },
 		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
+		["Seq_Inheritance"] = new[] { "guideButton=GuideButton", "inheriButton=InheriButton" },
+		["Pop_WindowTransfer"] = new[] { "codeInput:UIInput=OnSubmitCode", "idInput:UIInput=OnSubmitId", "confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
+		["Pop_WindowTransferFail"] = new[] { "okButton=OnClickOK" },
+		["Pop_WindowTransferSuccess"] = new[] { "okButton=OnClickOK" },
+		["Pop_WindowAccountInfoInput"] = new[] { "uid1Input:UIInput=OnSubmitUid1", "uid2Input:UIInput=OnSubmitUid2", "passwordInput:UIInput=OnSubmitPassword",
+			"confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -187,7 +193,9 @@ public static class Prefabs
 			Type t = Find(type);
 			if (t != null && go.GetComponent(t) == null) Fill(go.AddComponent(t), depth + 1);
 		}
-		if (method != null)
+		if (method != null && go.GetComponent<UIInput>() is UIInput input)	// an input's Done (onSubmit) calls Method
+			EventDelegate.Add(input.onSubmit, new EventDelegate((MonoBehaviour)c, method));
+		else if (method != null)
 		{
 			var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
 			if (go.GetComponent<BoxCollider>() == null) go.AddComponent<BoxCollider>();

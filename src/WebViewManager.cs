@@ -18,10 +18,10 @@ public static class WebViewManager
 	}
 
 	/// <summary>
-	/// 例) INFORMATION, "12" → http://(host)web/information/12
+	/// 例) INFORMATION, "12" → http://(host)web/information/12?uid=(user_id)&uid2=(user_id2) (the page knows the player by the ids)
 	/// </summary>
 	public static string GetUrl(KIND kind, string param = "")
 	{
-		return "http://" + NwConfig.host + "web/" + kind.ToString().ToLower() + "/" + param;
+		return "http://" + NwConfig.host + "web/" + kind.ToString().ToLower() + "/" + param + "?uid=" + SystemSaveDataManager.SystemData.user_id + "&uid2=" + SystemSaveDataManager.SystemData.user_id2;
 	}
 }

@@ -135,7 +135,7 @@ public class Server
 	}
 
 	// POST /api/{Name}: the commands; GET /AssetBundle/{platform}/{folder}/{name}_{version}.unity3d: the CDN;
-	// GET /web/{kind} and /news/{id}: the pages the game's web views open.
+	// GET /web/{kind}, /web/information/{id} and /news/{id}: the pages the game's web views open.
 	void Handle(HttpListenerContext ctx)
 	{
 		string[] parts = ctx.Request.Url.AbsolutePath.Trim('/').Split('/');
@@ -151,9 +151,9 @@ public class Server
 			body = Cdn.Bundle(parts[2], bundle.Groups[1].Value);
 			ctx.Response.ContentType = "application/zip";
 		}
-		else if ((parts[0] == "web" || parts[0] == "news") && parts.Length == 2)
+		else if ((parts[0] == "web" || parts[0] == "news") && parts.Length <= 3)
 		{
-			body = Encoding.UTF8.GetBytes(Page(parts[0], parts[1], ctx.Request.QueryString));
+			body = Encoding.UTF8.GetBytes(Page(parts[0], parts.Length == 3 && parts[1] == "information" ? parts[2] : parts[1], ctx.Request.QueryString));
 			ctx.Response.ContentType = "text/html; charset=utf-8";
 		}
 		else
@@ -413,7 +413,7 @@ public class Server
 		return D(status, u.BonusRound, L(LoginBonuses.Select((b, i) => D(i < u.BonusDay ? 1 : 0, b.ItemId, b.Count))));
 	}
 
-	static string NewsUrl(Req r, int id) => $"http://{r.Host}/news/{id}";
+	static string NewsUrl(Req r, int id) => id.ToString();	// the page's parameter: WebViewManager.GetUrl(INFORMATION, it) opens /web/information/{id}
 
 	// The newest news the client hasn't read (by the ids it sends), whether presents wait, and the newest id.
 	object CheckNews(Req r)
@@ -488,7 +488,7 @@ public class Server
 	string Page(string folder, string kind, System.Collections.Specialized.NameValueCollection query)
 	{
 		string body;
-		if (folder == "news")
+		if (folder == "news" || int.TryParse(kind, out _))
 		{
 			var n = News.FirstOrDefault(x => x.Id.ToString() == kind);
 			body = n.Title == null ? "<p>not found</p>" : $"<h1>{n.Title}</h1><p>{n.Time}</p>";

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -36,6 +38,9 @@ public class ServiceJobTests : IDisposable
 		}
 		Assert.True(NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")), "the room talk did not end");
 	}
+
+	/// <summary>A new app process: the system data cached from the last one's save folder is read again.</summary>
+	static void NewProcess() => typeof(SystemSaveDataManager).GetField("system_data", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 
 	static T[] All<T>() where T : Component => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
 
@@ -84,11 +89,11 @@ public class ServiceJobTests : IDisposable
 		NewsListItem[] items = null;
 		Assert.True(Until(() => Seq == "NewsList" && (items = All<NewsListItem>()).Length > 0, 600), "no news list: " + Seq);
 		Assert.Equal(new[] { "ガチャ追加のお知らせ", "メンテナンスのお知らせ", "サービス開始のお知らせ" }, items.Select(i => i.textLabel.text));
-		Assert.All(items, i => Assert.True(i.newSprite.gameObject.activeSelf));
+		Assert.Equal(new[] { false, true, true }, items.Select(i => i.newSprite.gameObject.activeSelf));	// the newest was shown on entering the room
 		Assert.True(NGUIHost.Click(items[1].button.gameObject));
 		Assert.False(items[1].newSprite.gameObject.activeSelf);
-		Assert.Equal(new[] { 2 }, Seq_NewsList.viewedNewsIds());
-		Assert.Contains(All<WebViewObject>().SelectMany(w => w.loadedUrls), u => u.EndsWith("news/2"));
+		Assert.Equal(new[] { 2, 3 }, Seq_NewsList.viewedNewsIds().OrderBy(i => i));
+		Assert.Contains(All<WebViewObject>().SelectMany(w => w.loadedUrls), u => u.Contains("/web/information/2?uid="));
 		Dump();
 		Assert.Empty(Host.Errors);
 	}
@@ -214,5 +219,51 @@ public class ServiceJobTests : IDisposable
 			Assert.True(Host.QuitRequested);
 		}
 		finally { NwConfig.client_ver = GameServer.Server.ClientVersion; }
+	}
+
+	[Fact]
+	public void Job23_DataTransfer()
+	{
+		ToRoomAfterTutorial();
+		int uid = SystemSaveDataManager.SystemData.user_id;
+		string name = HeroData.userData.name;
+		ToSetting("機種変更");
+		Tap("Inheritance/inheriButton");
+		string url = null;
+		Assert.True(Until(() => (url = All<WebViewObject>().SelectMany(w => w.loadedUrls).FirstOrDefault(u => u.Contains("phone_change_code"))) != null, 600), "no code page: " + Seq);
+		string page = new System.Net.Http.HttpClient().GetStringAsync(url).Result;	// what the person reads on the page
+		string id = Regex.Match(page, "id=\"user_id\">([^<]*)<").Groups[1].Value, code = Regex.Match(page, "id=\"code\">([^<]*)<").Groups[1].Value;
+		Assert.Equal(uid.ToString(), id);
+		lock (GameHost.Server.State) Assert.Equal(code, GameHost.Server.State.Users[uid].TransferCode);
+
+		NewProcess();
+		GameHost.Boot(null, GameHost.Port);	// a fresh install on another phone, same server
+		Tap("SystemMessageL_Help/buttons1");
+		Assert.True(Until(() => Seq == "Title" && FadeManager.Instance.IsFinish, 300));
+		Assert.Equal(0, SystemSaveDataManager.SystemData.user_id);
+		Func<GameObject> transfer = () => All<TitleTransButtonController>().FirstOrDefault()?.button.gameObject;
+		Assert.True(Until(() => NGUIHost.CanTap(transfer()), 300));
+		Assert.True(NGUIHost.Click(transfer()));
+		Type("WindowTransfer/codeInput", code);
+		Tap("WindowTransfer/confirmButton");	// the id left empty: refused
+		Host.Frames(10);
+		Assert.NotNull(GameHost.Find("WindowTransfer"));
+		Assert.Null(GameHost.Find("WindowNowTransfer"));
+		Type("WindowTransfer/idInput", id);
+		Type("WindowTransfer/codeInput", "WRONG00000");
+		Tap("WindowTransfer/confirmButton");	// a wrong code: the server refuses
+		Tap("WindowTransferFail/okButton");
+		Assert.Equal(0, SystemSaveDataManager.SystemData.user_id);
+
+		Assert.True(Until(() => NGUIHost.CanTap(transfer()), 300));
+		Assert.True(NGUIHost.Click(transfer()));
+		Type("WindowTransfer/idInput", id);
+		Type("WindowTransfer/codeInput", code);
+		Tap("WindowTransfer/confirmButton");
+		Tap("WindowTransferSuccess/okButton", 3000);
+		Assert.Equal(uid, SystemSaveDataManager.SystemData.user_id);
+		Assert.Equal(name, HeroData.userData.name);
+		Assert.False(TransferSaveDataManager.IsNowTransfer());
+		Assert.Empty(Host.Errors);
 	}
 }
