@@ -22,15 +22,18 @@ public static class Prefabs
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
+		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the teacher (H001) holds the phone
 		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
 		["Prefabs/Emoticon/emoticon"] = "Animator",
 		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Scroll/PhoneSelectButtonItem"] = "ButtonItem",
 	};
 
 	/// <summary>
 	/// Per component type: what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
 	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit) calls Method of the component, "field*N" N entries
-	/// for an array field (default 4). A first segment naming a field starts at that field's placeholder or prefab.
+	/// for an array field (default 4). A first segment naming a field starts at that field's placeholder or prefab; "." is the object itself;
+	/// a last segment naming a field's placeholder moves that placeholder under the path.
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
 	{
@@ -39,7 +42,9 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
-		["Seq_Room"] = new[] { "noticeButton=NoticeButton", "talk/phoneButton=PhoneButton" },
+		["Seq_Room"] = new[] { "noticeButton=NoticeButton", "noticeButton/alertNotice", "talk/phoneButton=PhoneButton", "talk/phoneButton/alertPhone",
+			"medalButton=MedalButton", "medalButton/alertMedal", "presentButton=PresentButton", "presentButton/alertPresent" },
+		["ModelEquipControllerMaster"] = new[] { ".:Animator" },
 		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button" },
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWriteReview"] = new[] { "okButton=OnClickOK", "noButton=OnClickNO" },
@@ -50,6 +55,8 @@ public static class Prefabs
 		["Pop_WindowTransferSuccess"] = new[] { "okButton=OnClickOK" },
 		["Pop_WindowAccountInfoInput"] = new[] { "uid1Input:UIInput=OnSubmitUid1", "uid2Input:UIInput=OnSubmitUid2", "passwordInput:UIInput=OnSubmitPassword",
 			"confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
+		["Seq_Phone"] = new[] { "buttons/yesButton=YesButton", "buttons/noButton=NoButton" },
+		["PhoneItem"] = new[] { ".:UIButton" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -82,7 +89,7 @@ public static class Prefabs
 
 	static Type TypeFor(string path, string name)
 	{
-		foreach (var kv in PathTypes)
+		foreach (var kv in PathTypes.OrderByDescending(kv => kv.Key.Length))
 			if (path.StartsWith(kv.Key, StringComparison.OrdinalIgnoreCase)) return Find(kv.Value);
 		if (path.StartsWith("Prefabs/UI_Sequence/", StringComparison.OrdinalIgnoreCase)) return Find("Seq_" + name);
 		if (path.StartsWith("Prefabs/UI_Popup/", StringComparison.OrdinalIgnoreCase))
@@ -155,6 +162,8 @@ public static class Prefabs
 			return p;
 		}
 		if (ft == typeof(Transform)) return Child(parent, name).transform;
+		if (ft.IsAbstract && typeof(Component).IsAssignableFrom(ft))	// an abstract part: the prefab holds its one concrete kind
+			ft = Game.GetTypes().Where(t => ft.IsAssignableFrom(t) && Placeable(t)).SingleOrDefault() ?? ft;
 		if (!Placeable(ft)) return Blank(ft);
 		var c = Child(parent, name).AddComponent(ft);
 		Fill(c, depth + 1);
@@ -186,8 +195,13 @@ public static class Prefabs
 		i = spec.IndexOf(':');
 		if (i >= 0) { type = spec.Substring(i + 1); spec = spec.Substring(0, i); }
 		var segs = spec.Split('/');
-		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : Child(c.gameObject, segs[0]);
-		for (int k = 1; k < segs.Length; k++) go = Child(go, segs[k]);
+		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : segs[0] == "." ? c.gameObject : Child(c.gameObject, segs[0]);
+		for (int k = 1; k < segs.Length; k++)
+		{
+			Transform placed = k == segs.Length - 1 ? c.transform.Find(segs[k]) : null;	// a field's placeholder that sits under this part
+			if (placed != null) placed.parent = go.transform;
+			go = placed != null ? placed.gameObject : Child(go, segs[k]);
+		}
 		if (type != null)
 		{
 			Type t = Find(type);

@@ -18,17 +18,18 @@ public class ServiceJobTests : IDisposable
 	static void ToRoomAfterTutorial()
 	{
 		ToRoom();
+		TalkThrough(() => FlagManager.IsEventCleared("A00001"));	// the first room talk
 		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);
 		TutorialManager.Instance.AllFinishTutorial();
 		Assert.True(Until(() => Seq == "FinishTutorial", 300));
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish && !TutorialManager.IsTutorial, 6000), "no room after the tutorial: " + Seq);
-		TalkThrough();
+		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")));
 	}
 
-	/// <summary>Taps the screen through the room talk (and the news and login bonus windows it leads to) until the bottom menu can be used.</summary>
-	static void TalkThrough()
+	/// <summary>Taps the screen through the room talk (and the news and login bonus windows it leads to) until done.</summary>
+	static void TalkThrough(Func<bool> done)
 	{
-		for (int i = 0; i < 400 && !NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")); i++)
+		for (int i = 0; i < 400 && !done(); i++)
 		{
 			var msg = All<Pop_SystemMessage>().LastOrDefault();
 			if (msg != null && msg.buttons[0].gameObject.activeInHierarchy) NGUIHost.Click(msg.buttons[0].gameObject);
@@ -36,7 +37,7 @@ public class ServiceJobTests : IDisposable
 			Host.Click(Vector2.zero);
 			Host.Frames(10);
 		}
-		Assert.True(NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")), "the room talk did not end");
+		Assert.True(done(), "the room talk did not end");
 	}
 
 	/// <summary>A new app process: the system data cached from the last one's save folder is read again.</summary>
@@ -51,8 +52,7 @@ public class ServiceJobTests : IDisposable
 	{
 		ToRoomAfterTutorial();
 		Host.Frames(300);
-		o.WriteLine(string.Join(",", Seq_NewsList.viewedNewsIds()));
-		Dump();
+		o.WriteLine("now " + EventData.nowEvent?.event_id + " cleared A00001 " + FlagManager.IsEventCleared("A00001") + " phones " + CharacterData.getOpenPhoneList().Count);
 	}
 
 	[Fact]
@@ -266,4 +266,29 @@ public class ServiceJobTests : IDisposable
 		Assert.False(TransferSaveDataManager.IsNowTransfer());
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void Job21_Phone()
+	{
+		ToRoomAfterTutorial();
+		Tap("MyRoom/talk/phoneButton");
+		ButtonItem[] partners = null;
+		Assert.True(Until(() => Seq == "PhoneSelect" && (partners = All<ButtonItem>()).Length > 0, 600), "no phone list: " + Seq);
+		Assert.Equal(CharacterData.getOpenPhoneList().Select(p => p.character.character_name), partners.Select(b => b.label.text));
+		Assert.Contains(CharacterData.getRow("H001").character_name, partners.Select(b => b.label.text));
+		Assert.True(NGUIHost.Click(partners[0].button.gameObject));
+		Assert.True(Until(() => Seq == "Phone" && All<PhoneItem>().Length > 0, 600), "no conversation: " + Seq);
+		var phone = (Seq_Phone)SequenceManager.Instance.CurSeq;
+		for (int i = 0; i < 60 && Seq == "Phone"; i++)
+		{
+			if (phone.buttons.activeInHierarchy) Tap("buttons/yesButton");
+			else if (All<PhoneItem>().LastOrDefault() is PhoneItem row) NGUIHost.Click(row.gameObject);
+			Host.Frames(20);
+			if (Seq == "Phone") lines = All<PhoneItemMessage>().Select(m => Regex.Replace(m.msg.text, @"\[[0-9A-F]{6}\]", "")).ToArray();	// without the colour
+		}
+		Assert.Equal("MyRoom", Seq);
+		Assert.Equal(new[] { "先生、聞こえますか？", "ああ、聞こえるよ。どうした？", "塔の一階を突破しました！\n次の階にも挑戦していいですか？", "はい", "ありがとうございます！がんばります！", "無理はするなよ。" }, lines.Distinct());
+		Assert.Empty(Host.Errors);
+	}
+	string[] lines = Array.Empty<string>();
 }
