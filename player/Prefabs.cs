@@ -27,6 +27,7 @@ public static class Prefabs
 		["Prefabs/Emoticon/emoticon"] = "Animator",
 		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Scroll/PhoneSelectButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Popup/RoomScriptDebugButton"] = "Pop_MyRoom_TalkDebug",
 	};
 
 	/// <summary>
@@ -39,11 +40,16 @@ public static class Prefabs
 	{
 		["SoundUtil"] = new[] { "seList*127", "jingleList*7" },
 		["Pop_SystemMessage"] = new[] { "buttons0/Label:UILabel", "buttons1/Label:UILabel", "buttons2/Label:UILabel", "buttons3/Label:UILabel" },
-		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
+		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1",
+			"go_debug_buttons0=OnClickDebugButton" },
 		["Seq_Boot"] = new[] { "EventRoot" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
 		["Seq_Room"] = new[] { "noticeButton=NoticeButton", "noticeButton/alertNotice", "talk/phoneButton=PhoneButton", "talk/phoneButton/alertPhone",
-			"medalButton=MedalButton", "medalButton/alertMedal", "presentButton=PresentButton", "presentButton/alertPresent" },
+			"medalButton=MedalButton", "medalButton/alertMedal", "presentButton=PresentButton", "presentButton/alertPresent", "go_debug_button=DebugButton" },
+		["Pop_TitleDebug"] = new[] { "ButtonClose/Button", "01_ButtonAllSaveDel", "02_ButtonDungeonTempDel", "03_ButtonCachDel", "04_ButtonGridOnOff/Label:UILabel" },
+		["Pop_OptionDebug"] = new[] { "ButtonClose/Button", "01_Button", "02_Button", "03_Button/Image/Label:UILabel" },
+		["Pop_MyRoom_TalkDebug"] = new[] { "addOrbButton=AddOrb", "prevLevelButton=prevLevelButton", "nextLevelButton=nextLevelButton", "setLevelButton=setLevelButton",
+			"finishTutorialButton=FinishTutorial", "talkButton=TalkStartFromInput", "eventButton=EventStartFromInput" },
 		["ModelEquipControllerMaster"] = new[] { ".:Animator" },
 		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button" },
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
@@ -156,6 +162,7 @@ public static class Prefabs
 	{
 		if (ft == typeof(GameObject))
 		{
+			if (name.StartsWith("go_debug")) { var d = Child(parent, name); d.SetActive(false); return d; }	// debug-only: shown by the code in debug mode
 			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0) return Child(parent, name);
 			var p = Host.CreatePrefab(name);
 			prefabs[name] = p;

@@ -290,5 +290,51 @@ public class ServiceJobTests : IDisposable
 		Assert.Equal(new[] { "先生、聞こえますか？", "ああ、聞こえるよ。どうした？", "塔の一階を突破しました！\n次の階にも挑戦していいですか？", "はい", "ありがとうございます！がんばります！", "無理はするなよ。" }, lines.Distinct());
 		Assert.Empty(Host.Errors);
 	}
+	[Fact]
+	public void Job27_DebugMenus()
+	{
+		GameHost.Boot();
+		Tap("SystemMessageL_Help/buttons1");
+		Assert.True(Until(() => Seq == "Title" && FadeManager.Instance.IsFinish, 300));
+		Assert.Null(GameHost.Find("Title/go_debug_buttons0"));	// not in a release build
+		NwConfig.is_debug_mode = true;
+		try
+		{
+			ToRoomAfterTutorial();
+			int uid = SystemSaveDataManager.SystemData.user_id, orb = HeroData.userData.orb;
+			Tap("MyRoom/go_debug_button");
+			Tap("RoomScriptDebugButton/addOrbButton");
+			Assert.Equal(orb + 10000, HeroData.userData.orb);
+			Tap("RoomScriptDebugButton/nextLevelButton");
+			Tap("RoomScriptDebugButton/setLevelButton");
+			Assert.Equal(2, HeroData.userData.level);
+
+			Tap("BottomMenu/settingButton");
+			Tap("デバッグ/button");
+			Assert.True(Until(() => GameHost.Find("WindowOptionDebug") != null, 60));
+			Host.Frames(2);	// its buttons are set in Start
+			Tap("WindowOptionDebug/03_Button");
+			Assert.True(Until(() => Pop_OptionDebug.is_monster_1hit_down, 10));
+
+			Tap("タイトルへ/button");
+			Assert.True(Until(() => Seq == "Title" && FadeManager.Instance.IsFinish, 600));
+			Tap("Title/go_debug_buttons0");
+			Assert.True(Until(() => GameHost.Find("WindowTitleDebug") != null, 60));
+			Host.Frames(2);
+			Tap("WindowTitleDebug/04_ButtonGridOnOff");
+			Tap("WindowAccountInfoInput/confirmButton");	// nothing entered: refused
+			Host.Frames(10);
+			Assert.Null(GameHost.Find("WindowTransferFail"));
+			Type("WindowAccountInfoInput/uid1Input", uid.ToString());
+			lock (GameHost.Server.State) Type("WindowAccountInfoInput/uid2Input", GameHost.Server.State.Users[uid].Id2.ToString());
+			Type("WindowAccountInfoInput/passwordInput", "wrong-password");
+			Tap("WindowAccountInfoInput/confirmButton");	// the server refuses the login
+			Tap("WindowTransferFail/okButton");
+			Tap("WindowTitleDebug/02_ButtonDungeonTempDel");
+			Assert.True(Until(() => GameHost.Find("WindowTitleDebug") == null && Seq == "Title", 60));
+		}
+		finally { NwConfig.is_debug_mode = Pop_OptionDebug.is_monster_1hit_down = false; }
+	}
+
 	string[] lines = Array.Empty<string>();
 }
