@@ -80,7 +80,6 @@ public static class GameHost
 		Add(cam, "Anchor/Panel/DialogCamera").AddComponent<Camera>();
 		Add(Root, "CameraDialog").AddComponent<Camera>();
 		Add(Root, "3Dobject/Opening");
-		Add(Root, "Ending");
 		foreach (string name in Managers)
 		{
 			Type t = typeof(NwConfig).Assembly.GetType(name);

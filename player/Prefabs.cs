@@ -34,7 +34,7 @@ public static class Prefabs
 	/// Per component type: what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
 	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit) calls Method of the component, "field*N" N entries
 	/// for an array field (default 4). A first segment naming a field starts at that field's placeholder or prefab; "." is the object itself;
-	/// a last segment naming a field's placeholder moves that placeholder under the path.
+	/// a last segment naming a field's placeholder moves that placeholder under the path; a trailing "!" makes the part start hidden.
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
 	{
@@ -63,6 +63,8 @@ public static class Prefabs
 			"confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["Seq_Phone"] = new[] { "buttons/yesButton=YesButton", "buttons/noButton=NoButton" },
 		["PhoneItem"] = new[] { ".:UIButton" },
+		["Seq_Ending"] = new[] { "PanelTower:EndingTowerManager!", "PanelTower/Tower3D:EndingTower3DManager", "PanelTower/Tower3D/Models/Field:TowerFieldManager",
+			"PanelTower/Tower3D/Models/Chara:TowerHeroManager", "PanelTower/Tower3D/Models/Chara:TowerNPCManager", "PanelTower/FadePanel:TowerFadePanelManager", "PanelDungeon" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -197,6 +199,8 @@ public static class Prefabs
 	static void AddPart(Component c, string spec, Dictionary<string, GameObject> prefabs, int depth)
 	{
 		string method = null, type = null;
+		bool hidden = spec.EndsWith("!");	// a part the code shows itself
+		spec = spec.TrimEnd('!');
 		int i = spec.IndexOf('=');
 		if (i >= 0) { method = spec.Substring(i + 1); spec = spec.Substring(0, i); }
 		i = spec.IndexOf(':');
@@ -214,6 +218,7 @@ public static class Prefabs
 			Type t = Find(type);
 			if (t != null && go.GetComponent(t) == null) Fill(go.AddComponent(t), depth + 1);
 		}
+		if (hidden) go.SetActive(false);
 		if (method != null && go.GetComponent<UIInput>() is UIInput input)	// an input's Done (onSubmit) calls Method
 			EventDelegate.Add(input.onSubmit, new EventDelegate((MonoBehaviour)c, method));
 		else if (method != null)
