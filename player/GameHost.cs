@@ -32,6 +32,8 @@ public static class GameHost
 		if (Server != null && Server.Port == port) Host.Reset();	// a restart against the same in-process server
 		else Stop();
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
+		// a new app process: the system data the last one cached is read again from the save folder
+		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		if (port == 0)
 		{
 			Server = new GameServer.Server();

@@ -77,7 +77,6 @@ public static class Prefabs
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
 		return Host.BuildAsset(() => {
 			var go = Build(name, type);
-			if (path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase) && go.GetComponent<UIWidget>() == null) go.AddComponent<UIWidget>();	// a list row: its height
 			if (name == "emoticonPos")	// the anchors ModelManager.StartEmoticon finds by view and position
 				foreach (string view in new[] { "Top", "Side" })
 					foreach (string pos in Enum.GetNames(Game.GetType("EmoticonPosition"))) Child(go, "emoticon_" + view + pos);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -36,9 +35,6 @@ public class ServiceJobTests : IDisposable
 		}
 		Assert.True(done(), "the room talk did not end");
 	}
-
-	/// <summary>A new app process: the system data cached from the last one's save folder is read again.</summary>
-	static void NewProcess() => typeof(SystemSaveDataManager).GetField("system_data", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 
 	static T[] All<T>() where T : Component => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
 
@@ -225,7 +221,6 @@ public class ServiceJobTests : IDisposable
 		Assert.Equal(uid.ToString(), id);
 		lock (GameHost.Server.State) Assert.Equal(code, GameHost.Server.State.Users[uid].TransferCode);
 
-		NewProcess();
 		GameHost.Boot(null, GameHost.Port);	// a fresh install on another phone, same server
 		Tap("SystemMessageL_Help/buttons1");
 		Assert.True(Until(() => Seq == "Title" && FadeManager.Instance.IsFinish, 300));
