@@ -32,7 +32,7 @@ public static class GameHost
 		if (Server != null && Server.Port == port) Host.Reset();	// a restart against the same in-process server
 		else Stop();
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
-		// a new app process: the system data the last one cached is read again from the save folder
+		// a new process: the system data is read again from this folder's PlayerPrefs
 		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		if (port == 0)
 		{
@@ -43,6 +43,13 @@ public static class GameHost
 		Port = port;
 		NwConfig.host = NwConfig.host_cdn = "127.0.0.1:" + port + "/";
 		Host.ResourceFactory = Prefabs.Load;
+		BuildScene();
+	}
+
+	/// <summary>The app started again: a new boot scene on the same save folder, against the same server.</summary>
+	public static void Reboot()
+	{
+		Host.Reset();
 		BuildScene();
 	}
 

@@ -20,21 +20,23 @@ public static class Prefabs
 		["Prefabs/UI_Popup/ConnectingPopup"] = "Pop_ConnectingPopup",
 		["Prefabs/UI_Popup/SystemMessage"] = "Pop_SystemMessage",
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
+		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
+		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Scroll/KoARoomButtonItem"] = "ButtonItem",
+		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
+		["Prefabs/Emoticon/emoticon0"] = "Animator",	// the sheet animations emoticon01, 02 (not emoticonPos)
 		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the teacher (H001) holds the phone
-		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
-		["Prefabs/Emoticon/emoticon"] = "Animator",
-		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Scroll/PhoneSelectButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Popup/RoomScriptDebugButton"] = "Pop_MyRoom_TalkDebug",
 	};
 
 	/// <summary>
-	/// Per component type: what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
+	/// Per component type (or name of a prefab without one): what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
 	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit) calls Method of the component, "field*N" N entries
-	/// for an array field (default 4). A first segment naming a field starts at that field's placeholder or prefab; "." is the object itself;
-	/// a last segment naming a field's placeholder moves that placeholder under the path; a trailing "!" makes the part start hidden.
+	/// for an array field (default 4), ":Type" Type on the prefab itself. A first segment naming a field starts at that field's placeholder or prefab.
+	/// A trailing "!" makes the part start hidden.
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
 	{
@@ -43,18 +45,14 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1",
 			"go_debug_buttons0=OnClickDebugButton" },
 		["Seq_Boot"] = new[] { "EventRoot" },
-		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
-		["Seq_Room"] = new[] { "noticeButton=NoticeButton", "noticeButton/alertNotice", "talk/phoneButton=PhoneButton", "talk/phoneButton/alertPhone",
-			"medalButton=MedalButton", "medalButton/alertMedal", "presentButton=PresentButton", "presentButton/alertPresent", "go_debug_button=DebugButton" },
+		["Seq_Room"] = new[] { "medalButton=MedalButton", "phoneButton=PhoneButton", "presentButton=PresentButton", "noticeButton=NoticeButton", "go_debug_button=DebugButton" },
 		["Pop_TitleDebug"] = new[] { "ButtonClose/Button", "01_ButtonAllSaveDel", "02_ButtonDungeonTempDel", "03_ButtonCachDel", "04_ButtonGridOnOff/Label:UILabel" },
 		["Pop_OptionDebug"] = new[] { "ButtonClose/Button", "01_Button", "02_Button", "03_Button/Image/Label:UILabel" },
 		["Pop_MyRoom_TalkDebug"] = new[] { "addOrbButton=AddOrb", "prevLevelButton=prevLevelButton", "nextLevelButton=nextLevelButton", "setLevelButton=setLevelButton",
 			"finishTutorialButton=FinishTutorial", "talkButton=TalkStartFromInput", "eventButton=EventStartFromInput" },
-		["ModelEquipControllerMaster"] = new[] { ".:Animator" },
+		["ModelEquipControllerMaster"] = new[] { ":Animator" },
 		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button" },
-		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWriteReview"] = new[] { "okButton=OnClickOK", "noButton=OnClickNO" },
-		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["Seq_Inheritance"] = new[] { "guideButton=GuideButton", "inheriButton=InheriButton" },
 		["Pop_WindowTransfer"] = new[] { "codeInput:UIInput=OnSubmitCode", "idInput:UIInput=OnSubmitId", "confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["Pop_WindowTransferFail"] = new[] { "okButton=OnClickOK" },
@@ -62,10 +60,23 @@ public static class Prefabs
 		["Pop_WindowAccountInfoInput"] = new[] { "uid1Input:UIInput=OnSubmitUid1", "uid2Input:UIInput=OnSubmitUid2", "passwordInput:UIInput=OnSubmitPassword",
 			"confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["Seq_Phone"] = new[] { "buttons/yesButton=YesButton", "buttons/noButton=NoButton" },
-		["PhoneItem"] = new[] { ".:UIButton" },
+		["PhoneItem"] = new[] { ":UIButton" },
 		["Seq_Ending"] = new[] { "PanelTower:EndingTowerManager!", "PanelTower/Tower3D:EndingTower3DManager", "PanelTower/Tower3D/Models/Field:TowerFieldManager",
 			"PanelTower/Tower3D/Models/Chara:TowerHeroManager", "PanelTower/Tower3D/Models/Chara:TowerNPCManager", "PanelTower/FadePanel:TowerFadePanelManager", "PanelDungeon" },
+		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
+		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
+		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
+		["emoticonPos"] = new[] { "emoticon_TopTL", "emoticon_TopTR", "emoticon_TopML", "emoticon_SideTL", "emoticon_SideTR", "emoticon_SideML" },
+		["ButtonItem"] = new[] { ":UIWidget" },	// a list row: its height is the widget's
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
+	};
+
+	/// <summary>Per component type: inspector references between its parts (field.member = other field), e.g. the label an input shows its text in.</summary>
+	static readonly Dictionary<string, (string Field, string Member, string Value)[]> Links = new()
+	{
+		["Pop_NameEntry"] = new[] { ("input", "label", "myName") },
+		// "parent": the field's object sits under the child named by the value (the room's badges on their buttons)
+		["Seq_Room"] = new[] { ("alertMedal", "parent", "medalButton"), ("alertPhone", "parent", "phoneButton"), ("alertPresent", "parent", "presentButton"), ("alertNotice", "parent", "noticeButton") },
 	};
 
 	/// <summary>Host.ResourceFactory: the asset for a Resources path, or null.</summary>
@@ -75,13 +86,7 @@ public static class Prefabs
 		Type type = TypeFor(path, name);
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
-		return Host.BuildAsset(() => {
-			var go = Build(name, type);
-			if (name == "emoticonPos")	// the anchors ModelManager.StartEmoticon finds by view and position
-				foreach (string view in new[] { "Top", "Side" })
-					foreach (string pos in Enum.GetNames(Game.GetType("EmoticonPosition"))) Child(go, "emoticon_" + view + pos);
-			return go;
-		});
+		return Host.BuildAsset(() => Build(name, type));
 	}
 
 	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>
@@ -122,6 +127,8 @@ public static class Prefabs
 			if (type.Name.StartsWith("Pop_") || type.Name.StartsWith("Seq_")) go.AddComponent<UIPanel>();
 			Fill(go.AddComponent(type), 0);
 		}
+		else if (Parts.TryGetValue(name, out var parts))
+			foreach (string p in parts) Child(go, p);
 		return go;
 	}
 
@@ -157,6 +164,13 @@ public static class Prefabs
 				f.SetValue(c, list);
 			}
 		foreach (string p in parts) if (!p.Contains('*')) AddPart(c, p, prefabs, depth);
+		if (Links.TryGetValue(c.GetType().Name, out var links))
+			foreach (var (field, member, value) in links)
+			{
+				object target = c.GetType().GetField(field).GetValue(c);
+				if (member == "parent") ((GameObject)target).transform.parent = Child(go, value).transform;
+				else target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
+			}
 	}
 
 	static object Placeholder(GameObject parent, string name, Type ft, int depth, Dictionary<string, GameObject> prefabs)
@@ -205,13 +219,8 @@ public static class Prefabs
 		i = spec.IndexOf(':');
 		if (i >= 0) { type = spec.Substring(i + 1); spec = spec.Substring(0, i); }
 		var segs = spec.Split('/');
-		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : segs[0] == "." ? c.gameObject : Child(c.gameObject, segs[0]);
-		for (int k = 1; k < segs.Length; k++)
-		{
-			Transform placed = k == segs.Length - 1 ? c.transform.Find(segs[k]) : null;	// a field's placeholder that sits under this part
-			if (placed != null) placed.parent = go.transform;
-			go = placed != null ? placed.gameObject : Child(go, segs[k]);
-		}
+		GameObject go = prefabs.TryGetValue(segs[0], out var p) ? p : spec.Length == 0 ? c.gameObject : Child(c.gameObject, segs[0]);
+		for (int k = 1; k < segs.Length; k++) go = Child(go, segs[k]);
 		if (type != null)
 		{
 			Type t = Find(type);

@@ -255,7 +255,7 @@ public class ServiceJobTests : IDisposable
 	public void Job21_Phone()
 	{
 		ToRoomAfterTutorial();
-		Tap("MyRoom/talk/phoneButton");
+		Tap("MyRoom/phoneButton");
 		ButtonItem[] partners = null;
 		Assert.True(Until(() => Seq == "PhoneSelect" && (partners = All<ButtonItem>()).Length > 0, 600), "no phone list: " + Seq);
 		Assert.Equal(CharacterData.getOpenPhoneList().Select(p => p.character.character_name), partners.Select(b => b.label.text));
