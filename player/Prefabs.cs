@@ -30,20 +30,42 @@ public static class Prefabs
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/Common/EquipIcon"] = "EquipIcon",
 		["Prefabs/Emoticon/emoticon0"] = "Animator",	// the sheet animations emoticon01, 02 (not emoticonPos)
+		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the teacher (H001) holds the phone
+		["Prefabs/UI_Scroll/PhoneSelectButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Popup/RoomScriptDebugButton"] = "Pop_MyRoom_TalkDebug",
 	};
 
 	/// <summary>
 	/// Per component type (or name of a prefab without one): what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
-	/// carrying Type, "path=Method" a child button whose onClick calls Method of the component, "field*N" N entries
+	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit) calls Method of the component, "field*N" N entries
 	/// for an array field (default 4), ":Type" Type on the prefab itself. A first segment naming a field starts at that field's placeholder or prefab.
+	/// A trailing "!" makes the part start hidden.
 	/// </summary>
 	static readonly Dictionary<string, string[]> Parts = new()
 	{
 		["SoundUtil"] = new[] { "seList*127", "jingleList*7" },
 		["Pop_SystemMessage"] = new[] { "buttons0/Label:UILabel", "buttons1/Label:UILabel", "buttons2/Label:UILabel", "buttons3/Label:UILabel" },
-		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
+		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1",
+			"go_debug_buttons0=OnClickDebugButton" },
 		["Seq_Boot"] = new[] { "EventRoot" },
-		["Seq_Room"] = new[] { "medalButton=MedalButton", "phoneButton=PhoneButton", "presentButton=PresentButton", "noticeButton=NoticeButton" },
+		["Seq_Room"] = new[] { "medalButton=MedalButton", "phoneButton=PhoneButton", "presentButton=PresentButton", "noticeButton=NoticeButton", "go_debug_button=DebugButton" },
+		["Pop_TitleDebug"] = new[] { "ButtonClose/Button", "01_ButtonAllSaveDel", "02_ButtonDungeonTempDel", "03_ButtonCachDel", "04_ButtonGridOnOff/Label:UILabel" },
+		["Pop_OptionDebug"] = new[] { "ButtonClose/Button", "01_Button", "02_Button", "03_Button/Image/Label:UILabel" },
+		["Pop_MyRoom_TalkDebug"] = new[] { "addOrbButton=AddOrb", "prevLevelButton=prevLevelButton", "nextLevelButton=nextLevelButton", "setLevelButton=setLevelButton",
+			"finishTutorialButton=FinishTutorial", "talkButton=TalkStartFromInput", "eventButton=EventStartFromInput" },
+		["ModelEquipControllerMaster"] = new[] { ":Animator" },
+		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button" },
+		["Pop_WindowWriteReview"] = new[] { "okButton=OnClickOK", "noButton=OnClickNO" },
+		["Seq_Inheritance"] = new[] { "guideButton=GuideButton", "inheriButton=InheriButton" },
+		["Pop_WindowTransfer"] = new[] { "codeInput:UIInput=OnSubmitCode", "idInput:UIInput=OnSubmitId", "confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
+		["Pop_WindowTransferFail"] = new[] { "okButton=OnClickOK" },
+		["Pop_WindowTransferSuccess"] = new[] { "okButton=OnClickOK" },
+		["Pop_WindowAccountInfoInput"] = new[] { "uid1Input:UIInput=OnSubmitUid1", "uid2Input:UIInput=OnSubmitUid2", "passwordInput:UIInput=OnSubmitPassword",
+			"confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
+		["Seq_Phone"] = new[] { "buttons/yesButton=YesButton", "buttons/noButton=NoButton" },
+		["PhoneItem"] = new[] { ":UIButton" },
+		["Seq_Ending"] = new[] { "PanelTower:EndingTowerManager!", "PanelTower/Tower3D:EndingTower3DManager", "PanelTower/Tower3D/Models/Field:TowerFieldManager",
+			"PanelTower/Tower3D/Models/Chara:TowerHeroManager", "PanelTower/Tower3D/Models/Chara:TowerNPCManager", "PanelTower/FadePanel:TowerFadePanelManager", "PanelDungeon" },
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
@@ -124,7 +146,7 @@ public static class Prefabs
 
 	static Type TypeFor(string path, string name)
 	{
-		foreach (var kv in PathTypes)
+		foreach (var kv in PathTypes.OrderByDescending(kv => kv.Key.Length))
 			if (path.StartsWith(kv.Key, StringComparison.OrdinalIgnoreCase)) return Find(kv.Value);
 		if (path.StartsWith("Prefabs/UI_Sequence/", StringComparison.OrdinalIgnoreCase)) return Find("Seq_" + name);
 		if (path.StartsWith("Prefabs/UI_Popup/", StringComparison.OrdinalIgnoreCase))
@@ -214,12 +236,15 @@ public static class Prefabs
 	{
 		if (ft == typeof(GameObject))
 		{
+			if (name.StartsWith("go_debug")) { var d = Child(parent, name); d.SetActive(false); return d; }	// debug-only: shown by the code in debug mode
 			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0) return Child(parent, name);
 			var p = Host.CreatePrefab(name);
 			prefabs[name] = p;
 			return p;
 		}
 		if (ft == typeof(Transform)) return Child(parent, name).transform;
+		if (ft.IsAbstract && typeof(Component).IsAssignableFrom(ft))	// an abstract part: the prefab holds its one concrete kind
+			ft = Game.GetTypes().Where(t => ft.IsAssignableFrom(t) && Placeable(t)).SingleOrDefault() ?? ft;
 		if (!Placeable(ft)) return Blank(ft);
 		if (ft.Name.StartsWith("Pop_") || ft.Name.StartsWith("Seq_"))	// a screen's parts refer to the screen they are on
 			for (Transform t = parent.transform; t != null; t = t.parent)
@@ -258,6 +283,8 @@ public static class Prefabs
 			return;
 		}
 		string method = null, type = null;
+		bool hidden = spec.EndsWith("!");	// a part the code shows itself
+		spec = spec.TrimEnd('!');
 		int i = spec.IndexOf('=');
 		if (i >= 0) { method = spec.Substring(i + 1); spec = spec.Substring(0, i); }
 		i = spec.IndexOf(':');
@@ -270,7 +297,10 @@ public static class Prefabs
 			Type t = Find(type);
 			if (t != null && go.GetComponent(t) == null) Fill(go.AddComponent(t), depth + 1);
 		}
-		if (method != null)
+		if (hidden) go.SetActive(false);
+		if (method != null && go.GetComponent<UIInput>() is UIInput input)	// an input's Done (onSubmit) calls Method
+			EventDelegate.Add(input.onSubmit, new EventDelegate((MonoBehaviour)c, method));
+		else if (method != null)
 		{
 			var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
 			if (go.GetComponent<BoxCollider>() == null) go.AddComponent<BoxCollider>();
