@@ -26,7 +26,6 @@ public class NetworkTests : IDisposable
 		listener.Start();
 		GameHost.Boot(null, port);	// the scene's NwManager talks to this listener
 		Host.Frame();
-		NwConfig.timeoutSeconds = 0.5f;
 		NwConfig.waitConnectingSeconds = 0f;
 		Task.Run(Serve);
 	}
@@ -104,6 +103,7 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void NoAnswerTimesOutAfterTheRetries()
 	{
+		NwConfig.timeoutSeconds = 0.5f;
 		Assert.Equal(NetworkError.Timeout, Send(null).error);
 		Assert.Equal(NwConfig.retryCount, requests.Count);
 	}
