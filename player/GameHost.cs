@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class GameHost
@@ -32,8 +33,7 @@ public static class GameHost
 		if (Server != null && Server.Port == port) Host.Reset();	// a restart against the same in-process server
 		else Stop();
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
-		// a new process: the system data is read again from this folder's PlayerPrefs
-		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		NewProcess();
 		if (port == 0)
 		{
 			Server = new GameServer.Server();
@@ -50,7 +50,52 @@ public static class GameHost
 	public static void Reboot()
 	{
 		Host.Reset();
+		NewProcess();
 		BuildScene();
+	}
+
+	/// <summary>The game's static fields as the game was first loaded (taken before any game code runs).</summary>
+	static readonly List<(FieldInfo field, object value)> initial = Snapshot();
+
+	static List<(FieldInfo field, object value)> Snapshot()
+	{
+		var list = new List<(FieldInfo field, object value)>();
+		foreach (Type t in typeof(main).Assembly.GetTypes())
+		{
+			if (t == typeof(NwConfig) || t.ContainsGenericParameters) continue;
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly) list.Add((f, Copy(f.GetValue(null), new(ReferenceEqualityComparer.Instance))));
+		}
+		return list;
+	}
+
+	/// <summary>A new process: the game's static fields get back the values they had when the game was first loaded (NwConfig, the build's settings, stays).</summary>
+	static void NewProcess()
+	{
+		foreach (var (f, v) in initial) f.SetValue(null, Copy(v, new(ReferenceEqualityComparer.Instance)));
+	}
+
+	/// <summary>A deep copy of the game's own objects, arrays and collections; anything else is shared.</summary>
+	static object Copy(object o, Dictionary<object, object> done)
+	{
+		if (o == null) return null;
+		Type type = o.GetType();
+		if (!type.IsArray && type.Assembly != typeof(main).Assembly && !(type.Namespace ?? "").StartsWith("System.Collections")) return o;
+		if (type.IsPrimitive || type.IsEnum || o is Delegate || o is UnityEngine.Object) return o;
+		if (done.TryGetValue(o, out object c)) return c;
+		if (o is Array a)
+		{
+			Array b = (Array)a.Clone();
+			done[o] = b;
+			if (a.Rank == 1) for (int i = 0; i < a.Length; i++) b.SetValue(Copy(a.GetValue(i), done), i);
+			return b;
+		}
+		done[o] = c = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null);
+		for (Type t = type; t != null; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				f.SetValue(c, Copy(f.GetValue(o), done));
+		return c;
 	}
 
 	/// <summary>Destroys the scene and stops the in-process server.</summary>
