@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// 新規ゲームのチュートリアル進行.
-/// ガチャ → 装備 → 強化 → クエスト の順に進み, クエスト A0003 クリアで終わる(AllFinishTutorial).
+/// アカウントの無いうち(IsTutorial, 通信しない)はクエストを進め, クエスト A0003 クリアで終わる(AllFinishTutorial).
 /// その後 FinishTutorial シーケンスでサーバー登録をして完了(CompleteTutorial).
+/// 登録後, 通信できるようになってから ガチャ → 装備 → 強化 の案内が続く(GetSequence).
 /// 進行状況は status として SaveDataManager が "tutorial" に保存し, サーバーにも送る.
 /// </summary>
 public class TutorialManager
@@ -73,7 +74,7 @@ public class TutorialManager
 
 	public static PROGRESS GetProgress { get { return (PROGRESS)status.progress; } }
 
-	public static SEQUENCE GetSequence { get { return IsTutorial ? (SEQUENCE)status.sequence : SEQUENCE.NONE; } }
+	public static SEQUENCE GetSequence { get { return (SEQUENCE)status.sequence; } }
 
 	List<MessageRow> messages;
 
@@ -85,7 +86,7 @@ public class TutorialManager
 		status = new Status();
 		status.is_tutorial = true;
 		status.progress = (int)PROGRESS.START;
-		status.sequence = (int)SEQUENCE.DO_GACHA;
+		status.sequence = (int)SEQUENCE.DO_QUEST;
 		status.is_finish.AddRange(new int[] { 0, 0, 0, 0 });
 	}
 
@@ -99,7 +100,7 @@ public class TutorialManager
 	void Complete(SEQUENCE seq)
 	{
 		status.is_finish[(int)seq] = 1;
-		status.sequence = (int)seq + 1;
+		status.sequence = (seq == SEQUENCE.DO_ENHANCE) ? (int)SEQUENCE.NONE : (int)seq + 1;
 		SaveDataManager.saveStatus();
 	}
 
@@ -114,11 +115,12 @@ public class TutorialManager
 	}
 
 	/// <summary>
-	/// チュートリアルのクエストを終えた. サーバー登録のため FinishTutorial へ
+	/// チュートリアルのクエストを終えた. サーバー登録のため FinishTutorial へ. 次はガチャの案内
 	/// </summary>
 	public void AllFinishTutorial()
 	{
-		FinishAll();
+		status.is_finish[(int)SEQUENCE.DO_QUEST] = 1;
+		status.sequence = (int)SEQUENCE.DO_GACHA;
 		status.progress = (int)PROGRESS.FINISH;
 		SaveDataManager.saveStatus();
 		SequenceManager.Instance.DestroyAllPopup();
@@ -161,15 +163,11 @@ public class TutorialManager
 	}
 
 	/// <summary>
-	/// チュートリアル中なら scene の no 番のメッセージを出し, 閉じたら on_finish を呼ぶ.
-	/// no が負なら今の段階の番号. チュートリアル中でない時や無いメッセージはすぐ on_finish.
+	/// scene の no 番のメッセージを出し, 閉じたら on_finish を呼ぶ.
+	/// no が負なら今の段階の番号(案内が済んでいれば NONE で, 無い). 無いメッセージはすぐ on_finish.
 	/// </summary>
 	public void StartTutorialMessage(SCENE scene, int no, Action<SCENE> on_finish)
 	{
-		if (!IsTutorial) {
-			on_finish(scene);
-			return;
-		}
 		if (no < 0) {
 			no = status.sequence;
 		}

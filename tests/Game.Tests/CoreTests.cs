@@ -56,11 +56,9 @@ public class CoreTests
 		string json = JsonUtil.ToJson(TutorialManager.status);
 		TutorialManager.status = JsonUtil.ToObject<TutorialManager.Status>(json);
 		Assert.True(TutorialManager.IsTutorial);
-		Assert.Equal(TutorialManager.SEQUENCE.DO_GACHA, TutorialManager.GetSequence);
+		Assert.Equal(TutorialManager.SEQUENCE.DO_QUEST, TutorialManager.GetSequence);
 		Assert.Equal(new[] { 0, 0, 0, 0 }, TutorialManager.status.is_finish.ToArray());
 		TutorialManager.status.progress = 4;
 		Assert.Equal(TutorialManager.PROGRESS.LOAD_AB, TutorialManager.GetProgress);
-		TutorialManager.IsTutorial = false;
-		Assert.Equal(TutorialManager.SEQUENCE.NONE, TutorialManager.GetSequence);
 	}
 }

@@ -19,6 +19,7 @@ public class RoomJobTests : IDisposable
 		ToRoom(name);
 		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);	// what clearing the tutorial quest does (Pop_QuestResult)
 		TutorialManager.Instance.AllFinishTutorial();
+		TutorialManager.Instance.AllFinishTutorialDebug();	// and the guided steps after it skipped, as the debug menu does (Pop_OptionDebug)
 		Assert.True(Until(() => Seq == "FinishTutorial", 300));
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 3000), "no room after FinishTutorial: " + Seq);
 		lock (GameHost.Server.State) return GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id];
@@ -69,7 +70,7 @@ public class RoomJobTests : IDisposable
 		Assert.Equal("ユウシャ", HeroData.userData.name);
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000));
 		TalkThrough("MyRoom");	// the new player's first room: the present and other buttons stay off in the tutorial
-		Assert.True(Until(() => GameHost.Find("BottomMenu/gachaButton") != null && NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")), 300));
+		Assert.True(Until(() => GameHost.Find("BottomMenu/questButton") != null && NGUIHost.CanTap(GameHost.Find("BottomMenu/questButton")), 300));
 		Assert.False(NGUIHost.CanTap(GameHost.Find("MyRoom/presentButton")));
 
 		TutorialManager.Instance.AllFinishTutorial();

@@ -17,6 +17,7 @@ public class ServiceJobTests : IDisposable
 		TalkThrough(() => FlagManager.IsEventCleared("A00001"));	// the first room talk
 		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);
 		TutorialManager.Instance.AllFinishTutorial();
+		TutorialManager.Instance.AllFinishTutorialDebug();	// and the guided steps after it skipped, as the debug menu does (Pop_OptionDebug)
 		Assert.True(Until(() => Seq == "FinishTutorial", 300));
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish && !TutorialManager.IsTutorial, 6000), "no room after the tutorial: " + Seq);
 		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")));
@@ -42,10 +43,13 @@ public class ServiceJobTests : IDisposable
 	public void Job26_OpeningTutorialEnding()
 	{
 		ToRoom();
-		Assert.True(TutorialManager.IsTutorial);
-		Assert.Equal(TutorialManager.SEQUENCE.DO_GACHA, TutorialManager.GetSequence);
-		TalkThrough(() => FlagManager.IsEventCleared("A00001"));
-		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);
+		Assert.True(TutorialManager.IsTutorial);	// no account yet: the tutorial's quests come first, without the server
+		Assert.Equal(TutorialManager.SEQUENCE.DO_QUEST, TutorialManager.GetSequence);
+		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/questButton")));	// the room enables the quest button alone
+		Assert.False(NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")));
+		Tap("BottomMenu/questButton");	// the server check refuses in the tutorial; the quest map opens all the same
+		Assert.True(Until(() => Seq == "QuestMap" && FadeManager.Instance.IsFinish, 600), "no quest map: " + Seq);
+		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);	// what clearing quest A0003 does (Pop_QuestResult)
 		TutorialManager.Instance.AllFinishTutorial();
 		Assert.Equal(TutorialManager.PROGRESS.FINISH, TutorialManager.GetProgress);
 		Assert.True(Until(() => Seq == "FinishTutorial", 300));
@@ -55,6 +59,12 @@ public class ServiceJobTests : IDisposable
 		lock (GameHost.Server.State)	// FinishTutorial registered the finished tutorial (MakeUserData)
 			Assert.Equal(((int)TutorialManager.PROGRESS.FINISH).ToString(), GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id].Fields["t_prgrs"].ToString());
 
+		// the guided steps follow with the account: first the gacha, its button alone enabled, now answered by the server
+		Assert.Equal(TutorialManager.SEQUENCE.DO_GACHA, TutorialManager.GetSequence);
+		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")));
+		Assert.False(NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")));
+		Tap("BottomMenu/gachaButton");
+		Assert.True(Until(() => Seq == "GachaMenu" && NwManager.Instance.GetCmd<NwCmdGachaGetBoxList>().boxList.Count > 0, 600), "no gacha: " + Seq);
 		Assert.Empty(Host.Errors);
 		int round = SystemSaveDataManager.SystemData.game_round;
 		main.Instance.ToEnding(false);	// what clearing the last quest (A2208) does

@@ -14,6 +14,7 @@ public class ShopJobTests : IDisposable
 	{
 		ToRoom();
 		TutorialManager.Instance.AllFinishTutorial();	// as the tutorial's last quest does: FinishTutorial makes the account
+		TutorialManager.Instance.AllFinishTutorialDebug();	// and the guided steps after it skipped, as the debug menu does (Pop_OptionDebug)
 		Assert.True(Until(() => Seq == "MyRoom" && TutorialManager.GetProgress == TutorialManager.PROGRESS.COMPLETE && FadeManager.Instance.IsFinish, 6000), Seq);
 		GameServer.User u;
 		lock (GameHost.Server.State) { u = GameHost.Server.State.Users.Values.Single(); u.Gem = gems; }
