@@ -22,6 +22,7 @@ public static class Prefabs
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/"] = "Animator",
+		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
 	};
 
 	/// <summary>
@@ -36,6 +37,8 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1" },
 		["Seq_Boot"] = new[] { "EventRoot" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
+		["Pop_AreaSelect"] = new[] { "typeButtons*5", "selectTF/upper", "selectTF/downner" },
+		["QuestSelect"] = new[] { "goButton=GoButton", "backButton=BackButton" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -46,7 +49,8 @@ public static class Prefabs
 		Type type = TypeFor(path, name);
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
-		return Host.BuildAsset(() => Build(name, type));
+		bool row = path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase) && type != null && type != typeof(ScrollListLight);
+		return Host.BuildAsset(() => { var go = Build(name, type); if (row) go.AddComponent<UIWidget>(); return go; });	// a list row's widget gives its height
 	}
 
 	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>
@@ -112,16 +116,26 @@ public static class Prefabs
 				}
 				if (f.GetValue(c) != null) continue;
 				string count = parts.FirstOrDefault(p => p.StartsWith(f.Name + "*"));
-				int n = et != typeof(GameObject) && !Placeable(et) && Blank(et) == null ? 0 : count != null ? int.Parse(count.Substring(f.Name.Length + 1)) : 4;
+				bool plain = et.IsClass && et.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(et) && et.GetConstructor(Type.EmptyTypes) != null;
+				int n = et != typeof(GameObject) && !plain && !Placeable(et) && Blank(et) == null ? 0 : count != null ? int.Parse(count.Substring(f.Name.Length + 1)) : 4;
 				var list = (IList)(ft.IsArray ? Array.CreateInstance(et, n) : Activator.CreateInstance(ft));
 				for (int i = 0; i < n; i++)
 				{
-					var v = Placeholder(go, f.Name + i, et, depth, prefabs);
+					var v = plain ? Plain(Child(go, f.Name + i), et, depth, prefabs) : Placeholder(go, f.Name + i, et, depth, prefabs);
 					if (ft.IsArray) list[i] = v; else list.Add(v);
 				}
 				f.SetValue(c, list);
 			}
 		foreach (string p in parts) if (!p.Contains('*')) AddPart(c, p, prefabs, depth);
+	}
+
+	/// <summary>An entry of a [Serializable] class list: its Object fields filled with placeholders under holder.</summary>
+	static object Plain(GameObject holder, Type t, int depth, Dictionary<string, GameObject> prefabs)
+	{
+		object v = Activator.CreateInstance(t);
+		foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(v, Placeholder(holder, f.Name, f.FieldType, depth, prefabs));
+		return v;
 	}
 
 	static object Placeholder(GameObject parent, string name, Type ft, int depth, Dictionary<string, GameObject> prefabs)
