@@ -21,6 +21,8 @@ public static class Prefabs
 		["Prefabs/UI_Popup/SystemMessage"] = "Pop_SystemMessage",
 		["Prefabs/Title/LoadingEvent"] = "LoadingEventManager",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
+		["Prefabs/Adventure/Chara/H002"] = "ModelEquipControllerHero",
+		["Prefabs/Adventure/Chara/H001"] = "ModelEquipControllerMaster",
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
 	};
@@ -39,6 +41,7 @@ public static class Prefabs
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
 		["Pop_AreaSelect"] = new[] { "typeButtons*5", "selectTF/upper", "selectTF/downner" },
 		["QuestSelect"] = new[] { "goButton=GoButton", "backButton=BackButton" },
+		["Pop_QuestResult"] = new[] { "resultPage:QuestResultEXP", "levelupPage:QuestResultLevelup", "itemPage:QuestResultItems", "commentPage:QuestResultComment", "window/next=NextPage" },
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
 	};
 
@@ -50,7 +53,7 @@ public static class Prefabs
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
 		bool row = path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase) && type != null && type != typeof(ScrollListLight);
-		return Host.BuildAsset(() => { var go = Build(name, type); if (row) go.AddComponent<UIWidget>(); return go; });	// a list row's widget gives its height
+		return Host.BuildAsset(() => { var go = Build(name, type); if (row) go.AddComponent<UIWidget>(); if (path.StartsWith("Prefabs/Adventure/Chara/") && go.GetComponent<Animator>() == null) go.AddComponent<Animator>(); return go; });	// a list row's widget gives its height
 	}
 
 	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>
@@ -110,7 +113,8 @@ public static class Prefabs
 				if (ft == typeof(string)) { f.SetValue(c, f.GetValue(c) ?? ""); continue; }
 				if (et == null)
 				{
-					var v = Placeholder(go, f.Name, ft, depth, prefabs);
+					string sub = ft.IsAbstract ? parts.FirstOrDefault(p => p.StartsWith(f.Name + ":")) : null;	// the concrete type of an abstract field
+					var v = Placeholder(go, f.Name, sub != null ? Find(sub.Substring(f.Name.Length + 1)) : ft, depth, prefabs);
 					if (v != null) f.SetValue(c, v);
 					continue;
 				}

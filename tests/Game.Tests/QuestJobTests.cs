@@ -33,6 +33,18 @@ public class QuestJobTests : IDisposable
 		Assert.True(Until(() => Seq == "QuestMap" && FadeManager.Instance.IsFinish, 600));
 	}
 
+	/// <summary>The first quest chosen on the map and started (job 6's path).</summary>
+	static QuestData.Row StartFirstQuest()
+	{
+		ToQuestMap();
+		Tap("typeButtons0/typeButton");
+		TapUntil("AreaItem(Clone)/button", () => GameHost.Find("QuestItem(Clone)/button") != null);
+		Tap("QuestItem(Clone)/button");
+		Tap("QuestSelect(Clone)/goButton");
+		Assert.True(Until(() => Seq == "Adventure" && Seq_Adventure.DungeonState == 1, 3000), "the dungeon did not start");
+		return QuestData.getRowData("A0001");
+	}
+
 	[Fact]
 	public void Job06_QuestMapAndStart()
 	{
@@ -61,6 +73,25 @@ public class QuestJobTests : IDisposable
 		Assert.True(Until(() => Seq == "Adventure", 600), "no adventure: " + Seq);
 		Assert.Equal(HeroData.userData.meat_max - quest.use_meat, HeroData.userData.meat_stamina);
 		Assert.False(FlagManager.Quest.IsNew(quest));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void Job09_QuestResultAndReturn()
+	{
+		QuestData.Row quest = StartFirstQuest();
+		int exp = HeroData.userData.exp, items = ItemManager.getItemCount(1100);
+		// what the run gained (its fights and treasure)
+		TowerData.heroState.exp = 7;
+		TowerData.heroState.treasure_list.Add(new ItemManager.ItemRow { item_id = 1100 });
+		main.Instance.returnTower(false, true);
+		Assert.True(Until(() => Seq == "QuestMap" && GameHost.Find("window/next") != null, 600), "no result: " + Seq);
+		for (int i = 0; i < 20 && Seq != "MyRoom"; i++) { Until(() => false, 60); if (GameHost.Find("window/next") is GameObject n) NGUIHost.Click(n); }
+		Assert.True(Until(() => Seq == "MyRoom", 600), "not back in the room: " + Seq);
+		Assert.Equal(exp + 7, HeroData.userData.exp);
+		Assert.Equal(items + 1, ItemManager.getItemCount(1100));
+		Assert.True(FlagManager.Quest.IsClear(quest));
+		Assert.True(FlagManager.Quest.IsOpen(QuestData.getRowData("A0002")));
 		Assert.Empty(Host.Errors);
 	}
 }
