@@ -69,6 +69,12 @@ public static class Prefabs
 		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
 		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
 		["BoostMenuWindowManager"] = new[] { "ButtonDecide=OnDecide" },
+		["Pop_DungeonContinue"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
+		["Pop_DungeonContinueNoConfirm"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
+		["BattleBoostMenuManager3"] = new[] { ":BoostButtonManager3" },
+		["BoostButtonManager3"] = new[] { "BoostSword:Animator", "BoostArrow:Animator", "BoostMagic:Animator" }	// each weapon's count buttons 0-3 and its top count
+			.Concat(new[] { "BoostSword", "BoostArrow", "BoostMagic" }.SelectMany(w => new[] { "0", "1", "2", "3" }.Select(i => w + "/button_boost_Each/button" + i + ":BoostButtonController3")
+			.Append(w + "/button_boost_Each/text_top_num_ex:UILabel"))).ToArray(),
 		["emoticonPos"] = new[] { "emoticon_TopTL", "emoticon_TopTR", "emoticon_TopML", "emoticon_SideTL", "emoticon_SideTR", "emoticon_SideML" },
 		["ButtonItem"] = new[] { ":UIWidget" },	// a list row: its height is the widget's
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },

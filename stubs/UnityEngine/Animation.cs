@@ -13,6 +13,9 @@ namespace UnityEngine
         [NonSerialized] string m_state = "";
         [NonSerialized] float m_stateStart = Time.time;
         [NonSerialized] readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
+        // an integer parameter set to a new value moves the controller to that value's state on its next update (the next frame)
+        [NonSerialized] string m_next;
+        [NonSerialized] int m_nextFrame;
         float m_speed = 1f;
 
         public float speed { get => m_speed; set => m_speed = value; }
@@ -29,6 +32,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_state = stateName ?? "";
+            m_next = null;
             float nt = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             m_stateStart = Time.time - nt * StateLength;
         }
@@ -40,6 +44,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            if (m_next != null && Time.frameCount >= m_nextFrame) Play(m_next);
             float elapsed = Math.Max(0f, (Time.time - m_stateStart) * (m_speed <= 0f ? 0f : m_speed));
             return new AnimatorStateInfo(m_state, StateLength, elapsed / StateLength);
         }
@@ -47,7 +52,11 @@ namespace UnityEngine
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo("", 0f, 0f);
         public bool IsInTransition(int layerIndex) => false;
 
-        public void SetInteger(string name, int value) => m_params[name] = value;
+        public void SetInteger(string name, int value)
+        {
+            if (!(m_params.TryGetValue(name, out var old) && old is int i && i == value)) { m_next = name + "=" + value; m_nextFrame = Time.frameCount + 1; }
+            m_params[name] = value;
+        }
         public int GetInteger(string name) => m_params.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void SetFloat(string name, float value) => m_params[name] = value;
         public float GetFloat(string name) => m_params.TryGetValue(name, out var v) && v is float f ? f : 0f;

@@ -95,7 +95,7 @@ public class DungeonTests : IDisposable
 	}
 
 	/// <summary>The guide walks the drawn route (the panels under the finger) as the room's floor hands it on.</summary>
-	static void Walk(params int[] _xy)
+	internal static void Walk(params int[] _xy)
 	{
 		DungeonRoomFloorManager fm = Seq_Adventure.Instance.room_man.floor_man;
 		List<GameObject> route = new List<GameObject>();
@@ -106,7 +106,7 @@ public class DungeonTests : IDisposable
 	}
 
 	/// <summary>A popup wires its buttons when it starts: waits for that, then taps.</summary>
-	static void TapButton(string _path)
+	internal static void TapButton(string _path)
 	{
 		Assert.True(GameKit.Until(() => null != GameHost.Find(_path)?.GetComponent<UIButton>(), 60), "no button at " + _path);
 		GameKit.Tap(_path);

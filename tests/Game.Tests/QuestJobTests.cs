@@ -24,25 +24,58 @@ public class QuestJobTests : IDisposable
 		Assert.True(NGUIHost.Click(label.transform.parent.gameObject));
 	}
 
-	/// <summary>The room with its first talk over (its end opens the first quest), then the quest map as the bottom menu opens it.</summary>
+	/// <summary>
+	/// The first room's talk tapped through (its end opens the first quest), the tutorial's other steps done
+	/// (during them the bottom menu offers only the gacha), the room settled, then the quest map from the bottom menu.
+	/// </summary>
 	static void ToQuestMap()
 	{
 		ToRoom();
-		EventData.EventFinish(EventData.getEventData("A00001"));
-		main.Instance.ToQuestMap();
+		RoomJobTests.TalkThrough("MyRoom");
+		Assert.False(NGUIHost.CanTap(GameHost.Find("BottomMenu/questButton")));
+		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);
+		TutorialManager.Instance.AllFinishTutorial();
+		Assert.True(Until(() => Seq == "FinishTutorial", 300));
+		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 3000));
+		RoomJobTests.SettleRoom();
+		Tap("BottomMenu/questButton");
 		Assert.True(Until(() => Seq == "QuestMap" && FadeManager.Instance.IsFinish, 600));
 	}
 
-	/// <summary>The first quest chosen on the map and started (job 6's path).</summary>
-	static QuestData.Row StartFirstQuest()
+	/// <summary>A run of quest_id started as the quest map starts it, on a fixed random seed.</summary>
+	static void StartRun(string quest_id)
 	{
-		ToQuestMap();
-		Tap("typeButtons0/typeButton");
-		TapUntil("AreaItem(Clone)/button", () => GameHost.Find("QuestItem(Clone)/button") != null);
-		Tap("QuestItem(Clone)/button");
-		Tap("QuestSelect(Clone)/goButton");
-		Assert.True(Until(() => Seq == "Adventure" && Seq_Adventure.DungeonState == 1, 3000), "the dungeon did not start");
-		return QuestData.getRowData("A0001");
+		ToRoom();
+		Host.SetRandomSeed(1);
+		main.Instance.GotoTower(quest_id, true, false);
+		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
+	}
+
+	/// <summary>The guide is sent along a line of panels of the current room (x, y pairs) as the finger draws it.</summary>
+	static void Draw(params int[] _xy)
+	{
+		DungeonRoomFloorManager fm = Seq_Adventure.Instance.room_man.floor_man;
+		var route = new System.Collections.Generic.List<GameObject>();
+		for (int i = 0; i < _xy.Length; i += 2) route.Add(fm.go_panels_root.transform.Find(_xy[i + 1].ToString("d2") + "_" + _xy[i].ToString("d2")).gameObject);
+		Seq_Adventure.Instance.moveRoomFloor(route, fm);
+	}
+
+	static bool MenuOpen => !BoostMenuWindowManager.IsDecide && GameHost.Find("WindowBoostMenu") != null;
+
+	/// <summary>The fight's boost menu is open: its decide button attacks with the boost chosen (none by default).</summary>
+	static void Attack()
+	{
+		Assert.True(Until(() => MenuOpen, 3000), "no boost menu");
+		Host.Frame();	// its Start runs before a person can tap
+		Tap("WindowBoostMenu/win_man/ButtonDecide");
+	}
+
+	/// <summary>Attacks each turn the boost menu opens until done holds.</summary>
+	static void FightUntil(Func<bool> done, string what)
+	{
+		for (int i = 0; i < 20 && !done(); i++)
+			if (Until(() => done() || MenuOpen, 3000) && !done()) Attack();
+		Assert.True(done(), what);
 	}
 
 	[Fact]
@@ -77,21 +110,61 @@ public class QuestJobTests : IDisposable
 	}
 
 	[Fact]
+	public void Job08_Battle()
+	{
+		StartRun("A0002");
+		TowerData.heroState.swordCount = 5;	// swords picked up on the way
+		Draw(2, 5, 2, 4, 2, 3, 2, 2, 2, 1, 2, 0);	// four a step: a monster at 8, another at 16, the golem at the end (20)
+		Assert.True(Until(() => GameHost.Find("WindowBoostMenu") != null, 3000), "no fight");
+		EnemyData.Row first = EnemyData.getEnemyFromIndex(TowerData.heroState.encount_monster.monster);
+		Tap("BoostSword/button_boost_Each/button0");	// the sword's counts open; 5 swords chosen
+		TapUntil("BoostSword/button_boost_Each/button1", () => Seq_Adventure.Instance.selected_boost_count == 5);
+		Assert.Equal(BoostButtonController3.KIND.SWORD, Seq_Adventure.Instance.selected_kind);
+		Assert.Equal("剣を5個消費して小攻撃（相性OK！）", UnityEngine.Object.FindObjectOfType<BoostMenuWindowManager>().label_button.text);
+		Attack();
+		Assert.Equal("スライム", first.monster_name);	// weak against swords
+		Assert.True(Until(() => TowerData.heroState.exp == first.exp, 3000), "the slime was not beaten");
+		Assert.Equal(0, TowerData.heroState.swordCount);	// the boost spent the swords
+
+		FightUntil(() => TowerData.heroState.exp > first.exp, "the second monster was not beaten");	// plain attacks
+		HeroData.userData.guts = 10;	// worn out before the golem: its first blow takes the rest
+		Attack();
+		Tap("WindowDungeonContinue/Buttons/01_No", 3000);	// no gems spent to go on: the run is lost
+		Tap("WindowDungeonContinueNoConfirm/Buttons/02_Yes");
+		Assert.True(Until(() => GameHost.Find("YuusyaQuestFailure") is GameObject f && f.activeInHierarchy, 600), "no defeat screen");
+		Assert.Equal(0, HeroData.userData.guts);
+		Assert.False(FlagManager.Quest.IsClear(QuestData.getRowData("A0002")));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void Job09_QuestResultAndReturn()
 	{
-		QuestData.Row quest = StartFirstQuest();
-		int exp = HeroData.userData.exp, items = ItemManager.getItemCount(1100);
-		// what the run gained (its fights and treasure)
-		TowerData.heroState.exp = 7;
-		TowerData.heroState.treasure_list.Add(new ItemManager.ItemRow { item_id = 1100 });
-		main.Instance.returnTower(false, true);
-		Assert.True(Until(() => Seq == "QuestMap" && GameHost.Find("window/next") != null, 600), "no result: " + Seq);
-		for (int i = 0; i < 20 && Seq != "MyRoom"; i++) { Until(() => false, 60); if (GameHost.Find("window/next") is GameObject n) NGUIHost.Click(n); }
-		Assert.True(Until(() => Seq == "MyRoom", 600), "not back in the room: " + Seq);
-		Assert.Equal(exp + 7, HeroData.userData.exp);
-		Assert.Equal(items + 1, ItemManager.getItemCount(1100));
-		Assert.True(FlagManager.Quest.IsClear(quest));
-		Assert.True(FlagManager.Quest.IsOpen(QuestData.getRowData("A0002")));
-		Assert.Empty(Host.Errors);
+		StartRun("A0002");
+		int exp = HeroData.userData.exp, level = HeroData.userData.level, meat = ItemManager.getItemCount(1100);
+		Draw(2, 5, 2, 4, 2, 3, 2, 2, 2, 1, 2, 0);
+		FightUntil(() => Seq == "QuestMap", "the golem's defeat did not end the run");	// two monsters and the golem
+		int gained = TowerData.heroState.exp;
+		var treasure = TowerData.heroState.treasure_list.Select(t => t.item_id).ToList();
+		Assert.True(gained > 0 && treasure.Count > 0);
+		Assert.All(treasure, id => Assert.Equal(1100, id));	// the monsters' drops: meat
+		TapUntil("window/next", () => Seq == "MyRoom");	// the result pages: exp, level-up, items
+		Assert.True(HeroData.userData.level > level);
+		Assert.Equal(exp + gained, HeroData.userData.exp);
+		Assert.Equal(meat + treasure.Count, ItemManager.getItemCount(1100));
+		Assert.True(FlagManager.Quest.IsClear(QuestData.getRowData("A0002")));
+		Assert.True(FlagManager.Quest.IsOpen(QuestData.getRowData("A0003")));
+		Assert.Equal("", SaveDataManager.checkUnderAdventure());
+
+		// a run given up from the menu: the defeat screen, then the room; nothing cleared
+		main.Instance.GotoTower("A0001", true, false);
+		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000));
+		Tap("UnderHUDs/ButtonMenu");
+		DungeonTests.TapButton("WindowDungeonMenu/Contents/02_exit");
+		DungeonTests.TapButton("WindowDungeonExit/Contents/01/Buttons/01_return");
+		TapUntil("YuusyaQuestFailure", () => Seq == "MyRoom");
+		Assert.False(FlagManager.Quest.IsClear(QuestData.getRowData("A0001")));
+		Assert.Equal("", SaveDataManager.checkUnderAdventure());
+		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
 	}
 }

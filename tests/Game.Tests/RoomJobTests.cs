@@ -25,7 +25,7 @@ public class RoomJobTests : IDisposable
 	}
 
 	/// <summary>Taps the screen until the talk of the screen (MyRoom, KoARoom) has ended (its blocker is off); returns what was said.</summary>
-	static System.Collections.Generic.List<string> TalkThrough(string screen)
+	internal static System.Collections.Generic.List<string> TalkThrough(string screen)
 	{
 		var said = new System.Collections.Generic.List<string>();
 		Assert.True(Until(() => {
@@ -39,7 +39,7 @@ public class RoomJobTests : IDisposable
 	}
 
 	/// <summary>The room after entering: its talk, the server's news page and the day's login bonus, each closed.</summary>
-	static System.Collections.Generic.List<string> SettleRoom()
+	internal static System.Collections.Generic.List<string> SettleRoom()
 	{
 		var said = TalkThrough("MyRoom");
 		TapLabel("閉じる");	// the news page the server names (CheckNews), shown before the bonus
