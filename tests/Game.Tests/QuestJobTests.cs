@@ -167,4 +167,54 @@ public class QuestJobTests : IDisposable
 		Assert.Equal("", SaveDataManager.checkUnderAdventure());
 		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
 	}
+	/// <summary>Taps the screen until the dungeon's talk window has closed.</summary>
+	static void DungeonTalkThrough()
+	{
+		Assert.True(Until(() => GameHost.Find("WindowDungeonTalk") != null, 600), "no talk in the dungeon");
+		Assert.True(Until(() => { Host.Click(Vector2.zero); return GameHost.Find("WindowDungeonTalk") == null; }, 3000), "the dungeon talk did not end");
+	}
+
+	[Fact]
+	public void Job10_MemoryQuests()
+	{
+		RoomJobTests.ToRegisteredRoom();
+		RoomJobTests.SettleRoom();
+		QuestData.Row memory = QuestData.getRowData("E0001");
+		FlagManager.Quest.QuestClear(QuestData.getRowData("A0003"));	// the tutorial's last quest cleared: its result talk opens the first memory quest
+		EventData.EventFinish(EventData.getEventData("A00004"));
+		Tap("BottomMenu/questButton");
+		Tap("MemoryQuest/window/NextButton", 600);	// the map offers the memory quest first
+		Assert.True(Until(() => Seq == "MyRoom", 600));
+		Assert.Contains("[000000]なにかを思い出しそうだ……。", RoomJobTests.TalkThrough("MyRoom"));	// its talk, then the confirmation
+		int meat = HeroData.userData.meat_stamina;
+		Tap("MemoryQuestConfirm/window/NextButton", 600);
+		Assert.True(Until(() => Seq == "Adventure" && 1 == Seq_Adventure.DungeonState, 3000), "no memory dungeon: " + Seq);
+		Assert.Equal(meat - memory.use_meat, HeroData.userData.meat_stamina);
+		DungeonTalkThrough();	// the one met in the room talks
+		Assert.True(Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 300));
+		DungeonTests.Walk(2, 5, 3, 5, 3, 4, 3, 3, 3, 2, 3, 1, 3, 0, 2, 0, 2, -1);	// around them to the goal
+		Assert.True(Until(() => Seq == "MemoryQuestResult", 600), "no result: " + Seq);
+		Assert.True(Until(() => Seq == "MyRoom", 600));
+		Assert.True(FlagManager.Quest.IsClear(memory));
+		Assert.Equal("", QuestData.GetStartMemoryQuest());
+
+		// seen again from the KoA room's memories: the result goes back there
+		RoomJobTests.TalkThrough("MyRoom");
+		Tap("BottomMenu/koaButton", 600);
+		Assert.True(Until(() => Seq == "KoARoom", 300));
+		RoomJobTests.TalkThrough("KoARoom");
+		Tap("思い出/button", 1200);
+		RoomJobTests.TapLabel("最初の記憶");
+		Tap("RememberMemory/window/detail/GotoButton", 600);
+		Assert.True(Until(() => Seq == "Adventure" && 1 == Seq_Adventure.DungeonState, 3000), "no memory dungeon: " + Seq);
+		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.RememberMemoryNow));
+		DungeonTalkThrough();
+		Assert.True(Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 300));
+		DungeonTests.Walk(2, 5, 3, 5, 3, 4, 3, 3, 3, 2, 3, 1, 3, 0, 2, 0, 2, -1);
+		Assert.True(Until(() => Seq == "KoARoom", 1200), "not back in the KoA room: " + Seq);
+		RoomJobTests.TalkThrough("KoARoom");
+		Assert.True(Until(() => GameHost.Find("RememberMemory") != null, 600), "the memories did not reopen");	// the list reopens, the replay's mark is off
+		Assert.False(FlagManager.GetOtherFlag(OtherFlagList.RememberMemoryNow));
+		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+	}
 }

@@ -48,7 +48,7 @@ public class RoomJobTests : IDisposable
 	}
 
 	/// <summary>Taps the button whose label reads text (a list item made at run time).</summary>
-	static void TapLabel(string text)
+	internal static void TapLabel(string text)
 	{
 		UILabel label = null;
 		Assert.True(Until(() => (label = Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UILabel>())
