@@ -34,6 +34,7 @@ public static class GameHost
 		Host.SetPersistentDataPath(dataDir ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")));
 		// a new process: the system data is read again from this folder's PlayerPrefs
 		typeof(SystemSaveDataManager).GetField("system_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		TutorialManager.status = new TutorialManager.Status();	// and the tutorial's state from its save, not the last run's
 		if (port == 0)
 		{
 			Server = new GameServer.Server();

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static GameKit;
 
-// Jobs 6-11: quest map and start, dungeon run, battle, quest result, memory quests, bonus-room slot.
+// Jobs 6, 8, 9 and 10: quest map and start, battle, quest result and return, memory quests (job 7 is DungeonTests.Job07_DungeonRun).
 public class QuestJobTests : IDisposable
 {
 	public void Dispose() => GameHost.Stop();
@@ -14,14 +14,6 @@ public class QuestJobTests : IDisposable
 	{
 		for (int i = 0; i < 20 && !condition(); i++) { Tap(path); Until(condition, 30); }
 		Assert.True(condition(), "tapping " + path + " did not act");
-	}
-
-	/// <summary>Taps the button whose label reads text.</summary>
-	static void TapLabel(string text)
-	{
-		UILabel label = null;
-		Assert.True(Until(() => (label = UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == text && l.gameObject.activeInHierarchy)) != null, 300), "no button " + text);
-		Assert.True(NGUIHost.Click(label.transform.parent.gameObject));
 	}
 
 	/// <summary>
@@ -94,7 +86,7 @@ public class QuestJobTests : IDisposable
 		// too little meat: the warning is shown and declining keeps the quest unchosen
 		HeroData.userData.meat_stamina = 0;
 		Tap("QuestItem(Clone)/button");
-		TapLabel("やめとく");
+		RoomJobTests.TapLabel("やめとく");
 		var select = UnityEngine.Object.FindObjectOfType<QuestSelect>();
 		Until(() => false, 30);
 		Assert.Equal("", select.questTitle.text);
@@ -121,8 +113,8 @@ public class QuestJobTests : IDisposable
 		TapUntil("BoostSword/button_boost_Each/button1", () => Seq_Adventure.Instance.selected_boost_count == 5);
 		Assert.Equal(BoostButtonController3.KIND.SWORD, Seq_Adventure.Instance.selected_kind);
 		Assert.Equal("剣を5個消費して小攻撃（相性OK！）", UnityEngine.Object.FindObjectOfType<BoostMenuWindowManager>().label_button.text);
-		Attack();
 		Assert.Equal("スライム", first.monster_name);	// weak against swords
+		Attack();
 		Assert.True(Until(() => TowerData.heroState.exp == first.exp, 3000), "the slime was not beaten");
 		Assert.Equal(0, TowerData.heroState.swordCount);	// the boost spent the swords
 
@@ -167,6 +159,7 @@ public class QuestJobTests : IDisposable
 		Assert.Equal("", SaveDataManager.checkUnderAdventure());
 		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
 	}
+
 	/// <summary>Taps the screen until the dungeon's talk window has closed.</summary>
 	static void DungeonTalkThrough()
 	{
