@@ -26,9 +26,12 @@ public static class Prefabs
 		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Scroll/RememberMemoryItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
-		["Prefabs/Adventure/Chara/H002"] = "ModelEquipControllerHero",
+		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the master's and the hero's models carry their equipment
+		["Prefabs/Adventure/Chara/ModelNS002"] = "ModelEquipControllerHero",
+		["Prefabs/Adventure/Chara/H002"] = "ModelEquipControllerHero",	// the same models loaded by the chara's name (the result, the defeat screen)
 		["Prefabs/Adventure/Chara/H001"] = "ModelEquipControllerMaster",
 		["Prefabs/Adventure/Chara/"] = "Animator",
+		["Prefabs/Common/EquipIcon"] = "EquipIcon",
 		["Prefabs/Emoticon/emoticon0"] = "Animator",	// the sheet animations emoticon01, 02 (not emoticonPos)
 		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the teacher (H001) holds the phone
 		["Prefabs/UI_Scroll/PhoneSelectButtonItem"] = "ButtonItem",
@@ -72,6 +75,27 @@ public static class Prefabs
 		["Pop_AreaSelect"] = new[] { "typeButtons*5", "selectTF/upper", "selectTF/downner" },
 		["QuestSelect"] = new[] { "goButton=GoButton", "backButton=BackButton" },
 		["Pop_QuestResult"] = new[] { "resultPage:QuestResultEXP", "levelupPage:QuestResultLevelup", "itemPage:QuestResultItems", "commentPage:QuestResultComment", "window/next=NextPage" },
+		["Pop_GachaSystemMessage"] = new[] { "buttons1/singleButton/Label:UILabel", "buttons1/multiButton/Label:UILabel", "buttons1/longButton/Label:UILabel",
+			"buttons2/singleButton/Label:UILabel", "buttons2/multiButton/Label:UILabel", "buttons2/longButton/Label:UILabel" },
+		["Seq_GachaAnim"] = new[] { "capsules*6", "KoA_Root:GachaShadowController", "Master_Root:GachaShadowController", "KoA_Prefab:ModelEquipControllerHero",
+			"KoA_Prefab/Bone Pelvis", "KoA_Prefab/circleShadow", "Master_Prefab:ModelEquipControllerMaster", "Master_Prefab/Bone Pelvis", "Master_Prefab/circleShadow" },
+		["Seq_MedalTradeList"] = new[] { "totalBonus:MedalTrade_TotalBonus", "tradeList:MedalTrade_TradeList", "totalList:MedalTrade_TotalList" },
+		["EquipIcon"] = new[] { "button:BoxCollider" },
+		["EquipDetail"] = Enumerable.Range(0, 11).Select(i => $"buttons{i}/Label:UILabel").Prepend("buttons*11").ToArray(),
+		["ModelEquipControllerHero"] = new[] { "model:Animator" },
+		["ModelEquipControllerMaster"] = new[] { "model:Animator" },
+		["Seq_EquipBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
+			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
+			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab", "okButton=OkButton" },
+		["Seq_EquipLibrary"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
+			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
+			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab" },
+		["Seq_MonsterLibrary"] = new[] { "itemGrid#maxPerLine=5" },
+		["EquipSeriesListItem"] = new[] { "go_buttons3=OnClickEquip" },	// the OK state's button equips the set
+		["Seq_EquipSell"] = new[] { "sellButton=SellButton" },
+		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
+		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton" },
+		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
 		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
 			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Frame:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Mask:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
@@ -121,8 +145,8 @@ public static class Prefabs
 		Type type = TypeFor(path, name);
 		if (path.StartsWith("Texture/", StringComparison.OrdinalIgnoreCase)) return new Texture2D(1, 1) { name = name };
 		if (type == null && !path.StartsWith("Prefabs/", StringComparison.OrdinalIgnoreCase)) return Text(name);
-		bool row = path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase) && type != null && type != typeof(ScrollListLight);
-		return Host.BuildAsset(() => { var go = Build(name, type); if (row && go.GetComponent<UIWidget>() == null) go.AddComponent<UIWidget>(); if (path.StartsWith("Prefabs/Adventure/Chara/") && go.GetComponent<Animator>() == null) go.AddComponent<Animator>(); return go; });	// a list row's widget gives its height
+		if (!path.StartsWith("Prefabs/UI_Scroll/", StringComparison.OrdinalIgnoreCase)) return Host.BuildAsset(() => Build(name, type));
+		return Host.BuildAsset(() => { var go = Build(name, type); if (go.GetComponent<UIWidget>() == null) go.AddComponent<UIWidget>(); return go; });	// a list row: its widget gives the row height
 	}
 
 	/// <summary>The folder whose files are served as text resources by file name (the master data folder).</summary>
@@ -182,11 +206,24 @@ public static class Prefabs
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || f.GetValue(c) is UnityEngine.Object) continue;
 				Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 				if (ft == typeof(string)) { f.SetValue(c, f.GetValue(c) ?? ""); continue; }
+				if (ft.IsClass && ft.Assembly == Game && ft.IsDefined(typeof(SerializableAttribute)) && ft.GetConstructor(Type.EmptyTypes) != null)
+				{	// a serializable class field: Unity makes the instance; its Object fields are children of a child named after the field
+					object o = f.GetValue(c) ?? Activator.CreateInstance(ft);
+					foreach (var g in ft.GetFields(BindingFlags.Instance | BindingFlags.Public))
+						if (g.GetValue(o) == null && Placeholder(Child(go, f.Name), g.Name, g.FieldType, depth, prefabs) is object v) g.SetValue(o, v);
+					f.SetValue(c, o);
+					continue;
+				}
 				if (et == null)
 				{
-					string sub = ft.IsAbstract ? parts.FirstOrDefault(p => p.StartsWith(f.Name + ":")) : null;	// the concrete type of an abstract field
-					var v = Placeholder(go, f.Name, sub != null ? Find(sub.Substring(f.Name.Length + 1)) : ft, depth, prefabs);
+					string typed = !ft.IsAbstract ? null : parts.FirstOrDefault(p => p.StartsWith(f.Name + ":"));	// an abstract field: the part names its type
+					var v = Placeholder(go, f.Name, typed != null ? Find(typed.Substring(f.Name.Length + 1)) : ft, depth, prefabs);
 					if (v != null) f.SetValue(c, v);
+					continue;
+				}
+				if (f.GetValue(c) is Array sized && ft.IsArray && sized.Length > 0 && sized.GetValue(0) == null && typeof(UnityEngine.Object).IsAssignableFrom(et))
+				{	// an array the script sizes itself: the prefab fills its entries
+					for (int i = 0; i < sized.Length; i++) sized.SetValue(Placeholder(go, f.Name + i, et, depth, prefabs), i);
 					continue;
 				}
 				if (f.GetValue(c) != null) continue;
@@ -237,6 +274,7 @@ public static class Prefabs
 		if (ft.Name.StartsWith("Pop_") || ft.Name.StartsWith("Seq_"))	// a screen's parts refer to the screen they are on
 			for (Transform t = parent.transform; t != null; t = t.parent)
 				if (t.GetComponent(ft) is Component own) return own;
+		if (depth >= 2 && ft.Assembly == Game) return null;	// past the depth the factory fills: left unset, not half-made
 		var c = Child(parent, name).AddComponent(ft);
 		Fill(c, depth + 1);
 		return c;
@@ -261,6 +299,14 @@ public static class Prefabs
 
 	static void AddPart(Component c, string spec, Dictionary<string, GameObject> prefabs, int depth)
 	{
+		if (spec.Contains('#'))
+		{	// "child#field=value": an inspector value of the child's component
+			string[] a = spec.Split('#', '=');
+			foreach (Component k in Child(c.gameObject, a[0]).GetComponents<Component>())
+				if (k.GetType().GetField(a[1]) is FieldInfo f) f.SetValue(k, Convert.ChangeType(a[2], f.FieldType));
+				else if (k.GetType().GetProperty(a[1]) is PropertyInfo q) q.SetValue(k, Convert.ChangeType(a[2], q.PropertyType));
+			return;
+		}
 		string method = null, type = null;
 		bool hidden = spec.EndsWith("!");	// a part the code shows itself
 		spec = spec.TrimEnd('!');
