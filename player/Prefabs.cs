@@ -96,7 +96,7 @@ public static class Prefabs
 		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
 		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton" },
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
-		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
+		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Slot:SlotManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
 			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Frame:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Mask:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
 			"PanelTower/HUD/Panel_Near/BattleHUDs/GUTSGauge/guts:MeshRenderer",
@@ -106,6 +106,8 @@ public static class Prefabs
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countKey:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_A:UILabel",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_B:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_C:UILabel",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countHammer:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countGem:UILabel" },
+		["SlotManager"] = new[] { "go_camera_root:Camera", "go_camera_root:SlotCameraManager" }	// the slot's camera; each slot's monster and three reels
+			.Concat(new[] { "go_slot_prefab", "go_slot_prefab_2" }.SelectMany(s => new[] { "slotMonster", "center", "left", "right" }.Select(r => s + "/" + r + ":Animator"))).ToArray(),
 		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset" },
 		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
 			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },

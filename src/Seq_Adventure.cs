@@ -426,6 +426,7 @@ public class Seq_Adventure : SeqBase
 			if (!IsRandomDungeon) mini_map_man.Init(dungeon);
 		}
 		if (null != message_window) message_window.gameObject.SetActive(false);
+		if (null != SlotManager.Instance) SlotManager.Instance.Init();
 		ShowRoom();
 		yield return null;
 	}
@@ -510,6 +511,7 @@ public class Seq_Adventure : SeqBase
 		TowerData.getHeroState().canUserInput = false;
 		TeacherData.Combo = 0;
 		bool room_changed = false;
+		int slot_dir = 0;
 		for (int i = 1; i < _cells.Count && !is_finished; i++) {
 			int x = (int)_cells[i].x, y = (int)_cells[i].y;
 			DoorData door = GetDoorAt(x, y);
@@ -519,6 +521,7 @@ public class Seq_Adventure : SeqBase
 					yield break;
 				}
 				room_changed = PassDoor(door);
+				slot_dir = (door.position - 1) / 6 + 1;
 				if (!room_changed && null != message_window) message_window.PutMessage("扉が開かない");
 				break;
 			}
@@ -556,6 +559,7 @@ public class Seq_Adventure : SeqBase
 		TeacherData.LastCombo = TeacherData.Combo;
 		if (is_finished) yield break;
 		if (room_changed) {
+			if (IsRandomDungeon && null != SlotManager.Instance) yield return StartCoroutine(coSlot(slot_dir));
 			ShowRoom();
 			SaveDataManager.saveDungeonTemporary(IsRandomDungeon);
 			StartRoomEvent();
@@ -565,6 +569,23 @@ public class Seq_Adventure : SeqBase
 		TowerData.getHeroState().canUserInput = true;
 		is_moving = false;
 		UpdateTrace();
+	}
+
+	/// <summary>
+	/// A random room is entered through the slot (_dir: the wall the door was on, 1 up .. 4 left): three
+	/// matching reels make it that bonus room, its items all the reels' item (none for a miss, BO_HAZURE).
+	/// </summary>
+	IEnumerator coSlot(int _dir)
+	{
+		MapData.RoomKind[] reels = SlotManager.Instance.Lottery(current_quest_id);
+		SlotManager.Instance.StartSlot(_dir, reels);
+		while (!SlotManager.Instance.IsFinished) yield return null;
+		if (reels[0] != reels[1] || reels[1] != reels[2]) yield break;
+		CurrentRoom.room_kind = reels[0];
+		int id = (int)SlotManager.Instance.GetLottedItemId(0);
+		foreach (RoomFloorPanel p in CurrentRoom.floor_panels) {
+			if (0 != p.item.item_id) p.item = (0 == id) ? new RoomFloorItem() : new RoomFloorItem() { kind = ItemData.IdToKind(id), state = ItemData.IdToKind(id), item_id = id };
+		}
 	}
 
 	/// <summary>

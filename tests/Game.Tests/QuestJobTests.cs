@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static GameKit;
 
-// Jobs 6, 8, 9 and 10: quest map and start, battle, quest result and return, memory quests (job 7 is DungeonTests.Job07_DungeonRun).
+// Jobs 6, 8, 9, 10 and 11: quest map and start, battle, quest result and return, memory quests, the bonus-room slot (job 7 is DungeonTests.Job07_DungeonRun).
 public class QuestJobTests : IDisposable
 {
 	public void Dispose() => GameHost.Stop();
@@ -158,6 +158,29 @@ public class QuestJobTests : IDisposable
 		Assert.False(FlagManager.Quest.IsClear(QuestData.getRowData("A0001")));
 		Assert.Equal("", SaveDataManager.checkUnderAdventure());
 		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+	}
+
+	[Fact]
+	public void Job11_BonusRoomSlot()
+	{
+		ToRoom();
+		Host.SetRandomSeed(4);	// the first random room has a door on its bottom wall, a step away
+		main.Instance.GotoTower("A0002", true, false);
+		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
+		SlotManager.getSlot("A0002").failed = 0;	// the quest's slot table: every spin hits
+		DungeonTests.Walk(2, 5, 3, 5, 3, 6);	// through the door: the slot spins for the next room
+		Assert.True(SlotManager.Instance.IsFinished, "no spin");
+		MapData.RoomKind[] reels = SlotManager.Instance.lot_result;
+		Assert.True(reels[0] == reels[1] && reels[1] == reels[2], "a hit shows three matching reels");
+		Assert.Equal(new[] { 3, 3 }, TowerData.towerData.GetMonsterTypes("A0002"));	// bow monsters: the sword and the book weigh nothing
+		Assert.Contains(reels[0], new[] { MapData.RoomKind.BO_GUTS, MapData.RoomKind.BO_ORB, MapData.RoomKind.BO_BOW, MapData.RoomKind.BO_SHIELD, MapData.RoomKind.BO_HAZURE });
+		Seq_Adventure.RoomData room = Seq_Adventure.CurrentRoom;	// the room takes the result
+		Assert.Equal(reels[0], room.room_kind);
+		Assert.True(Seq_Adventure.Instance.IsBonusRoom());
+		var items = room.floor_panels.Where(p => 0 != p.item.item_id).Select(p => p.item.item_id).ToList();
+		Assert.NotEmpty(items);
+		Assert.All(items, id => Assert.Equal((int)SlotManager.Instance.GetLottedItemId(0), id));
+		Assert.Empty(Host.Errors);
 	}
 
 	/// <summary>Taps the screen until the dungeon's talk window has closed.</summary>
