@@ -19,9 +19,10 @@ public static class GameKit
 
 	public static void Type(string path, string text)
 	{
-		GameObject go = null;
-		Assert.True(Until(() => (go = GameHost.Find(path)) != null, 600), "no input at " + path);
+		Assert.True(Until(() => GameHost.Find(path) != null, 600), "no input at " + path);
 		Host.Frame();	// its screen's Start (which sets the validator) runs before a person can type
+		GameObject go = null;
+		Assert.True(Until(() => (go = GameHost.Find(path)) != null, 600), "no input at " + path);	// a window closing in that frame is gone
 		NGUIHost.Type(go.GetComponent<UIInput>(), text);
 	}
 
