@@ -24,9 +24,12 @@ public static class Prefabs
 		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Scroll/KoARoomButtonItem"] = "ButtonItem",
 		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Scroll/RememberMemoryItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
 		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the master's and the hero's models carry their equipment
 		["Prefabs/Adventure/Chara/ModelNS002"] = "ModelEquipControllerHero",
+		["Prefabs/Adventure/Chara/H002"] = "ModelEquipControllerHero",	// the same models loaded by the chara's name (the result, the defeat screen)
+		["Prefabs/Adventure/Chara/H001"] = "ModelEquipControllerMaster",
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/Common/EquipIcon"] = "EquipIcon",
 		["Prefabs/Emoticon/emoticon0"] = "Animator",	// the sheet animations emoticon01, 02 (not emoticonPos)
@@ -69,6 +72,9 @@ public static class Prefabs
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
+		["Pop_AreaSelect"] = new[] { "typeButtons*5", "selectTF/upper", "selectTF/downner" },
+		["QuestSelect"] = new[] { "goButton=GoButton", "backButton=BackButton" },
+		["Pop_QuestResult"] = new[] { "resultPage:QuestResultEXP", "levelupPage:QuestResultLevelup", "itemPage:QuestResultItems", "commentPage:QuestResultComment", "window/next=NextPage" },
 		["Pop_GachaSystemMessage"] = new[] { "buttons1/singleButton/Label:UILabel", "buttons1/multiButton/Label:UILabel", "buttons1/longButton/Label:UILabel",
 			"buttons2/singleButton/Label:UILabel", "buttons2/multiButton/Label:UILabel", "buttons2/longButton/Label:UILabel" },
 		["Seq_GachaAnim"] = new[] { "capsules*6", "KoA_Root:GachaShadowController", "Master_Root:GachaShadowController", "KoA_Prefab:ModelEquipControllerHero",
@@ -90,7 +96,7 @@ public static class Prefabs
 		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
 		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton" },
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
-		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
+		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Slot:SlotManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
 			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Frame:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Mask:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
 			"PanelTower/HUD/Panel_Near/BattleHUDs/GUTSGauge/guts:MeshRenderer",
@@ -100,6 +106,8 @@ public static class Prefabs
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_countKey:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_A:UILabel",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_B:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countKey_C:UILabel",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countHammer:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countGem:UILabel" },
+		["SlotManager"] = new[] { "go_camera_root:Camera", "go_camera_root:SlotCameraManager" }	// the slot's camera; each slot's monster and three reels
+			.Concat(new[] { "go_slot_prefab", "go_slot_prefab_2" }.SelectMany(s => new[] { "slotMonster", "center", "left", "right" }.Select(r => s + "/" + r + ":Animator"))).ToArray(),
 		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset" },
 		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
 			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
@@ -110,6 +118,15 @@ public static class Prefabs
 		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
 		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
 		["BoostMenuWindowManager"] = new[] { "ButtonDecide=OnDecide" },
+		["Pop_MemoryQuest"] = new[] { "window/NextButton=NextButton" },
+		["Pop_MemoryQuestConfirm"] = new[] { "window/NextButton=NextButton" },
+		["Pop_RememberMemory"] = new[] { "window/detail/GotoButton=GotoQuest" },
+		["Pop_DungeonContinue"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
+		["Pop_DungeonContinueNoConfirm"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
+		["BattleBoostMenuManager3"] = new[] { ":BoostButtonManager3" },
+		["BoostButtonManager3"] = new[] { "BoostSword:Animator", "BoostArrow:Animator", "BoostMagic:Animator" }	// each weapon's count buttons 0-3 and its top count
+			.Concat(new[] { "BoostSword", "BoostArrow", "BoostMagic" }.SelectMany(w => new[] { "0", "1", "2", "3" }.Select(i => w + "/button_boost_Each/button" + i + ":BoostButtonController3")
+			.Append(w + "/button_boost_Each/text_top_num_ex:UILabel"))).ToArray(),
 		["emoticonPos"] = new[] { "emoticon_TopTL", "emoticon_TopTR", "emoticon_TopML", "emoticon_SideTL", "emoticon_SideTR", "emoticon_SideML" },
 		["ButtonItem"] = new[] { ":UIWidget" },	// a list row: its height is the widget's
 		["main"] = new[] { "topStatusPrefab:TopStatus", "bottomMenuPrefab:BottomMenu", "menuBGPrefab:MenuBackGround" },
@@ -213,11 +230,12 @@ public static class Prefabs
 				}
 				if (f.GetValue(c) != null) continue;
 				string count = parts.FirstOrDefault(p => p.StartsWith(f.Name + "*"));
-				int n = et != typeof(GameObject) && !Placeable(et) && Blank(et) == null ? 0 : count != null ? int.Parse(count.Substring(f.Name.Length + 1)) : 4;
+				bool plain = et.IsClass && et.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(et) && et.GetConstructor(Type.EmptyTypes) != null;
+				int n = et != typeof(GameObject) && !plain && !Placeable(et) && Blank(et) == null ? 0 : count != null ? int.Parse(count.Substring(f.Name.Length + 1)) : 4;
 				var list = (IList)(ft.IsArray ? Array.CreateInstance(et, n) : Activator.CreateInstance(ft));
 				for (int i = 0; i < n; i++)
 				{
-					var v = Placeholder(go, f.Name + i, et, depth, prefabs);
+					var v = plain ? Plain(Child(go, f.Name + i), et, depth, prefabs) : Placeholder(go, f.Name + i, et, depth, prefabs);
 					if (ft.IsArray) list[i] = v; else list.Add(v);
 				}
 				f.SetValue(c, list);
@@ -230,6 +248,15 @@ public static class Prefabs
 				if (member == "parent") ((GameObject)target).transform.parent = Child(go, value).transform;
 				else target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
 			}
+	}
+
+	/// <summary>An entry of a [Serializable] class list: its Object fields filled with placeholders under holder.</summary>
+	static object Plain(GameObject holder, Type t, int depth, Dictionary<string, GameObject> prefabs)
+	{
+		object v = Activator.CreateInstance(t);
+		foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(v, Placeholder(holder, f.Name, f.FieldType, depth, prefabs));
+		return v;
 	}
 
 	static object Placeholder(GameObject parent, string name, Type ft, int depth, Dictionary<string, GameObject> prefabs)

@@ -26,7 +26,7 @@ public class RoomJobTests : IDisposable
 	}
 
 	/// <summary>Taps the screen until the talk of the screen (MyRoom, KoARoom) has ended (its blocker is off); returns what was said.</summary>
-	static System.Collections.Generic.List<string> TalkThrough(string screen)
+	internal static System.Collections.Generic.List<string> TalkThrough(string screen)
 	{
 		var said = new System.Collections.Generic.List<string>();
 		Assert.True(Until(() => {
@@ -40,7 +40,7 @@ public class RoomJobTests : IDisposable
 	}
 
 	/// <summary>The room after entering: its talk, the server's news page and the day's login bonus, each closed.</summary>
-	static System.Collections.Generic.List<string> SettleRoom()
+	internal static System.Collections.Generic.List<string> SettleRoom()
 	{
 		var said = TalkThrough("MyRoom");
 		TapLabel("閉じる");	// the news page the server names (CheckNews), shown before the bonus
@@ -49,7 +49,7 @@ public class RoomJobTests : IDisposable
 	}
 
 	/// <summary>Taps the button whose label reads text (a list item made at run time).</summary>
-	static void TapLabel(string text)
+	internal static void TapLabel(string text)
 	{
 		UILabel label = null;
 		Assert.True(Until(() => (label = Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UILabel>())
