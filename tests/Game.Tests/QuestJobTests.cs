@@ -17,19 +17,13 @@ public class QuestJobTests : IDisposable
 	}
 
 	/// <summary>
-	/// The first room's talk tapped through (its end opens the first quest), the tutorial's other steps done
-	/// (during them the bottom menu offers only the gacha), the room settled, then the quest map from the bottom menu.
+	/// The first room's talk tapped through (its end opens the first quest), then the quest map from the bottom menu:
+	/// the tutorial's quests come first, and its menu offers only the quest button.
 	/// </summary>
 	static void ToQuestMap()
 	{
 		ToRoom();
 		RoomJobTests.TalkThrough("MyRoom");
-		Assert.False(NGUIHost.CanTap(GameHost.Find("BottomMenu/questButton")));
-		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);
-		TutorialManager.Instance.AllFinishTutorial();
-		Assert.True(Until(() => Seq == "FinishTutorial", 300));
-		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 3000));
-		RoomJobTests.SettleRoom();
 		Tap("BottomMenu/questButton");
 		Assert.True(Until(() => Seq == "QuestMap" && FadeManager.Instance.IsFinish, 600));
 	}
