@@ -74,7 +74,7 @@ public class ServiceJobTests : IDisposable
 			Assert.Equal(round, GameHost.Server.State.LastEnding?.Round);
 		Assert.Equal(1, SystemSaveDataManager.SystemData.select_new_game);
 		Assert.Equal(0, SystemSaveDataManager.SystemData.ending_comm_pending);
-		// (the ending's tower scenes lack their fields in the master data: quests A9001-A9006 and A0004, so no check of Host.Errors here)
+		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
