@@ -114,7 +114,7 @@ public class Seq_PresentBox : SeqBase {
 			PresentData data = buttonData.Find(delegate(PresentData _data){ return _data.box_id == response[i].id;});
 			if( data==null ){
 				buttonData.Add( new PresentData(response[i], true) );
-				GameLog.AddLog( GameLogType.AddPresentBoxItem, response[i].item_mst_id, response[i].item_count );
+				GameLog.AddLog( GameLogType.AddPresentBoxItem, response[i].item_mst_id, response[i].item_count, string.Empty );
 			}else{
 				int listIndex = buttonData.IndexOf(data);
 				buttonData.Insert( listIndex, new PresentData(response[i], false) );
@@ -233,7 +233,7 @@ public class Seq_PresentBox : SeqBase {
 				data.received_date = System.DateTime.Now.ToString();
 				ItemManager.ItemRow addItemRow = ItemManager.addItem( data.item_id, data.count );
 
-				GameLog.AddLog(GameLogType.GetPresentBoxItem, data.item_id, data.count);
+				GameLog.AddLog(GameLogType.GetPresentBoxItem, data.item_id, data.count, string.Empty);
 				ItemData.ITEM_KIND kind = ItemData.IdToKind(data.item_id);
 				if ( kind == ItemData.ITEM_KIND.EQ_WEAPON 
 					|| kind == ItemData.ITEM_KIND.EQ_ARMOR 
@@ -362,7 +362,7 @@ public class Seq_PresentBox : SeqBase {
 								item.received_date = System.DateTime.Now.ToString();
 								ItemManager.ItemRow addItemRow = ItemManager.addItem( item.item_id, item.count );
 
-								GameLog.AddLog(GameLogType.GetPresentBoxItem, item.item_id, item.count);
+								GameLog.AddLog(GameLogType.GetPresentBoxItem, item.item_id, item.count, string.Empty);
 								ItemData.ITEM_KIND kind = ItemData.IdToKind(item.item_id);
 								if ( kind == ItemData.ITEM_KIND.EQ_WEAPON 
 									|| kind == ItemData.ITEM_KIND.EQ_ARMOR 

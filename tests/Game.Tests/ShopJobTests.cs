@@ -141,6 +141,7 @@ public class ShopJobTests : IDisposable
 		Assert.True(NGUIHost.Click(row.button.button.gameObject));	// 受信
 		Assert.True(Until(() => ItemManager.getItemCount(7000) == 1), "not received");
 		lock (GameHost.Server.State) Assert.Equal(1401, u.Presents.Single().ItemId);
+		Assert.Contains(GameLog.GetLog(), l => l.EndsWith("プレゼントBOXからアイテム取得[ID=7000  1個]"));
 		Assert.Empty(Host.Errors);
 	}
 
