@@ -8,20 +8,18 @@ using UnityEngine;
 
 public static class GameHost
 {
-	/// <summary>The boot scene's managers, each on its own object under RootMain (those not in the build are skipped).</summary>
-	public static readonly string[] Managers = {
-		"SequenceManager", "SoundUtil", "FadeManager", "WarningManager", "NwManager", "NwCommCheck", "AssetBundleManager",
-		"MasterDataLoader", "BgmDataLoaderManager", "SeDataLoader", "CardDataLoaderManager", "MonsterDataLoaderManager",
-		"BattleFieldDataLoaderManager", "TowerFieldDataLoaderManager", "PaymentManager", "PushNotifyManager",
-		"PartyTrackManager", "CameraManager", "BuyGemManager", "BuyGemRecoveryManager", "TutorialManager", "ItemData",
+	/// <summary>The boot scene's managers, each on its own object under RootMain (WarningManager and TutorialManager are plain classes that make their own Instance).</summary>
+	public static readonly Type[] Managers = {
+		typeof(SequenceManager), typeof(SoundUtil), typeof(FadeManager), typeof(NwManager), typeof(NwCommCheck), typeof(AssetBundleManager),
+		typeof(MasterDataLoader), typeof(BgmDataLoaderManager), typeof(SeDataLoader), typeof(CardDataLoaderManager), typeof(MonsterDataLoaderManager),
+		typeof(BattleFieldDataLoaderManager), typeof(TowerFieldDataLoaderManager), typeof(PaymentManager), typeof(PushNotifyManager),
+		typeof(PartyTrackManager), typeof(CameraManager), typeof(BuyGemManager), typeof(BuyGemRecoveryManager), typeof(ItemData),
 	};
 
 	/// <summary>The in-process game-server stand-in (null when the player uses a running one).</summary>
 	public static GameServer.Server Server { get; private set; }
 	public static int Port { get; private set; }
 	public static GameObject Root { get; private set; }
-	/// <summary>Manager names not in the build (their components were not added).</summary>
-	public static readonly List<string> Missing = new();
 
 	/// <summary>
 	/// Resets the engine, points the persistent path at dataDir (a fresh temp folder when null), starts the
@@ -125,7 +123,6 @@ public static class GameHost
 	/// <summary>The boot scene: built inactive, then activated so every Awake runs before the first Start.</summary>
 	static void BuildScene()
 	{
-		Missing.Clear();
 		Root = new GameObject("RootMain");
 		Root.SetActive(false);
 		GameObject cam = Add(Root, "UI Root (2D)/Camera");
@@ -138,16 +135,9 @@ public static class GameHost
 		failure.SetActive(false);
 		Add(Root, "CameraDialog").AddComponent<Camera>();
 		Add(Root, "3Dobject/Opening");
-		foreach (string name in Managers)
-		{
-			Type t = typeof(NwConfig).Assembly.GetType(name);
-			if (t == null) Missing.Add(name);
-			if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) continue;	// a plain class makes its own Instance
-			Prefabs.Fill(Add(Root, name).AddComponent(t), 0);
-		}
-		Type main = Prefabs.Find("main");
-		if (main == null) Missing.Add("main");
-		else Prefabs.Fill(Root.AddComponent(main), 0);
+		foreach (Type t in Managers)
+			Prefabs.Fill(Add(Root, t.Name).AddComponent(t), 0);
+		Prefabs.Fill(Root.AddComponent<main>(), 0);
 		// the billing plug-in hands a paid purchase to PaymentManager, with the user id the game gave as its payload
 		Message.PurchaseManager.onPaid = (id, data, sig) => PaymentManager.Instance.Start_android(id, data, sig, SystemSaveDataManager.SystemData.user_id.ToString("d"));
 		Root.SetActive(true);

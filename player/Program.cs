@@ -15,7 +15,6 @@ public static class Program
 	{
 		GameHost.Boot(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), args.Length > 0 ? int.Parse(args[0]) : 0);
 		Console.WriteLine($"player: server 127.0.0.1:{GameHost.Port}, data {Application.persistentDataPath}");
-		if (GameHost.Missing.Count > 0) Console.WriteLine("player: not in the build: " + string.Join(", ", GameHost.Missing));
 		Console.WriteLine(Help);
 
 		var lines = new BlockingCollection<string>();
