@@ -26,14 +26,13 @@ public static class Prefabs
 		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Scroll/RememberMemoryItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",
-		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the master's and the hero's models carry their equipment
+		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the master's and the hero's models carry their equipment (the teacher, H001, holds the phone)
 		["Prefabs/Adventure/Chara/ModelNS002"] = "ModelEquipControllerHero",
 		["Prefabs/Adventure/Chara/H002"] = "ModelEquipControllerHero",	// the same models loaded by the chara's name (the result, the defeat screen)
 		["Prefabs/Adventure/Chara/H001"] = "ModelEquipControllerMaster",
 		["Prefabs/Adventure/Chara/"] = "Animator",
 		["Prefabs/Common/EquipIcon"] = "EquipIcon",
 		["Prefabs/Emoticon/emoticon0"] = "Animator",	// the sheet animations emoticon01, 02 (not emoticonPos)
-		["Prefabs/Adventure/Chara/ModelNS001"] = "ModelEquipControllerMaster",	// the teacher (H001) holds the phone
 		["Prefabs/UI_Scroll/PhoneSelectButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Popup/RoomScriptDebugButton"] = "Pop_MyRoom_TalkDebug",
 	};
