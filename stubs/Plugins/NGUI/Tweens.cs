@@ -345,7 +345,8 @@ public class TweenScale : UITweener
     }
 }
 
-public class TweenWidth : UITweener
+/// <summary>What TweenWidth and TweenHeight share: an int size of the object's widget.</summary>
+public abstract class TweenWidgetSize : UITweener
 {
     public int from = 100;
     public int to = 100;
@@ -361,60 +362,42 @@ public class TweenWidth : UITweener
         }
     }
 
-    public int value
+    public abstract int value { get; set; }
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        value = Mathf.RoundToInt(from * (1f - factor) + to * factor);
+    }
+
+    protected static T Begin<T>(UIWidget widget, float duration, int from, int to) where T : TweenWidgetSize
+    {
+        T comp = Begin<T>(widget.gameObject, duration);
+        comp.from = from;
+        comp.to = to;
+        if (duration <= 0f) comp.ApplyEndNow();
+        return comp;
+    }
+}
+
+public class TweenWidth : TweenWidgetSize
+{
+    public override int value
     {
         get { return cachedWidget != null ? cachedWidget.width : 0; }
         set { if (cachedWidget != null) cachedWidget.width = value; }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
-    {
-        value = Mathf.RoundToInt(from * (1f - factor) + to * factor);
-    }
-
-    public static TweenWidth Begin(UIWidget widget, float duration, int width)
-    {
-        TweenWidth comp = Begin<TweenWidth>(widget.gameObject, duration);
-        comp.from = widget.width;
-        comp.to = width;
-        if (duration <= 0f) comp.ApplyEndNow();
-        return comp;
-    }
+    public static TweenWidth Begin(UIWidget widget, float duration, int width) => Begin<TweenWidth>(widget, duration, widget.width, width);
 }
 
-public class TweenHeight : UITweener
+public class TweenHeight : TweenWidgetSize
 {
-    public int from = 100;
-    public int to = 100;
-
-    UIWidget mWidget;
-
-    public UIWidget cachedWidget
-    {
-        get
-        {
-            if (mWidget == null) mWidget = GetComponent<UIWidget>();
-            return mWidget;
-        }
-    }
-
-    public int value
+    public override int value
     {
         get { return cachedWidget != null ? cachedWidget.height : 0; }
         set { if (cachedWidget != null) cachedWidget.height = value; }
     }
 
-    protected override void OnUpdate(float factor, bool isFinished)
-    {
-        value = Mathf.RoundToInt(from * (1f - factor) + to * factor);
-    }
-
-    public static TweenHeight Begin(UIWidget widget, float duration, int height)
-    {
-        TweenHeight comp = Begin<TweenHeight>(widget.gameObject, duration);
-        comp.from = widget.height;
-        comp.to = height;
-        if (duration <= 0f) comp.ApplyEndNow();
-        return comp;
-    }
+    public static TweenHeight Begin(UIWidget widget, float duration, int height) => Begin<TweenHeight>(widget, duration, widget.height, height);
 }
+
