@@ -146,15 +146,13 @@ public static class GameHost
 	/// <summary>The newest (top-most) active object of the scene named nameOrPath (or whose path ends with it), preferring one a tap can reach.</summary>
 	public static GameObject Find(string nameOrPath)
 	{
-		GameObject found = null;
-		foreach (GameObject go in Host.SceneObjects().Reverse())
-		{
-			if (!go.activeInHierarchy || !EndsWith(go.transform, nameOrPath.Trim('/').Split('/'))) continue;
-			if (NGUIHost.CanTap(go)) return go;
-			found ??= go;
-		}
-		return found;
+		List<GameObject> all = FindAll(nameOrPath);
+		return all.LastOrDefault(NGUIHost.CanTap) ?? all.LastOrDefault();
 	}
+
+	/// <summary>The active objects of the scene named nameOrPath (or whose path ends with it), oldest first.</summary>
+	public static List<GameObject> FindAll(string nameOrPath) =>
+		Host.SceneObjects().Where(go => go.activeInHierarchy && EndsWith(go.transform, nameOrPath.Trim('/').Split('/'))).ToList();
 
 	static bool EndsWith(Transform t, string[] parts)
 	{

@@ -505,7 +505,7 @@ public class Server
 		}
 		else if (kind == "gacha_top")
 			body = string.Concat(Gachas.Select(g =>
-				$"<p><a href=\"{Uri.EscapeDataString($"{g.Id}&{g.Name}&{g.MaxPull}&{g.UseItemId}&{g.Gem}&{g.Medal}")}\">{g.Name}</a></p>"));
+				$"<p><a href=\"unity:{Uri.EscapeDataString($"{g.Id}&{g.Name}&{g.MaxPull}&{g.UseItemId}&{g.Gem}&{g.Medal}")}\">{g.Name}</a></p>"));
 		else body = $"<h1>{WebUtility.HtmlEncode(kind)}</h1>";
 		return $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"></head><body>{body}</body></html>";
 	}

@@ -82,24 +82,6 @@ namespace UnityEngine
         /// <summary>All GameObjects of the scene (not destroyed, not assets), in creation order.</summary>
         public static GameObject[] SceneObjects() => new List<GameObject>(Engine.SceneObjects()).ToArray();
 
-        /// <summary>The scene as indented text: one line per object with its active flag and component types.</summary>
-        public static string DescribeScene()
-        {
-            var sb = new System.Text.StringBuilder();
-            foreach (var go in Engine.SceneObjects())
-                if (ReferenceEquals(go.transform.m_parent, null)) Describe(go.transform, 0, sb);
-            return sb.ToString();
-        }
-
-        static void Describe(Transform t, int depth, System.Text.StringBuilder sb)
-        {
-            var go = t.gameObject;
-            sb.Append(' ', depth * 2).Append(go.name).Append(go.activeSelf ? "" : " (inactive)").Append(" [");
-            for (int i = 1; i < go.m_components.Count; i++) sb.Append(i > 1 ? ", " : "").Append(go.m_components[i].GetType().Name);
-            sb.Append(']').AppendLine();
-            foreach (var c in t.m_children) Describe(c, depth + 1, sb);
-        }
-
         // ---- environment ----
 
         /// <summary>Sets Application.persistentDataPath (created if missing) and reloads PlayerPrefs from it.</summary>

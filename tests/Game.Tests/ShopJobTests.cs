@@ -49,8 +49,7 @@ public class ShopJobTests : IDisposable
 		Assert.True(Until(() => (web = UnityEngine.Object.FindObjectOfType<WebViewObject>())?.url != null), Seq);
 		Assert.NotEmpty(NwManager.Instance.GetCmd<NwCmdGachaGetBoxList>().boxList);
 		// the page the web view shows links each gacha; a tap on the first (gems) sends its link to the game
-		string page = new System.Net.Http.HttpClient().GetStringAsync(web.url).Result;
-		web.CallFromJS(System.Text.RegularExpressions.Regex.Match(page, "href=\"([^\"]*)\"").Groups[1].Value);
+		web.Follow(web.links[0].target);
 		Tap("buttons2/singleButton");
 		Assert.True(Until(() => Seq == "GachaAnim"), Seq);
 		Assert.True(Until(() => Seq == "GachaResult", 3000), Seq);

@@ -1,5 +1,9 @@
-// Stand-in for the unity-webview plug-in: WebViewObject (no browser; keeps the url, margins, visibility and scripts it is given).
+// Stand-in for the unity-webview plug-in: WebViewObject (no browser; keeps the url, margins, visibility and scripts it is given,
+// and the links of the page it loaded, which a tap on the page follows).
+using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
@@ -28,10 +32,33 @@ public class WebViewObject : MonoBehaviour
         initialized = true;
     }
 
+    /// <summary>The links of the page loaded last: each one's text and its target (href, or the message of an onclick's Unity.call).</summary>
+    public readonly List<(string text, string target)> links = new List<(string text, string target)>();
+
+    static readonly System.Net.Http.HttpClient s_http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
     public void LoadURL(string url)
     {
         this.url = url;
         loadedUrls.Add(url);
+        links.Clear();
+        string html;
+        try { html = url.StartsWith("file://") ? System.IO.File.ReadAllText(url.Substring(7)) : s_http.GetStringAsync(url).Result; }
+        catch (Exception) { return; }	// no page: nothing to follow
+        foreach (Match m in Regex.Matches(html, @"<a\s([^>]*)>(.*?)</a>", RegexOptions.Singleline))
+        {
+            Match call = Regex.Match(m.Groups[1].Value, @"onclick=""Unity\.call\('([^']*)'\)""");
+            Match href = Regex.Match(m.Groups[1].Value, @"href=""([^""]*)""");
+            string target = call.Success ? "unity:" + call.Groups[1].Value : href.Success ? WebUtility.HtmlDecode(href.Groups[1].Value) : null;
+            if (target != null) links.Add((WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]*>", "")), target));
+        }
+    }
+
+    /// <summary>A tap on a link of the page: a "unity:" link sends its message to the game, any other loads its page.</summary>
+    public void Follow(string target)
+    {
+        if (target.StartsWith("unity:")) CallFromJS(target.Substring(6));
+        else if (!target.StartsWith("#") && !target.StartsWith("javascript:")) LoadURL(url != null && Uri.TryCreate(new Uri(url), target, out Uri to) ? to.ToString() : target);
     }
 
     public void EvaluateJS(string js)
