@@ -24,9 +24,10 @@ public static class GameHost
 	/// <summary>
 	/// Resets the engine, points the persistent path at dataDir (a fresh temp folder when null), starts the
 	/// server stand-in on a free port (or uses the one on port, kept if it is the in-process one), points NwConfig at it, registers the prefab
-	/// factory and builds the boot scene. Run frames (Host.Frame) to start the game.
+	/// factory and builds the boot scene. Run frames (Host.Frame) to start the game. clientVersion: the oldest client the started server
+	/// accepts (0: its own default).
 	/// </summary>
-	public static void Boot(string dataDir = null, int port = 0)
+	public static void Boot(string dataDir = null, int port = 0, int clientVersion = 0)
 	{
 		if (Server != null && Server.Port == port) Host.Reset();	// a restart against the same in-process server
 		else Stop();
@@ -35,6 +36,7 @@ public static class GameHost
 		if (port == 0)
 		{
 			Server = new GameServer.Server();
+			if (clientVersion > 0) Server.ClientVersion = clientVersion;
 			port = GameServer.Server.FreePort();
 			Server.Start(port);
 		}

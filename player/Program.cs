@@ -1,5 +1,6 @@
 // The player: boots the game (GameHost), runs 30 frames a second and takes the touch screen's part from typed lines.
-//   dotnet run --project player [-- PORT]   (no PORT: the game-server stand-in runs in-process)
+//   dotnet run --project player [-- [--client-version N] PORT]   (no PORT: the game-server stand-in runs in-process, requiring
+//   client version N or newer when given)
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -13,7 +14,11 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
-		GameHost.Boot(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), args.Length > 0 ? int.Parse(args[0]) : 0);
+		var rest = args.ToList();
+		int at = rest.IndexOf("--client-version");
+		int version = at >= 0 ? int.Parse(rest[at + 1]) : 0;
+		if (at >= 0) rest.RemoveRange(at, 2);
+		GameHost.Boot(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), rest.Count > 0 ? int.Parse(rest[0]) : 0, version);
 		Console.WriteLine($"player: server 127.0.0.1:{GameHost.Port}, data {Application.persistentDataPath}");
 		Console.WriteLine(Help);
 

@@ -3,13 +3,18 @@ namespace GameServer;
 
 public static class Program
 {
-	// dotnet run --project stubs/GameServer -- PORT [DATA_DIR]
+	// dotnet run --project stubs/GameServer -- [--client-version N] PORT [DATA_DIR]
 	public static void Main(string[] args)
 	{
-		int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
-		var server = new Server(args.Length > 1 ? args[1] : null);
+		var rest = args.ToList();
+		int at = rest.IndexOf("--client-version");
+		int version = at >= 0 ? int.Parse(rest[at + 1]) : 0;
+		if (at >= 0) rest.RemoveRange(at, 2);
+		int port = rest.Count > 0 ? int.Parse(rest[0]) : 8080;
+		var server = new Server(rest.Count > 1 ? rest[1] : null);
+		if (version > 0) server.ClientVersion = version;
 		server.Start(port);
-		Console.WriteLine($"game server stand-in on http://127.0.0.1:{port}/ (master data: {server.DataDir})");
+		Console.WriteLine($"game server stand-in on http://127.0.0.1:{port}/ (master data: {server.DataDir}, client version {server.ClientVersion} or newer)");
 		Thread.Sleep(Timeout.Infinite);
 	}
 }

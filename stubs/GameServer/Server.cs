@@ -21,8 +21,8 @@ public class Server
 	const string Rj256Iv = "Vt5nM0xR3cW8yJ2kP7hL4bZ9sD1fG6qE";
 	const string FixedHashKey = "H2sK9vQ4mX7pL1cT";
 	static readonly string[] FixedKeyApis = { "Entry", "GetVersions", "TransferTransfer" };
-	/// <summary>The oldest client version accepted, also answered as the released one.</summary>
-	public const int ClientVersion = 10032;
+	/// <summary>The oldest client version accepted, also answered as the released one (start option --client-version).</summary>
+	public int ClientVersion = 10032;
 
 	// Fixed catalogue data. Item ids in ItemData's ranges: 1100 meat, 1200 gem meat, 1401 gem, 1600 equipment box,
 	// 7000 gacha ticket; the gacha box holds the equipment (10000-49999) of the master data.
@@ -398,6 +398,7 @@ public class Server
 	}
 
 	// Once a day the next of the seven days' bonuses goes to the present box (status 1); after day 7 a new round starts.
+	// Each day's mark as EquipIcon.ShowItem reads it: 0 received, 1 today's, 2 to come.
 	object LoginBonus(Req r)
 	{
 		User u = r.U;
@@ -410,7 +411,7 @@ public class Server
 			Give(u, item, count, $"ログインボーナス {u.BonusDay}日目");
 			status = 1;
 		}
-		return D(status, u.BonusRound, L(LoginBonuses.Select((b, i) => D(i < u.BonusDay ? 1 : 0, b.ItemId, b.Count))));
+		return D(status, u.BonusRound, L(LoginBonuses.Select((b, i) => D(i < u.BonusDay - 1 ? 0 : i == u.BonusDay - 1 ? 1 : 2, b.ItemId, b.Count))));
 	}
 
 	static string NewsUrl(Req r, int id) => id.ToString();	// the page's parameter: WebViewManager.GetUrl(INFORMATION, it) opens /web/information/{id}

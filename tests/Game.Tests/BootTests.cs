@@ -22,7 +22,7 @@ public class BootTests : IDisposable
 		Assert.True(NGUIHost.Click(GameHost.Find("Title/go_root/TapArea")));
 		Assert.True(Until(() => GameHost.Find("NameEntry/okButton") != null));
 		Assert.Equal("BootSequence", SequenceManager.Instance.CurPrefabName);
-		Assert.Equal(GameServer.Server.ClientVersion, NwConfig.releaced_client_ver);
+		Assert.Equal(GameHost.Server.ClientVersion, NwConfig.releaced_client_ver);
 		Assert.False(main.dataManager.is_load_error);
 		Assert.Equal("木の剣", ItemData.getRowData(10001).item_name);
 		Assert.Equal(1, QuestData.getRowData("A0001").area_id);

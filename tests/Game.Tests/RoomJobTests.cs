@@ -7,11 +7,7 @@ using static GameKit;
 // Jobs 2, 3, 4, 5, 22 and 29 of JOBS.md (job 1 is BootTests.Job01_BootAndTitle), as the player does them (GameHost).
 public class RoomJobTests : IDisposable
 {
-	public void Dispose()
-	{
-		GameHost.Stop();
-		GcmEvents.m_regid = "";
-	}
+	public void Dispose() => GameHost.Stop();
 
 	/// <summary>A new player through the tutorial's end: FinishTutorial registers (Entry, Login, MakeUserData) and returns to the room.</summary>
 	internal static GameServer.User ToRegisteredRoom(string name = "ユウシャ")
@@ -134,6 +130,7 @@ public class RoomJobTests : IDisposable
 		}
 		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_Present));
 		Assert.Equal(1, NwManager.Instance.GetCmd<NwCmdLoginBonus>().status);
+		Assert.Equal(new[] { 1, 2, 2, 2, 2, 2, 2 }, NwManager.Instance.GetCmd<NwCmdLoginBonus>().bonusList.Select(b => b.status));	// today's, then those to come (EquipIcon.ShowItem)
 
 		Tap("BottomMenu/settingButton");
 		Assert.True(Until(() => Seq == "Setting", 300));
@@ -166,10 +163,9 @@ public class RoomJobTests : IDisposable
 	[Fact]
 	public void Job22_OptionsSettingsHelpWebPages()
 	{
-		GcmEvents.m_regid = "reg-22";	// the push plug-in has registered the device (the tutorial's end must not wait for its push)
 		GameServer.User user = ToRegisteredRoom();
 		SettleRoom();
-		Assert.True(Until(() => { lock (GameHost.Server.State) return user.PushEnabled == 1 && user.RegistrationId == "reg-22"; }, 300));	// sent after the login bonus
+		Assert.True(Until(() => { lock (GameHost.Server.State) return user.PushEnabled == 1 && user.RegistrationId == GcmEvents.m_regid; }, 300));	// the plug-in's id, sent after the login bonus
 		Tap("BottomMenu/settingButton");
 		Tap("オプション/button");
 		Assert.True(Until(() => Seq == "Option", 300));

@@ -37,6 +37,22 @@ public class ServiceJobTests : IDisposable
 		Assert.True(done(), "the room talk did not end");
 	}
 
+	/// <summary>A run of the quest as the quest map starts it: up from the start to the goal door of its one-room map, then its result pages until done.</summary>
+	static void ClearAtGoal(string quest_id, Func<bool> done)
+	{
+		main.Instance.GotoTower(quest_id, true, false);
+		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && Seq_Adventure.Instance.room_man.floor_man.DoTrace, 3000), "the dungeon did not start");
+		DungeonTests.Walk(2, 5, 2, 4, 2, 3, 2, 2, 2, 1, 2, 0, 2, -1);
+		for (int i = 0; i < 20 && !done(); i++)
+			if (Until(() => done() || GameHost.Find("window/next") != null, 600) && !done())
+			{
+				Host.Frame();	// the page's Start runs before a person can tap
+				NGUIHost.Click(GameHost.Find("window/next"));
+				Until(done, 30);
+			}
+		Assert.True(done(), "the result of " + quest_id + " did not end: " + Seq);
+	}
+
 	static T[] All<T>() where T : Component => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
 
 	[Fact]
@@ -64,11 +80,19 @@ public class ServiceJobTests : IDisposable
 		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")));
 		Assert.False(NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")));
 		Tap("BottomMenu/gachaButton");
-		Assert.True(Until(() => Seq == "GachaMenu" && NwManager.Instance.GetCmd<NwCmdGachaGetBoxList>().boxList.Count > 0, 600), "no gacha: " + Seq);
+		WebViewObject web = null;
+		Assert.True(Until(() => (web = UnityEngine.Object.FindObjectOfType<WebViewObject>())?.url != null, 600), "no gacha: " + Seq);
+		// a new player holds a gacha ticket (its first items): the ticket gacha's link, its ticket button, the draw ends the step
+		string page = new System.Net.Http.HttpClient().GetStringAsync(web.url).Result;
+		web.CallFromJS(Regex.Matches(page, "href=\"([^\"]*)\"")[1].Groups[1].Value);
+		Tap("buttons2/longButton");
+		Assert.True(Until(() => Seq == "GachaResult", 3000), "no draw: " + Seq);
+		Assert.Equal(TutorialManager.SEQUENCE.DO_EQUIP, TutorialManager.GetSequence);
+		Assert.Equal(0, ItemManager.getItemCount(7000));
 		Assert.Empty(Host.Errors);
+
 		int round = SystemSaveDataManager.SystemData.game_round;
-		main.Instance.ToEnding(false);	// what clearing the last quest (A2208) does
-		Assert.True(Until(() => Seq == "Ending", 600));
+		ClearAtGoal("A2208", () => Seq == "Ending");	// the last quest's clear plays the ending
 		Assert.True(Until(() => Seq == "Title", 30000), "the ending did not end: " + Seq);
 		lock (GameHost.Server.State)
 			Assert.Equal(round, GameHost.Server.State.LastEnding?.Round);
@@ -194,7 +218,10 @@ public class ServiceJobTests : IDisposable
 	{
 		const string store = "https://play.google.com/store/apps/details?id=";
 		ToRoomAfterTutorial();
-		main.Instance.ShowReviewWindow();	// what clearing event A03046 (the ending) does
+		FlagManager.Quest.QuestClear(QuestData.getRowData("A0003"));	// the tutorial's last quest opens A0304
+		ClearAtGoal("A0304", () => Seq == "MyRoom");
+		TalkThrough(() => GameHost.Find("WindowWriteReview/okButton") != null);	// its room talk (event A03046, the provisional ending) ends in the review prompt
+		Assert.True(FlagManager.Quest.IsOpen(QuestData.getRowData("A2208")));
 		Tap("WindowWriteReview/okButton");
 		Assert.StartsWith(store, Assert.Single(Host.OpenedUrls));
 		Assert.Contains("レビューのお礼", ItemManager.getPresentTitles());
@@ -203,17 +230,12 @@ public class ServiceJobTests : IDisposable
 		Assert.Empty(Host.Errors);
 		GameHost.Stop();
 
-		NwConfig.client_ver = GameServer.Server.ClientVersion - 1;	// an installed app older than the server accepts
-		try
-		{
-			GameHost.Boot();
-			Tap("SystemMessageL_Help/buttons1");
-			Tap("Title/go_root/TapArea", 300);
-			Tap("WindowWarning/button_confirm");
-			Assert.StartsWith(store, Assert.Single(Host.OpenedUrls));
-			Assert.True(Host.QuitRequested);
-		}
-		finally { NwConfig.client_ver = GameServer.Server.ClientVersion; }
+		GameHost.Boot(null, 0, NwConfig.client_ver + 1);	// a server requiring a newer app than the one installed
+		Tap("SystemMessageL_Help/buttons1");
+		Tap("Title/go_root/TapArea", 300);
+		Tap("WindowWarning/button_confirm");
+		Assert.StartsWith(store, Assert.Single(Host.OpenedUrls));
+		Assert.True(Host.QuitRequested);
 	}
 
 	[Fact]
