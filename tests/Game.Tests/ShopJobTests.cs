@@ -135,11 +135,12 @@ public class ShopJobTests : IDisposable
 		((Seq_Room)SequenceManager.Instance.CurSeq).PresentButton();	// the room's present button
 		Assert.True(Until(() => Seq == "PresentBox"), Seq);
 		string ticket = ItemData.getRowData(7000).item_name;
+		int tickets = ItemManager.getItemCount(7000);	// a new player's own one
 		PresentListItem row = null;
 		Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<PresentListItem>().FirstOrDefault(r => r.itemNameLabel.text == ticket)) != null), "not listed");
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PresentListItem>().Length);
 		Assert.True(NGUIHost.Click(row.button.button.gameObject));	// 受信
-		Assert.True(Until(() => ItemManager.getItemCount(7000) == 1), "not received");
+		Assert.True(Until(() => ItemManager.getItemCount(7000) == tickets + 1), "not received");
 		lock (GameHost.Server.State) Assert.Equal(1401, u.Presents.Single().ItemId);
 		Assert.Contains(GameLog.GetLog(), l => l.EndsWith("プレゼントBOXからアイテム取得[ID=7000  1個]"));
 		Assert.Empty(Host.Errors);
