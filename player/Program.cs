@@ -1,5 +1,6 @@
 // The player: boots the game (GameHost), runs 30 frames a second and takes the touch screen's part from typed lines.
-//   dotnet run --project player [-- [--debug] [PORT]]   (no PORT: the game-server stand-in runs in-process; --debug: the debug build)
+//   dotnet run --project player [-- [--debug] [--client-version N] [PORT]]   (no PORT: the game-server stand-in runs in-process,
+//   requiring client version N or newer when given; --debug: the debug build)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -16,8 +17,9 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		NwConfig.is_debug_mode = args.Contains("--debug");	// the build setting: the debug build shows the debug menus
-		string port = args.FirstOrDefault(a => !a.StartsWith("--"));
-		GameHost.Boot(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), port != null ? int.Parse(port) : 0);
+		int at = Array.IndexOf(args, "--client-version");
+		string port = args.Where((a, i) => !a.StartsWith("--") && i != at + 1).FirstOrDefault();
+		GameHost.Boot(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), port != null ? int.Parse(port) : 0, at >= 0 ? int.Parse(args[at + 1]) : 0);
 		Console.WriteLine($"player: server 127.0.0.1:{GameHost.Port}, data {Application.persistentDataPath}" + (NwConfig.is_debug_mode ? ", debug build" : ""));
 		Console.WriteLine(Help);
 
