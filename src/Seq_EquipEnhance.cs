@@ -131,7 +131,7 @@ public class Seq_EquipEnhance : SeqBase
 				{
 					icon.Init(TouchIcon, null, false);
 				}
-				icon.ShowQuestion(-1);
+				icon.ShowQuestion(-1, true);
 			}
 		}
 

@@ -244,11 +244,11 @@ public class Seq_PresentBox : SeqBase {
 						// Equipment is logged only when the added row exists and its rarity is R
 						// or higher.
 						if( ItemData.Row.Rarity.R <= rowData.GetRarity() ){
-							GameLog.AddLog(GameLogType.AddEquipItem, data.item_id, data.count);
+							GameLog.AddLog(GameLogType.AddEquipItem, data.item_id, data.count, string.Empty);
 						}
 					}
 				} else {
-					GameLog.AddLog( GameLogType.AddItemBoxItem, data.item_id, data.count);    // 装備以外はSRを基準にして設定する
+					GameLog.AddLog( GameLogType.AddItemBoxItem, data.item_id, data.count, string.Empty);    // 装備以外はSRを基準にして設定する
 				}
 				// A negative result_gem means the server sent no gem total, so the local gem count
 				// is left as it is.
@@ -371,11 +371,11 @@ public class Seq_PresentBox : SeqBase {
 									if( addItemRow != null ) {
 										ItemData.Row rowData = addItemRow.getItemData();
 										if( ItemData.Row.Rarity.R <= rowData.GetRarity() ){
-											GameLog.AddLog(GameLogType.AddEquipItem, item.item_id, item.count);
+											GameLog.AddLog(GameLogType.AddEquipItem, item.item_id, item.count, string.Empty);
 										}
 									}	
 								} else {
-									GameLog.AddLog( GameLogType.AddItemBoxItem, item.item_id, item.count);    // 装備以外はSRを基準にして設定する
+									GameLog.AddLog( GameLogType.AddItemBoxItem, item.item_id, item.count, string.Empty);    // 装備以外はSRを基準にして設定する
 								}
 							}
 							if( 0 <= cmd.result_gem ){ HeroData.setGem(cmd.result_gem); }

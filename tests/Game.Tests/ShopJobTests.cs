@@ -142,6 +142,7 @@ public class ShopJobTests : IDisposable
 		Assert.True(Until(() => ItemManager.getItemCount(7000) == 1), "not received");
 		lock (GameHost.Server.State) Assert.Equal(1401, u.Presents.Single().ItemId);
 		Assert.Contains(GameLog.GetLog(), l => l.EndsWith("プレゼントBOXからアイテム取得[ID=7000  1個]"));
+		Assert.Contains(GameLog.GetLog(), l => l.EndsWith("アイテムBOXにアイテム追加[ID=7000  1個]"));
 		Assert.Empty(Host.Errors);
 	}
 
@@ -225,6 +226,7 @@ public class ShopJobTests : IDisposable
 		Tap("EquipDetail(Clone)/buttons8");	// 強化する
 		Seq_EquipEnhance enhance = null;
 		Assert.True(Until(() => (enhance = SequenceManager.Instance.CurSeq as Seq_EquipEnhance) != null && enhance.haveOrbLabel.text != ""), Seq);
+		Host.Frames(30);	// a person taps once the screen has run a while
 		Assert.True(NGUIHost.Click(enhance.itemGrid.GetComponentInChildren<EquipIcon>().button.gameObject));	// an empty material slot
 		TapIcon(material);
 		Tap("EquipBox/okButton");
