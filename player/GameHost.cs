@@ -35,6 +35,7 @@ public static class GameHost
 		if (port == 0)
 		{
 			Server = new GameServer.Server();
+			Server.IsPaidReceipt = Message.PurchaseManager.IsPaid;	// the server asks the billing stand-in which receipts it made paid
 			port = GameServer.Server.FreePort();
 			Server.Start(port);
 		}

@@ -100,6 +100,10 @@ public class NwManager : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		// 保存済みのユーザーID を最初から持つ (ログイン前に送るコマンド: 起動時の購入の再送など)
+		user_id = SystemSaveDataManager.SystemData.user_id;
+		user_id2 = SystemSaveDataManager.SystemData.user_id2;
+		user_id3 = SystemSaveDataManager.SystemData.user_id3;
 		// コマンドの Start (URL の設定) を先に済ませ、GetCmd 直後に ExecCmd できるようにする
 		foreach (string name in url_table.Keys) {
 			Type type = Type.GetType(name);

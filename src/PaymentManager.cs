@@ -163,8 +163,9 @@ public class PaymentManager : MonoBehaviour
 	void AddGem( int result_gem_count )
 	{
 		// Overwrites the balance rather than adding to it, so result_gem_count is taken as the
-		// user's total.
-		HeroData.userData.gem = result_gem_count;
+		// user's total. At the boot's recovery no hero is loaded yet: the boot takes the total from
+		// the server later (Seq_Boot.SyncServerData).
+		if( HeroData.userData != null ) HeroData.userData.gem = result_gem_count;
 	}
 	
 	

@@ -367,12 +367,15 @@ public class Server
 		return D(0, L(drawn), u.Gem, Val(u, "i_m_id:l"), Val(u, "i_u_id:l"), Val(u, "i_exp:l"), Val(u, "i_flag:l"));
 	}
 
-	// Gems only for a receipt (iOS receipt or Android signed data) of a known product; a receipt counts once.
+	/// <summary>Whether the store made this receipt of a paid purchase (the billing stand-in's, wired by the host); unset, none is paid.</summary>
+	public Func<string, bool> IsPaidReceipt;
+
+	// Gems only for a receipt (iOS receipt or Android signed data) the store made paid, of a known product; a receipt counts once.
 	object PurchaseBuyGem(Req r)
 	{
 		string receipt = r.Str("receipt") + r.Str("signed_data");
 		object[] product = GemProducts.FirstOrDefault(p => (string)p[5] == r.Str("product_id"));
-		if (receipt == "" || product == null) return D(r.U.Gem, 1);
+		if (receipt == "" || product == null || IsPaidReceipt?.Invoke(receipt) != true) return D(r.U.Gem, 1);
 		if (r.U.Receipts.Add(receipt)) r.U.Gem += (int)product[3];
 		return D(r.U.Gem, 0);
 	}

@@ -1,5 +1,7 @@
-// Stand-in for the app store billing plug-in: no store here, so every purchase comes back unpaid.
+// Stand-in for the app store billing plug-in: no store here, so every purchase comes back unpaid; only a test's own call
+// makes one paid, and the receipts of those are kept, as a store keeps its records, for the server stand-in to check.
 using System;
+using System.Collections.Generic;
 
 namespace Message
 {
@@ -35,11 +37,22 @@ namespace Message
 		/// <summary>Where the store hands a paid purchase's receipt (product id, signed data, signature): the game's receiver, wired by the host.</summary>
 		public static Action<string, string, string> onPaid;
 
+		// the signed data of the purchases made paid here
+		static readonly HashSet<string> paid_receipts = new HashSet<string>();
+
+		/// <summary>Whether this store made the receipt (signed data) of a paid purchase: the server stand-in asks, wired by the host.</summary>
+		public static bool IsPaid(string receipt)
+		{
+			lock (paid_receipts) return paid_receipts.Contains(receipt);
+		}
+
 		public void Purchase(string productId)
 		{
 			int result = next_purchase_paid ? 0 : 1;
 			next_purchase_paid = false;
-			if (result == 0 && onPaid != null) onPaid(productId, "{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid() + "\"}", "");
+			string signedData = "{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid() + "\"}";
+			if (result == 0) lock (paid_receipts) paid_receipts.Add(signedData);
+			if (result == 0 && onPaid != null) onPaid(productId, signedData, "");
 			if (onPurchaseFinish != null) onPurchaseFinish(result);
 		}
 

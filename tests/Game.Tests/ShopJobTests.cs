@@ -99,6 +99,16 @@ public class ShopJobTests : IDisposable
 		Assert.Empty(Host.Errors);
 	}
 
+	/// <summary>In the gem shop: ジェム100個, then 購入する; the billing stand-in set paid or not first (a test's own call).</summary>
+	static void BuyGem100(bool paid)
+	{
+		ItemShopItem row = null;
+		Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<ItemShopItem>().FirstOrDefault(r => r.itemNameLabel.text == "ジェム100個")) != null), "no gem shop");
+		Message.PurchaseManager.TestSetNextPurchasePaid(paid);
+		Assert.True(NGUIHost.Click(row.button.button.gameObject));
+		Tap("SystemMessageL_Money/buttons0");	// 購入する
+	}
+
 	[Fact]
 	public void Job17_BuyingGems()
 	{
@@ -111,10 +121,7 @@ public class ShopJobTests : IDisposable
 		Tap("SystemMessageL_Money/buttons0");	// too few gems: 購入する opens the gem shop
 		for (int paid = 0; paid < 2; paid++)
 		{
-			Assert.True(Until(() => (row = UnityEngine.Object.FindObjectsOfType<ItemShopItem>().FirstOrDefault(r => r.itemNameLabel.text == "ジェム100個")) != null), "no gem shop");
-			Message.PurchaseManager.TestSetNextPurchasePaid(paid == 1);
-			Assert.True(NGUIHost.Click(row.button.button.gameObject));
-			Tap("SystemMessageL_Money/buttons0");	// 購入する
+			BuyGem100(paid == 1);
 			Pop_SystemMessage window = null;
 			Assert.True(Until(() => (window = SequenceManager.Instance.CurPopup as Pop_SystemMessage) != null && window.titleLabel.text != "" && !window.titleLabel.text.Contains("円")), "no answer");
 			Assert.Equal(paid == 1 ? "ありがとう" : "購入不可", window.titleLabel.text);
@@ -122,6 +129,21 @@ public class ShopJobTests : IDisposable
 			Assert.True(Until(() => HeroData.userData.gem == paid * 100, 600), "gems " + HeroData.userData.gem);
 			lock (GameHost.Server.State) Assert.Equal(paid * 100, u.Gem);
 		}
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void PurchaseWhoseAnswerWasLostIsRecoveredAtBoot_AHandWrittenRecordGetsNothing()
+	{
+		var u = ToRoomWithGems(0);
+		SystemSaveDataManager.SavePurchaseInfo("gem_500", "", "{\"productId\":\"gem_500\",\"orderId\":\"by-hand\"}", "", 500, 500);	// as the game writes a record
+		Pop_ItemShop.PopupShopPage(true);	// the gacha menu's gem button
+		BuyGem100(true);
+		Assert.True(Until(() => NwManager.Instance.GetCmd<NwCmdPurchaseBuyGem>().IsConnecting()), "not sent");
+		Restart();	// the app ends before the server's answer is read; the boot sends the waiting records again
+		lock (GameHost.Server.State) Assert.Equal(100, u.Gem);
+		Assert.Equal(100, HeroData.userData.gem);
+		Assert.Empty(SystemSaveDataManager.LoadPurchaseInfoList().info_list);
 		Assert.Empty(Host.Errors);
 	}
 
