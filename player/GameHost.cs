@@ -37,6 +37,7 @@ public static class GameHost
 		{
 			Server = new GameServer.Server();
 			if (clientVersion > 0) Server.ClientVersion = clientVersion;
+			Server.IsPaidReceipt = Message.PurchaseManager.IsPaid;	// the server asks the billing stand-in which receipts it made paid
 			port = GameServer.Server.FreePort();
 			Server.Start(port);
 		}

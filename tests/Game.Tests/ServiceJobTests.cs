@@ -83,8 +83,7 @@ public class ServiceJobTests : IDisposable
 		WebViewObject web = null;
 		Assert.True(Until(() => (web = UnityEngine.Object.FindObjectOfType<WebViewObject>())?.url != null, 600), "no gacha: " + Seq);
 		// a new player holds a gacha ticket (its first items): the ticket gacha's link, its ticket button, the draw ends the step
-		string page = new System.Net.Http.HttpClient().GetStringAsync(web.url).Result;
-		web.CallFromJS(Regex.Matches(page, "href=\"([^\"]*)\"")[1].Groups[1].Value);
+		web.Follow(web.links[1].target);
 		Tap("buttons2/longButton");
 		Assert.True(Until(() => Seq == "GachaResult", 3000), "no draw: " + Seq);
 		Assert.Equal(TutorialManager.SEQUENCE.DO_EQUIP, TutorialManager.GetSequence);
