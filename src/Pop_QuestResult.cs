@@ -239,13 +239,13 @@ public class Pop_QuestResult : SeqPopup
                     // logged.
                     if ( ( int ) itemData.GetRarity() >= 3 )
                     {
-                        GameLog.AddLog( GameLogType.AddEquipItem, y.item_id, 1 );
+                        GameLog.AddLog( GameLogType.AddEquipItem, y.item_id, 1, string.Empty );
                     }
                 }
             }
             else
             {
-                GameLog.AddLog( GameLogType.AddItemBoxItem, y.item_id, 1 );
+                GameLog.AddLog( GameLogType.AddItemBoxItem, y.item_id, 1, string.Empty );
             }
         }
         FlagManager.Quest.ItemGetFlag( parent.nowQuest, ItemManager.getNewItemList().ToArray() );
