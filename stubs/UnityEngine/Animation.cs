@@ -18,16 +18,7 @@ namespace UnityEngine
         [NonSerialized] int m_nextFrame;
         float m_speed = 1f;
 
-        public float speed { get => m_speed; set => m_speed = value; }
-        public bool applyRootMotion { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public int layerCount => 1;
-
-        // the state last played (stand-in only)
-        public string currentStateName => m_state;
-
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
@@ -37,11 +28,6 @@ namespace UnityEngine
             m_stateStart = Time.time - nt * StateLength;
         }
 
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateNameHash.ToString(), layer, normalizedTime);
-
-        public void CrossFade(string stateName, float transitionDuration) => Play(stateName);
-        public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer);
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (m_next != null && Time.frameCount >= m_nextFrame) Play(m_next);
@@ -49,24 +35,11 @@ namespace UnityEngine
             return new AnimatorStateInfo(m_state, StateLength, elapsed / StateLength);
         }
 
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo("", 0f, 0f);
-        public bool IsInTransition(int layerIndex) => false;
-
         public void SetInteger(string name, int value)
         {
             if (!(m_params.TryGetValue(name, out var old) && old is int i && i == value)) { m_next = name + "=" + value; m_nextFrame = Time.frameCount + 1; }
             m_params[name] = value;
         }
-        public int GetInteger(string name) => m_params.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetFloat(string name, float value) => m_params[name] = value;
-        public float GetFloat(string name) => m_params.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetBool(string name, bool value) => m_params[name] = value;
-        public bool GetBool(string name) => m_params.TryGetValue(name, out var v) && v is bool b && b;
-        public void SetTrigger(string name) => m_params[name] = true;
-        public void ResetTrigger(string name) => m_params.Remove(name);
-
-        public void Rebind() { }
-        public void Update(float deltaTime) { }
 
         public static int StringToHash(string name)
         {
@@ -79,8 +52,6 @@ namespace UnityEngine
             return unchecked((int)~crc);
         }
     }
-
-    public class RuntimeAnimatorController : Object { }
 
     public struct AnimatorStateInfo
     {
@@ -97,33 +68,13 @@ namespace UnityEngine
 
         public float length => m_length;
         public float normalizedTime => m_normalizedTime;
-        public float speed => 1f;
-        public bool loop => false;
         public int nameHash => Animator.StringToHash("Base Layer." + m_name);
-        public int fullPathHash => nameHash;
-        public int shortNameHash => Animator.StringToHash(m_name);
-        public int tagHash => 0;
-        public bool IsName(string name) => name == m_name || name == "Base Layer." + m_name;
-        public bool IsTag(string tag) => false;
     }
 
     // legacy Animation component: nothing ever plays
     public class Animation : Behaviour
     {
         public bool isPlaying => false;
-        public bool playAutomatically { get; set; } = true;
-        public bool Play() => false;
-        public bool Play(string animation) => false;
-        public void Stop() { }
-        public void Stop(string name) { }
-        public bool IsPlaying(string name) => false;
-        public void CrossFade(string animation) { }
-    }
-
-    public class AnimationClip : Object
-    {
-        public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
     }
 
     public partial class Component

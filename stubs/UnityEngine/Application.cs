@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Application, RuntimePlatform, NetworkReachability, SystemLanguage.
+// Stand-in for the Unity engine (UnityEngine): Application, RuntimePlatform, NetworkReachability.
 using System;
 using System.IO;
 
@@ -11,21 +11,9 @@ namespace UnityEngine
         internal static NetworkReachability s_reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => s_platform == RuntimePlatform.Android || s_platform == RuntimePlatform.IPhonePlayer;
         public static RuntimePlatform platform => s_platform;
         public static NetworkReachability internetReachability => s_reachability;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string version => "1.0";
-        public static string unityVersion => "5.x-standin";
-        public static string bundleIdentifier => "com.standin.game";
-        public static string identifier => bundleIdentifier;
-        public static string productName => "game";
-        public static string companyName => "standin";
-        public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), "unity-standin-cache");
 
         internal static string s_streamingAssetsPath;
 
@@ -59,8 +47,6 @@ namespace UnityEngine
         public static void OpenURL(string url) => Host.OpenedUrls.Add(url);
 
         public static void Quit() => Host.QuitRequested = true;
-
-        public static void ExternalCall(string functionName, params object[] args) { }
     }
 
     public enum RuntimePlatform
@@ -81,12 +67,5 @@ namespace UnityEngine
         NotReachable = 0,
         ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2,
-    }
-
-    public enum SystemLanguage
-    {
-        English = 10,
-        Japanese = 22,
-        Unknown = 42,
     }
 }

@@ -42,9 +42,6 @@ namespace UnityEngine
         }
 
         public static AssetBundle CreateFromMemoryImmediate(byte[] binary) => FromBytes(binary, "memory");
-        public static AssetBundle LoadFromMemory(byte[] binary) => FromBytes(binary, "memory");
-        public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? FromBytes(File.ReadAllBytes(path), path) : null;
-        public static AssetBundle LoadFromFile(string path) => CreateFromFile(path);
 
         // entry matching name: full path or file name, with or without extension, case-insensitive
         string FindEntry(string name)
@@ -64,8 +61,6 @@ namespace UnityEngine
         }
 
         public bool Contains(string name) => FindEntry(name) != null;
-
-        public Object mainAsset => null;
 
         public Object Load(string name) => Load(name, typeof(Object));
 
@@ -91,8 +86,6 @@ namespace UnityEngine
             if (o != null) m_loaded[(key, made)] = o;
             return o;
         }
-
-        public T Load<T>(string name) where T : Object => Load(name, typeof(T)) as T;
 
         Object Make(string key, Type type)
         {
@@ -121,21 +114,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Object LoadAsset(string name) => Load(name, typeof(Object));
-        public Object LoadAsset(string name, Type type) => Load(name, type);
-        public T LoadAsset<T>(string name) where T : Object => Load<T>(name);
-
-        public AssetBundleRequest LoadAsync(string name, Type type) => new AssetBundleRequest { m_asset = Load(name, type) };
-        public AssetBundleRequest LoadAssetAsync(string name) => LoadAsync(name, typeof(Object));
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) => LoadAsync(name, type);
-        public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAsync(name, typeof(T));
-
-        public Object[] LoadAll() => m_entries.Keys.Select(k => Load(k)).Where(o => o != null).ToArray();
-        public Object[] LoadAllAssets() => LoadAll();
-
-        public string[] GetAllAssetNames() => m_unloaded ? new string[0] : m_entries.Keys.Select(k => k.ToLowerInvariant()).ToArray();
-        public string[] AllAssetNames() => GetAllAssetNames();
-
         // Unload(true) also destroys the assets loaded from it
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -147,12 +125,5 @@ namespace UnityEngine
         }
 
         internal override void OnDestroyAsset() => Unload(false);
-    }
-
-    public class AssetBundleRequest : AsyncOperation
-    {
-        internal Object m_asset;
-        public Object asset => m_asset;
-        public Object[] allAssets => m_asset == null ? new Object[0] : new[] { m_asset };
     }
 }

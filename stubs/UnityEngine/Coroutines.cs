@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): coroutines, yield instructions, Invoke and SendMessage dispatch.
+// Stand-in for the Unity engine (UnityEngine): coroutines, yield instructions and SendMessage dispatch.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,37 +16,10 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_isDone = true;
         public bool isDone => m_isDone;
-        public float progress => m_isDone ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -115,7 +88,7 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction))
+                if (y is IEnumerator nested)
                 {
                     c.m_stack.Push(nested);
                     continue;
@@ -144,10 +117,6 @@ namespace UnityEngine
                 case Coroutine other:
                     c.m_resumeFrame = next;
                     c.m_waitUntil = () => other.m_done;
-                    break;
-                case CustomYieldInstruction cy:
-                    c.m_resumeFrame = next;
-                    c.m_waitUntil = () => !cy.keepWaiting;
                     break;
                 case AsyncOperation op:
                     c.m_resumeFrame = next;
@@ -199,23 +168,11 @@ namespace UnityEngine
             s_all.RemoveAll(c => c.m_done);
         }
 
-        internal static void Stop(Coroutine c)
-        {
-            if (c != null) Finish(c);
-        }
-
         internal static void StopByName(MonoBehaviour owner, string name)
         {
             if (owner.m_coroutines.Count == 0) return;
             foreach (var c in owner.m_coroutines.ToArray())
                 if (!c.m_done && c.m_methodName == name) Finish(c);
-        }
-
-        internal static void StopByRoutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            if (owner.m_coroutines.Count == 0) return;
-            foreach (var c in owner.m_coroutines.ToArray())
-                if (!c.m_done && ReferenceEquals(c.m_root, routine)) Finish(c);
         }
 
         internal static void StopAll(MonoBehaviour owner)
@@ -229,63 +186,6 @@ namespace UnityEngine
             foreach (var c in s_all) Finish(c);
             s_all.Clear();
         }
-    }
-
-    internal static class Invoker
-    {
-        sealed class Entry
-        {
-            public MonoBehaviour target;
-            public string method;
-            public float time;
-            public float rate;
-            public int addedFrame;
-        }
-
-        static readonly List<Entry> s_entries = new List<Entry>();
-
-        internal static void Add(MonoBehaviour mb, string method, float time, float rate)
-        {
-            s_entries.Add(new Entry { target = mb, method = method, time = Time.time + time, rate = rate, addedFrame = Time.frameCount });
-        }
-
-        internal static void Cancel(MonoBehaviour mb, string method)
-        {
-            if (s_entries.Count == 0) return;
-            s_entries.RemoveAll(e => ReferenceEquals(e.target, mb) && (method == null || e.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return s_entries.Exists(e => ReferenceEquals(e.target, mb) && (method == null || e.method == method));
-        }
-
-        internal static void Run()
-        {
-            foreach (var e in s_entries.ToArray())
-            {
-                if (!s_entries.Contains(e)) continue;
-                if (Object.IsNull(e.target)) { s_entries.Remove(e); continue; }
-                if (Time.frameCount <= e.addedFrame || Time.time < e.time) continue;
-                if (e.rate > 0f) e.time += e.rate;
-                else s_entries.Remove(e);
-                if (!e.target.m_gameObject.activeInHierarchy) continue;
-                MethodInfo m = Reflect.FindMethod(e.target.GetType(), e.method, 0);
-                if (m == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + e.target.GetType().Name + "." + e.method + " couldn't be called.");
-                    continue;
-                }
-                try
-                {
-                    object r = Reflect.Invoke(m, e.target, Array.Empty<object>());
-                    if (r is IEnumerator routine) Coroutines.Start(e.target, routine, e.method);
-                }
-                catch (Exception ex) { Debug.LogException(ex, e.target); }
-            }
-        }
-
-        internal static void Clear() => s_entries.Clear();
     }
 
     internal static class Messages

@@ -209,7 +209,7 @@ namespace UnityEngine
             {
                 foreach (var c in go.m_components)
                 {
-                    if (c is MonoBehaviour mb) { Coroutines.StopAll(mb); Invoker.Cancel(mb, null); }
+                    if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
                     c.OnDestroyAsset();
                     c.m_destroyed = true;
                 }
@@ -234,7 +234,6 @@ namespace UnityEngine
                     }
                 }
                 Coroutines.StopAll(mb);
-                Invoker.Cancel(mb, null);
             }
             c.OnDestroyAsset();
             if (!ReferenceEquals(go, null)) go.m_components.Remove(c);
@@ -271,7 +270,6 @@ namespace UnityEngine
                 if (!mb.m_destroyed && mb.m_enableCalled && mb.m_started && IsLive(mb.m_gameObject))
                     Reflect.CallMessage(mb, "Update");
 
-            Invoker.Run();
             Coroutines.Run(false);
 
             foreach (var mb in snapshot)
@@ -301,7 +299,6 @@ namespace UnityEngine
             s_buildDepth = 0;
             s_assetDepth = 0;
             Coroutines.Clear();
-            Invoker.Clear();
         }
     }
 

@@ -35,7 +35,6 @@ namespace UnityEngine
         public int layer { get; set; }
 
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
-        public bool CompareTag(string tag) => m_tag == tag;
 
         public bool activeSelf => m_activeSelf;
 
@@ -50,9 +49,6 @@ namespace UnityEngine
             }
         }
 
-        [Obsolete("use activeSelf / SetActive")]
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
-
         public void SetActive(bool value)
         {
             ThrowIfDestroyed();
@@ -62,12 +58,7 @@ namespace UnityEngine
 
         public bool isStatic { get; set; }
 
-        // Unity 4-era shortcut properties
-        public Renderer renderer => GetComponent<Renderer>();
         public Collider collider => GetColliderOrStandIn();
-        public Camera camera => GetComponent<Camera>();
-        public AudioSource audio => GetComponent<AudioSource>();
-        public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
 
         internal Collider GetColliderOrStandIn()
         {
@@ -128,14 +119,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            ThrowIfDestroyed();
-            foreach (var c in m_components)
-                if (!IsNull(c) && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -151,15 +134,6 @@ namespace UnityEngine
                 if (c is T t && !IsNull(c)) results.Add(t);
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            ThrowIfDestroyed();
-            var list = new List<Component>();
-            foreach (var c in m_components)
-                if (type.IsInstanceOfType(c) && !IsNull(c)) list.Add(c);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -172,18 +146,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (var go in Subtree(includeInactive))
-            {
-                var c = go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -192,38 +154,6 @@ namespace UnityEngine
             foreach (var go in Subtree(includeInactive))
                 foreach (var c in go.m_components)
                     if (c is T t && !IsNull(c)) list.Add(t);
-            return list.ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            foreach (var go in Subtree(includeInactive))
-                foreach (var c in go.m_components)
-                    if (type.IsInstanceOfType(c) && !IsNull(c)) list.Add(c);
-            return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-            {
-                if (!t.m_gameObject.activeInHierarchy) continue;
-                var c = t.m_gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.activeInHierarchy) continue;
-                foreach (var c in t.m_gameObject.m_components)
-                    if (c is T x && !IsNull(c)) list.Add(x);
-            }
             return list.ToArray();
         }
 
@@ -247,7 +177,6 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
@@ -256,27 +185,6 @@ namespace UnityEngine
             bool received = Messages.Send(this, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (var go in new List<GameObject>(Subtree(false)))
-                received |= Messages.Send(go, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (Transform t = m_transform; !ReferenceEquals(t, null); t = t.m_parent)
-                received |= Messages.Send(t.m_gameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
         }
 
         // ---- finding ----
@@ -301,23 +209,6 @@ namespace UnityEngine
                 if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in Engine.SceneObjects())
-                if (go.m_tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in Engine.SceneObjects())
-                if (go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
     }
 }

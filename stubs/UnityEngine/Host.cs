@@ -23,7 +23,7 @@ namespace UnityEngine
         /// <summary>True once Application.Quit() has been called.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Runs one frame: Time advances by 1/30 s; Start, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, then pending Destroy.</summary>
+        /// <summary>Runs one frame: Time advances by 1/30 s; Start, Update, coroutines, LateUpdate, end-of-frame coroutines, then pending Destroy.</summary>
         public static void Frame() => Engine.Frame();
 
         public static void Frames(int n)
@@ -105,19 +105,9 @@ namespace UnityEngine
         /// <summary>Sets Application.persistentDataPath (created if missing) and reloads PlayerPrefs from it.</summary>
         public static void SetPersistentDataPath(string path) => Application.SetPersistentDataPath(path);
 
-        /// <summary>Sets Application.streamingAssetsPath (default: $UNITY_STREAMING_ASSETS_PATH, else StreamingAssets beside the program).</summary>
-        public static void SetStreamingAssetsPath(string path) => Application.s_streamingAssetsPath = path;
-
-        public static void SetPlatform(RuntimePlatform platform) => Application.s_platform = platform;
-
-        public static void SetInternetReachability(NetworkReachability reachability) => Application.s_reachability = reachability;
-
         public static void SetRandomSeed(int seed) => Random.SetSeed(seed);
 
         // ---- input ----
-
-        /// <summary>Mouse position (screen pixels, origin bottom-left) and left button state from the next frame on.</summary>
-        public static void SetMouse(Vector2 position, bool leftButtonDown) => Input.SetMouse(position, leftButtonDown);
 
         /// <summary>Presses and releases the left mouse button at position over two frames.</summary>
         public static void Click(Vector2 position)
@@ -131,7 +121,7 @@ namespace UnityEngine
         /// <summary>Touches reported from the next frame on (none by default); pass nothing to clear.</summary>
         public static void SetTouches(params Touch[] touches) => Input.SetTouches(touches);
 
-        /// <summary>Makes Input.GetKeyDown(key) / GetKey(key) true during the next frame.</summary>
+        /// <summary>Makes Input.GetKeyDown(key) true during the next frame.</summary>
         public static void PressKey(KeyCode key) => Input.PressKey(key);
     }
 }

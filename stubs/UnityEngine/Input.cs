@@ -16,28 +16,17 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
         public static bool touchSupported => true;
-        public static bool mousePresent => true;
 
         public static Vector3 mousePosition => s_mousePos;
 
         public static bool GetMouseButton(int button) => button == 0 && s_down;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_down && !s_prevDown;
-        public static bool GetMouseButtonUp(int button) => button == 0 && !s_down && s_prevDown;
 
         public static int touchCount => s_touches.Length;
         public static Touch[] touches => (Touch[])s_touches.Clone();
         public static Touch GetTouch(int index) => s_touches[index];
 
         public static bool GetKeyDown(KeyCode key) => s_keys.Contains(key);
-        public static bool GetKey(KeyCode key) => s_keys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetKeyDown(string name) => Enum.TryParse(name, true, out KeyCode k) && s_keys.Contains(k);
-        public static bool GetKey(string name) => GetKeyDown(name);
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButton(string buttonName) => false;
-        public static float GetAxis(string axisName) => 0f;
-        public static bool anyKeyDown => s_keys.Count > 0 || GetMouseButtonDown(0);
-        public static bool anyKey => s_keys.Count > 0 || s_down;
 
         internal static void SetMouse(Vector2 position, bool down)
         {

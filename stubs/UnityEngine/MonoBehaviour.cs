@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): MonoBehaviour (life cycle, coroutines, Invoke).
+// Stand-in for the Unity engine (UnityEngine): MonoBehaviour (life cycle, coroutines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,8 +14,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_enableCalled;
         [NonSerialized] internal bool m_destroyCalled;
         [NonSerialized] internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
-
-        public bool useGUILayout { get; set; } = true;
 
         // ---- coroutines ----
 
@@ -41,22 +39,7 @@ namespace UnityEngine
             return Coroutines.Start(this, routine, methodName);
         }
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
-
         public void StopCoroutine(string methodName) => Coroutines.StopByName(this, methodName);
-        public void StopCoroutine(IEnumerator routine) => Coroutines.StopByRoutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
         public void StopAllCoroutines() => Coroutines.StopAll(this);
-
-        // ---- Invoke ----
-
-        public void Invoke(string methodName, float time) => Invoker.Add(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Invoker.Add(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Invoker.Cancel(this, null);
-        public void CancelInvoke(string methodName) => Invoker.Cancel(this, methodName);
-        public bool IsInvoking() => Invoker.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Invoker.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

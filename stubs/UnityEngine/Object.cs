@@ -30,10 +30,6 @@ namespace UnityEngine
 
         internal string m_objectName { get => m_name; set => m_name = value ?? ""; }
 
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() => m_instanceId;
-
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
 
         // Unity throws this when engine members of a destroyed object are used
@@ -84,8 +80,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         // ---- cloning ----
 
         public static Object Instantiate(Object original)
@@ -94,23 +88,7 @@ namespace UnityEngine
             return Cloner.Clone(original, null, false, default, default);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            return Cloner.Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            return Cloner.Clone(original, parent, false, default, default);
-        }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 
         // ---- finding ----
 
@@ -138,19 +116,5 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61,
     }
 }

@@ -55,8 +55,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool HasMessage(Type t, string name) => FindMethod(t, name, 0) != null;
-
         internal static Type FindComponentType(string className)
         {
             if (string.IsNullOrEmpty(className)) return null;

@@ -1,9 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): WWW over System.Net.Http, WWWForm, Caching.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -31,19 +29,8 @@ namespace UnityEngine
         int m_cacheVersion = -1;
         bool m_disposed;
 
-        // GET
-        public WWW(string url) : this(url, null, null, -1) { }
-
         // POST of the form (application/x-www-form-urlencoded)
         public WWW(string url, WWWForm form) : this(url, form?.data ?? new byte[0], form?.headers, -1) { }
-
-        // POST of postData (GET when postData is null)
-        public WWW(string url, byte[] postData) : this(url, postData, null, -1) { }
-
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, -1) { }
-
-        public WWW(string url, byte[] postData, Hashtable headers)
-            : this(url, postData, headers?.Cast<DictionaryEntry>().ToDictionary(e => e.Key.ToString(), e => e.Value?.ToString() ?? ""), -1) { }
 
         // starts at once; completes in the background
         WWW(string url, byte[] postData, Dictionary<string, string> headers, int cacheVersion)
@@ -122,23 +109,10 @@ namespace UnityEngine
         // downloads (no disk cache); on success Caching.IsVersionCached(url, version) becomes true
         public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) => new WWW(url, null, null, Math.Max(0, version));
 
-        public string url => m_url;
         public bool isDone => m_done;
-        public float progress => m_done ? 1f : 0f;
-        public float uploadProgress => m_done ? 1f : 0f;
-        public int bytesDownloaded => m_done ? m_bytes.Length : 0;
 
         // null while running and on success
         public string error => m_done ? m_error : null;
-
-        public byte[] bytes
-        {
-            get
-            {
-                if (!m_done) throw new UnityException("WWW is not ready downloading yet");
-                return m_bytes;
-            }
-        }
 
         public string text
         {
@@ -165,46 +139,7 @@ namespace UnityEngine
             }
         }
 
-        public Texture2D texture
-        {
-            get
-            {
-                var t = new Texture2D(1, 1);
-                t.LoadImage(bytes);
-                return t;
-            }
-        }
-
-        public Texture2D textureNonReadable => texture;
-
-        public AudioClip audioClip => new AudioClip(Path.GetFileNameWithoutExtension(m_url ?? ""), 0f);
-
-        public AudioClip GetAudioClip(bool threeD) => audioClip;
-        public AudioClip GetAudioClip(bool threeD, bool stream) => audioClip;
-
-        public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
-
         public void Dispose() => m_disposed = true;
-
-        public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-
-        public static string EscapeURL(string s, Encoding e)
-        {
-            if (s == null) return null;
-            var sb = new StringBuilder();
-            foreach (byte b in e.GetBytes(s))
-            {
-                char c = (char)b;
-                if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '-' || c == '_' || c == '.' || c == '*')
-                    sb.Append(c);
-                else if (c == ' ') sb.Append('+');
-                else sb.Append('%').Append(b.ToString("x2"));
-            }
-            return sb.ToString();
-        }
-
-        public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
-        public static string UnEscapeURL(string s, Encoding e) => UnEscapeURL(s);
 
         internal static string DecodeText(byte[] b)
         {
@@ -232,10 +167,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
         public void AddField(string fieldName, string value, Encoding e) => m_fields.Add((fieldName, e.GetBytes(value ?? "")));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public void AddBinaryData(string fieldName, byte[] contents) => m_fields.Add((fieldName, contents ?? new byte[0]));
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents);
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) => AddBinaryData(fieldName, contents);
 
         public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
 
@@ -275,12 +206,7 @@ namespace UnityEngine
         static readonly HashSet<(string, int)> s_cached = new HashSet<(string, int)>();
 
         public static bool ready => true;
-        public static bool enabled { get; set; } = true;
-        public static bool compressionEnabled { get; set; } = true;
         public static int expirationDelay { get; set; } = 150 * 24 * 3600;
-        public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
-        public static long spaceFree => maximumAvailableDiskSpace;
-        public static long spaceOccupied => 0;
 
         public static bool IsVersionCached(string url, int version)
         {

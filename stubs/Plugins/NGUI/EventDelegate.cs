@@ -22,33 +22,12 @@ public class EventDelegate
     public EventDelegate(Callback call) { Set(call); }
     public EventDelegate(MonoBehaviour target, string methodName) { Set(target, methodName); }
 
-    public MonoBehaviour target
-    {
-        get { return mTarget; }
-        set { mTarget = value; mCallback = null; }
-    }
-
-    public string methodName
-    {
-        get { return mMethodName; }
-        set { mMethodName = value; mCallback = null; }
-    }
-
     public bool isValid
     {
         get
         {
             if (mCallback != null) return true;
             return (object)mTarget != null && mTarget != null && !string.IsNullOrEmpty(mMethodName);
-        }
-    }
-
-    public bool isEnabled
-    {
-        get
-        {
-            if (mCallback != null) return true;
-            return isValid && mTarget.enabled;
         }
     }
 
@@ -64,13 +43,6 @@ public class EventDelegate
         mCallback = null;
         mTarget = target;
         mMethodName = methodName;
-    }
-
-    public void Clear()
-    {
-        mCallback = null;
-        mTarget = null;
-        mMethodName = null;
     }
 
     /// <summary>Runs the callback, or the target's method of that name (public or not) via reflection.</summary>
@@ -225,33 +197,5 @@ public class EventDelegate
             if (existing != null && existing.Equals(ev)) return;
         ev.oneShot = oneShot;
         list.Add(ev);
-    }
-
-    public static bool Remove(List<EventDelegate> list, Callback callback)
-    {
-        if (list == null) return false;
-        for (int i = 0; i < list.Count; i++)
-        {
-            if (list[i] != null && list[i].Equals(callback))
-            {
-                list.RemoveAt(i);
-                return true;
-            }
-        }
-        return false;
-    }
-
-    public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-    {
-        if (list == null) return false;
-        for (int i = 0; i < list.Count; i++)
-        {
-            if (list[i] != null && list[i].Equals(ev))
-            {
-                list.RemoveAt(i);
-                return true;
-            }
-        }
-        return false;
     }
 }

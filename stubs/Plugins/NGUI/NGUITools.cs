@@ -1,4 +1,4 @@
-// Stand-in for NGUI: NGUITools (AddChild, SetActive, sound volume).
+// Stand-in for NGUI: NGUITools (AddChild, sound volume).
 using UnityEngine;
 
 public static class NGUITools
@@ -10,14 +10,6 @@ public static class NGUITools
     {
         get { return mGlobalVolume; }
         set { mGlobalVolume = Mathf.Clamp01(value); }
-    }
-
-    /// <summary>A new empty object under parent, on the parent's layer.</summary>
-    public static GameObject AddChild(GameObject parent)
-    {
-        GameObject go = new GameObject();
-        Attach(parent, go);
-        return go;
     }
 
     /// <summary>Instantiates prefab under parent with an identity local transform, on the parent's layer.</summary>
@@ -37,10 +29,5 @@ public static class NGUITools
         t.localRotation = Quaternion.identity;
         t.localScale = Vector3.one;
         go.layer = parent.layer;
-    }
-
-    public static void SetActive(GameObject go, bool state)
-    {
-        if (go != null) go.SetActive(state);
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in only (no NGUI counterpart): what the host's touch input and keyboard do to NGUI objects, for the player and tests.
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -35,27 +34,6 @@ public static class NGUIHost
         return triggered;
     }
 
-    /// <summary>Finds nameOrPath under root (see Find) and taps it; false when not found or nothing acted.</summary>
-    public static bool Click(GameObject root, string nameOrPath)
-    {
-        return Click(Find(root, nameOrPath));
-    }
-
-    /// <summary>Taps the object the component is on (e.g. a UIButton field of a screen).</summary>
-    public static bool Click(Component c)
-    {
-        return c != null && Click(c.gameObject);
-    }
-
-    /// <summary>Touch down (true) or up (false) on go without a click: sends OnPress(pressed), so buttons show Pressed while held.</summary>
-    public static bool Press(GameObject go, bool pressed)
-    {
-        if (!CanTap(go)) return false;
-        bool triggered = WillAct(go, false);
-        go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
-        return triggered;
-    }
-
     /// <summary>
     /// A keyboard session on input: the field is cleared, each character of text is typed through
     /// onValidate (a char turned into 0 is dropped) up to characterLimit, firing onChange per change,
@@ -76,64 +54,6 @@ public static class NGUIHost
         {
             if (UIInput.selection == input) UIInput.selection = null;
         }
-    }
-
-    /// <summary>The keyboard's Done on input: runs its onSubmit with UIInput.current set.</summary>
-    public static void Submit(UIInput input)
-    {
-        if (input == null) throw new ArgumentNullException(nameof(input));
-        input.Submit();
-    }
-
-    /// <summary>Opens the popup list and picks item (runs onChange if it changes the value). False if item is not one of its items.</summary>
-    public static bool Choose(UIPopupList list, string item)
-    {
-        if (list == null || !list.items.Contains(item)) return false;
-        list.Show();
-        list.value = item;
-        list.Close();
-        return true;
-    }
-
-    /// <summary>
-    /// The first object (depth-first, root included, inactive ones too) whose name is nameOrPath, or
-    /// whose path ends with it ("Window/Buttons/OK" matches an OK under Buttons under Window). Null if none.
-    /// </summary>
-    public static GameObject Find(GameObject root, string nameOrPath)
-    {
-        if (root == null || string.IsNullOrEmpty(nameOrPath)) return null;
-        string[] parts = nameOrPath.Trim('/').Split('/');
-        Stack<Transform> stack = new Stack<Transform>();
-        stack.Push(root.transform);
-        while (stack.Count > 0)
-        {
-            Transform t = stack.Pop();
-            if (t == null) continue;
-            if (Matches(t, parts, root.transform)) return t.gameObject;
-            for (int i = t.childCount - 1; i >= 0; i--) stack.Push(t.GetChild(i));
-        }
-        return null;
-    }
-
-    /// <summary>Find, then the component T on the object found (null if either is missing).</summary>
-    public static T Find<T>(GameObject root, string nameOrPath) where T : Component
-    {
-        GameObject go = Find(root, nameOrPath);
-        return go != null ? go.GetComponent<T>() : null;
-    }
-
-    static bool Matches(Transform t, string[] parts, Transform root)
-    {
-        for (int i = parts.Length - 1; i >= 0; i--)
-        {
-            if (t == null || t.name != parts[i]) return false;
-            if (i > 0)
-            {
-                if (t == root) return false;
-                t = t.parent;
-            }
-        }
-        return true;
     }
 
     // ---- what a tap will reach ----

@@ -13,11 +13,9 @@ public abstract class UITweener : MonoBehaviour
 
     public Method method = Method.Linear;
     public Style style = Style.Once;
-    public bool ignoreTimeScale = true;
     public float delay = 0f;
     public float duration = 1f;
     public bool steeperCurves = false;
-    public int tweenGroup = 0;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
     public GameObject eventReceiver;
     public string callWhenFinished;
@@ -44,15 +42,6 @@ public abstract class UITweener : MonoBehaviour
             return mAmountPerDelta;
         }
     }
-
-    /// <summary>Progress 0..1 of the tween.</summary>
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
-
-    public bool isPlayingForward { get { return amountPerDelta >= 0f; } }
 
     protected virtual void Start() { Update(); }
 
@@ -136,15 +125,6 @@ public abstract class UITweener : MonoBehaviour
     }
 
     public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-    public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
-    public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-    public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-
-    public void RemoveOnFinished(EventDelegate del)
-    {
-        if (onFinished != null) onFinished.Remove(del);
-        if (mTemp != null) mTemp.Remove(del);
-    }
 
     /// <summary>Applies the tween at the given factor, through the easing method.</summary>
     public void Sample(float factor, bool isFinished)
@@ -183,7 +163,6 @@ public abstract class UITweener : MonoBehaviour
     }
 
     public void PlayForward() { Play(true); }
-    public void PlayReverse() { Play(false); }
 
     /// <summary>Plays from the current factor in the given direction.</summary>
     public void Play(bool forward)
@@ -197,22 +176,6 @@ public abstract class UITweener : MonoBehaviour
             mStarted = false;
         }
         Update();
-    }
-
-    public void Toggle()
-    {
-        if (mFactor > 0f) mAmountPerDelta = -amountPerDelta;
-        else mAmountPerDelta = Math.Abs(amountPerDelta);
-        enabled = true;
-    }
-
-    /// <summary>Rewinds to the start of the current direction and applies that value.</summary>
-    public void ResetToBeginning()
-    {
-        mStarted = false;
-        mEndApplied = false;
-        mFactor = amountPerDelta < 0f ? 1f : 0f;
-        Sample(mFactor, false);
     }
 
     protected abstract void OnUpdate(float factor, bool isFinished);

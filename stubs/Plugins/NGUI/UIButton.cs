@@ -13,7 +13,6 @@ public class UIButtonColor : UIWidgetContainer
     public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
     public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
     public Color disabledColor = Color.grey;
-    public float duration = 0.2f;
 
     protected Color mDefaultColor = Color.white;
     protected State mState = State.Normal;
@@ -97,7 +96,6 @@ public class UIButton : UIButtonColor
     public string hoverSprite;
     public string pressedSprite;
     public string disabledSprite;
-    public bool dragHighlight = false;
 
     [SerializeField] string mNormalSprite;
     UISprite mSprite;
@@ -187,11 +185,6 @@ public class UIButtonMessage : MonoBehaviour
         if (enabled && trigger == Trigger.OnClick) Send();
     }
 
-    void OnDoubleClick()
-    {
-        if (enabled && trigger == Trigger.OnDoubleClick) Send();
-    }
-
     void OnPress(bool isPressed)
     {
         if (!enabled) return;
@@ -219,7 +212,6 @@ public class UIImageButton : MonoBehaviour
 {
     public UISprite target;
     public string normalSprite;
-    public string hoverSprite;
     public string pressedSprite;
     public string disabledSprite;
 
@@ -266,19 +258,9 @@ public class UIEventListener : MonoBehaviour
     public delegate void VoidDelegate(GameObject go);
     public delegate void BoolDelegate(GameObject go, bool state);
 
-    public object parameter;
     public VoidDelegate onClick;
-    public VoidDelegate onDoubleClick;
     public BoolDelegate onPress;
 
     void OnClick() { if (onClick != null) onClick(gameObject); }
-    void OnDoubleClick() { if (onDoubleClick != null) onDoubleClick(gameObject); }
     void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
-
-    public static UIEventListener Get(GameObject go)
-    {
-        UIEventListener listener = go.GetComponent<UIEventListener>();
-        if (listener == null) listener = go.AddComponent<UIEventListener>();
-        return listener;
-    }
 }

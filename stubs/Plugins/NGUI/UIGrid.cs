@@ -15,7 +15,6 @@ public class UIGrid : UIWidgetContainer
     public float cellWidth = 200f;
     public float cellHeight = 200f;
     public bool hideInactive = true;
-    public bool animateSmoothly = false;
     public OnReposition onReposition;
     public System.Comparison<Transform> onCustomSort;
 
@@ -52,14 +51,6 @@ public class UIGrid : UIWidgetContainer
         return list;
     }
 
-    public Transform GetChild(int index)
-    {
-        List<Transform> list = GetChildList();
-        return index >= 0 && index < list.Count ? list[index] : null;
-    }
-
-    public int GetIndex(Transform trans) { return GetChildList().IndexOf(trans); }
-
     /// <summary>Parents trans to the grid and lays the grid out again.</summary>
     public void AddChild(Transform trans) { AddChild(trans, true); }
 
@@ -68,14 +59,6 @@ public class UIGrid : UIWidgetContainer
         if (trans == null) return;
         trans.parent = transform;
         ResetPosition(GetChildList());
-    }
-
-    public bool RemoveChild(Transform t)
-    {
-        List<Transform> list = GetChildList();
-        if (!list.Remove(t)) return false;
-        ResetPosition(list);
-        return true;
     }
 
     protected virtual void Start()

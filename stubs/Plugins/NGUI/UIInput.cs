@@ -8,7 +8,6 @@ public class UIInput : MonoBehaviour
     public delegate char OnValidate(string text, int charIndex, char addedChar);
 
     public enum InputType { Standard, AutoCorrect, Password }
-    public enum KeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
 
     /// <summary>The input whose onChange/onSubmit/onValidate is running (null otherwise).</summary>
     public static UIInput current;
@@ -17,7 +16,6 @@ public class UIInput : MonoBehaviour
 
     public UILabel label;
     public InputType inputType = InputType.Standard;
-    public KeyboardType keyboardType = KeyboardType.Default;
     public int characterLimit = 0;
     public OnValidate onValidate;
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
@@ -42,16 +40,6 @@ public class UIInput : MonoBehaviour
     {
         get { return mValue; }
         set { Set(value, true); }
-    }
-
-    public bool isSelected
-    {
-        get { return selection == this; }
-        set
-        {
-            if (!value) { if (selection == this) selection = null; }
-            else selection = this;
-        }
     }
 
     public void Set(string text, bool notify)
@@ -90,16 +78,6 @@ public class UIInput : MonoBehaviour
         return true;
     }
 
-    /// <summary>Deletes the last character (backspace).</summary>
-    public bool Backspace()
-    {
-        if (mValue.Length == 0) return false;
-        mValue = mValue.Substring(0, mValue.Length - 1);
-        UpdateLabel();
-        ExecuteOnChange();
-        return true;
-    }
-
     /// <summary>Runs onSubmit with UIInput.current set to this input.</summary>
     public void Submit()
     {
@@ -107,11 +85,6 @@ public class UIInput : MonoBehaviour
         current = this;
         try { EventDelegate.Execute(onSubmit); }
         finally { current = null; }
-    }
-
-    public void RemoveFocus()
-    {
-        if (selection == this) selection = null;
     }
 
     protected void ExecuteOnChange()

@@ -7,7 +7,6 @@ using UnityEngine;
 public class UILabel : UIWidget
 {
     public enum Overflow { ShrinkContent, ClampContent, ResizeHeight, ResizeFreely }
-    public enum Effect { None, Shadow, Outline, Outline8 }
 
     [SerializeField] string mText = "";
     [SerializeField] int mFontSize = 16;
@@ -15,7 +14,6 @@ public class UILabel : UIWidget
     [SerializeField] int mSpacingY = 0;
     [SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
     [SerializeField] Color mEffectColor = Color.black;
-    [SerializeField] Effect mEffectStyle = Effect.None;
     [SerializeField] bool mEncoding = true;
 
     bool mProcessing;
@@ -69,14 +67,6 @@ public class UILabel : UIWidget
         get { return mEffectColor; }
         set { if (mEffectColor != value) { mEffectColor = value; MarkAsChanged(); } }
     }
-
-    public Effect effectStyle
-    {
-        get { return mEffectStyle; }
-        set { if (mEffectStyle != value) { mEffectStyle = value; MarkAsChanged(); } }
-    }
-
-    public bool supportEncoding { get { return mEncoding; } set { mEncoding = value; } }
 
     /// <summary>The text without NGUI's markup tags (what would be drawn).</summary>
     public string processedText { get { return mEncoding ? Markup.Replace(mText, "") : mText; } }

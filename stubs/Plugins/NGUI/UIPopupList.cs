@@ -9,7 +9,6 @@ public class UIPopupList : UIWidgetContainer
     static UIPopupList mOpened;
 
     public List<string> items = new List<string>();
-    public List<object> itemData = new List<object>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [SerializeField] string mSelectedItem;
@@ -33,19 +32,6 @@ public class UIPopupList : UIWidgetContainer
             finally { current = null; }
         }
     }
-
-    public object data
-    {
-        get
-        {
-            int i = items.IndexOf(mSelectedItem);
-            return i >= 0 && i < itemData.Count ? itemData[i] : null;
-        }
-    }
-
-    public void AddItem(string text) { items.Add(text); itemData.Add(null); }
-    public void AddItem(string text, object data) { items.Add(text); itemData.Add(data); }
-    public void Clear() { items.Clear(); itemData.Clear(); }
 
     /// <summary>Opens the list of choices.</summary>
     public void Show() { if (enabled && items.Count > 0) mOpened = this; }
@@ -98,7 +84,4 @@ public class UIProgressBar : UIWidgetContainer
     }
 }
 
-public class UISlider : UIProgressBar
-{
-    public float sliderValue { get { return value; } set { this.value = value; } }
-}
+public class UISlider : UIProgressBar { }

@@ -10,9 +10,6 @@ public class UITextList : MonoBehaviour
     readonly List<string> mParagraphs = new List<string>();
     float mScroll = 0f;
 
-    /// <summary>The paragraphs currently held, oldest first (stand-in accessor).</summary>
-    public IList<string> paragraphs { get { return mParagraphs.AsReadOnly(); } }
-
     /// <summary>0 = top, 1 = bottom.</summary>
     public float scrollValue
     {

@@ -116,16 +116,11 @@ public class UIWidget : UIRect
 public abstract class UIBasicSprite : UIWidget
 {
     public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-    public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
     [SerializeField] protected Type mType = Type.Simple;
-    [SerializeField] protected FillDirection mFillDirection = FillDirection.Radial360;
     [SerializeField] protected float mFillAmount = 1f;
-    [SerializeField] protected bool mInvert = false;
 
     public virtual Type type { get { return mType; } set { mType = value; MarkAsChanged(); } }
-    public FillDirection fillDirection { get { return mFillDirection; } set { mFillDirection = value; MarkAsChanged(); } }
-    public bool invert { get { return mInvert; } set { mInvert = value; MarkAsChanged(); } }
 
     public float fillAmount
     {
@@ -140,10 +135,7 @@ public abstract class UIBasicSprite : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-    [SerializeField] UIAtlas mAtlas;
     [SerializeField] string mSpriteName;
-
-    public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; MarkAsChanged(); } }
 
     public string spriteName
     {

@@ -12,12 +12,6 @@ namespace SocialWrapper
             LastSharedText = text;
             LastSharedUrl = null;
         }
-
-        public static void Share(string text, string url)
-        {
-            LastSharedText = text;
-            LastSharedUrl = url;
-        }
     }
 
     public static class ClipBoard
@@ -26,7 +20,5 @@ namespace SocialWrapper
         public static string Text { get; private set; }
 
         public static void Send(string text) { Text = text; }
-
-        public static string Get() { return Text; }
     }
 }

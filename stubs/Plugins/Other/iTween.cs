@@ -107,13 +107,6 @@ public class iTween : MonoBehaviour
         }
     }
 
-    public static void Stop(GameObject target, bool includechildren)
-    {
-        Stop(target);
-        if (!includechildren || target == null) return;
-        foreach (Transform child in target.transform) Stop(child.gameObject, true);
-    }
-
     static iTween Launch(GameObject target, Hashtable args, Kind kind, string typeName)
     {
         // a new tween of the same kind replaces the running one, as iTween does
