@@ -21,18 +21,6 @@ public class DataManager : MonoBehaviour
 		"staff_roll", "help", "slot", "switch", "area", "character", "tower_bg",
 	};
 
-	void Awake()
-	{
-		// ローダーがシーンに無ければここで作る
-		if (null == AssetBundleManager.Instance) gameObject.AddComponent<AssetBundleManager>();
-		if (null == MasterDataLoader.Instance) gameObject.AddComponent<MasterDataLoader>();
-		if (null == BgmDataLoaderManager.Instance) gameObject.AddComponent<BgmDataLoaderManager>();
-		if (null == CardDataLoaderManager.Instance) gameObject.AddComponent<CardDataLoaderManager>();
-		if (null == MonsterDataLoaderManager.Instance) gameObject.AddComponent<MonsterDataLoaderManager>();
-		if (null == BattleFieldDataLoaderManager.Instance) gameObject.AddComponent<BattleFieldDataLoaderManager>();
-		if (null == TowerFieldDataLoaderManager.Instance) gameObject.AddComponent<TowerFieldDataLoaderManager>();
-	}
-
 	// 1st アセットバンドル: マスターデータ1つとBGM(bgm_name の2番目から)
 	public int GetAssetBundleItemCount()
 	{
