@@ -1,14 +1,13 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static GameKit;
 
 // Job 1: main.Start -> notice -> title -> boot against the game-server stand-in, as the player does it (GameHost).
 // A new player's boot does no Entry/Login (Seq_FinishTutorial registers at the tutorial's end); a returning player's does Login.
 public class BootTests : IDisposable
 {
 	public void Dispose() => GameHost.Stop();
-
-	static bool Until(Func<bool> condition, int frames = 3000) => Host.RunUntil(condition, frames);
 
 	[Fact]
 	public void Job01_BootAndTitle()
@@ -37,11 +36,11 @@ public class BootTests : IDisposable
 		Assert.Empty(Host.Errors);
 
 		// returning (registered) player: boot again on the same save folder -> Login -> Opening -> MyRoom
-		GameServer.User user = RoomJobTests.ToRegisteredRoom();
+		GameServer.User user = ToRegisteredRoom();
 		lock (GameHost.Server.State) user.InviteCount = 2;
 		GameHost.Reboot();
-		GameKit.Tap("SystemMessageL_Help/buttons1");
-		GameKit.Tap("Title/go_root/TapArea");
+		Tap("SystemMessageL_Help/buttons1");
+		Tap("Title/go_root/TapArea");
 		Assert.True(Until(() => SequenceManager.Instance.CurPrefabName == "Opening", 3000));
 		Assert.False(Seq_Opening.is_first);
 		Assert.Equal(2, NwManager.Instance.GetCmd<NwCmdLogin>().invite_count);	// the server's Login answer for this user

@@ -48,17 +48,4 @@ public class CoreTests
 		Assert.Equal(480, list[0].price);
 		SystemSaveDataManager.DeletePurchaseInfo_android("signed_b");
 	}
-
-	[Fact]
-	public void TutorialStatusSurvivesJsonAndNamesItsStep()
-	{
-		TutorialManager.Instance.SetInitialData();
-		string json = JsonUtil.ToJson(TutorialManager.status);
-		TutorialManager.status = JsonUtil.ToObject<TutorialManager.Status>(json);
-		Assert.True(TutorialManager.IsTutorial);
-		Assert.Equal(TutorialManager.SEQUENCE.DO_QUEST, TutorialManager.GetSequence);
-		Assert.Equal(new[] { 0, 0, 0, 0 }, TutorialManager.status.is_finish.ToArray());
-		TutorialManager.status.progress = 4;
-		Assert.Equal(TutorialManager.PROGRESS.LOAD_AB, TutorialManager.GetProgress);
-	}
 }

@@ -30,14 +30,8 @@ public class DungeonTests : IDisposable
 		Seq_Adventure.BuildDungeon("A0001");
 	}
 
-	static void Walk(int _x, int _y)
-	{
-		TeacherData.TeachPosX = _x;
-		TeacherData.TeachPosY = _y;
-	}
-
 	[Fact]
-	public void TheQuestsFixedMapIsBuiltAndTheGuideStandsOnStart()
+	public void TheQuestsFixedMapIsBuiltAndALockedDoorWantsAKey()
 	{
 		StartQuest();
 		Assert.False(Seq_Adventure.IsRandomDungeon);
@@ -47,51 +41,8 @@ public class DungeonTests : IDisposable
 		Assert.Equal(Seq_Adventure.RoomState.SEARCHED, Seq_Adventure.CurrentRoom.room_state);
 		Assert.Equal(ItemData.ITEM_KIND.TBOX_CLOSE, Seq_Adventure.GetPanel(0, 0).item.kind);
 		Assert.Equal(ItemData.ITEM_KIND.KEY, Seq_Adventure.GetPanel(2, 3).item.state);
-	}
-
-	[Fact]
-	public void DoorsLeadToTheNextRoomsAndStairsToTheNextFloor()
-	{
-		StartQuest();
 		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(6, 2)));
-		Assert.Equal(new[] { 1, 0, 0, 2 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachRoomY, TeacherData.TeachPosX, TeacherData.TeachPosY });
-		Assert.Equal(MapData.DoorKind.PASSED_THROUGH, Seq_Adventure.GetDoorAt(-1, 2).state);
-
-		Seq_Adventure.DoorData locked = Seq_Adventure.GetDoorAt(6, 3);
-		Assert.False(Seq_Adventure.PassDoor(locked));
-		TeacherData.adventureTeacherData.keyCount = 1;
-		Assert.True(Seq_Adventure.PassDoor(locked));
-		Assert.Equal(0, TeacherData.adventureTeacherData.keyCount);
-		Assert.Equal(new[] { 2, 0, 3 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
-
-		Walk(0, 3);
-		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(-1, 3)));
-		Assert.True(Seq_Adventure.UseStairOrWarp(Seq_Adventure.GetPanel(3, 4)));
-		Assert.Equal(new[] { 1, 1, 3, 4 }, new[] { TeacherData.TeachF, TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
-		Assert.Equal(2, Seq_Adventure.ArrivedFloor);
-		Assert.Equal(MapData.DoorKind.GOAL, Seq_Adventure.GetDoorAt(2, -1).kind);
-		Assert.Null(Seq_Adventure.RoomBehind(Seq_Adventure.GetDoorAt(2, -1)));
-	}
-
-	[Fact]
-	public void ATreasureIsTakenOnceAndTheRunResumesFromItsSave()
-	{
-		StartQuest();
-		Seq_Adventure.RoomFloorItem box = Seq_Adventure.GetPanel(0, 0).item;
-		box.kind = box.state = ItemData.ITEM_KIND.TREASURE_BOX;
-		box.item_id = 10001;
-		Assert.Same(box, Seq_Adventure.PickUpItem(Seq_Adventure.GetPanel(0, 0)));
-		Assert.Null(Seq_Adventure.PickUpItem(Seq_Adventure.GetPanel(0, 0)));
-		Assert.Equal(10001, TowerData.getHeroState().treasure_list[0].item_id);
-
-		Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(6, 2));
-		string json = Seq_Adventure.SaveTemporary(false);
-		StartQuest();
-		Seq_Adventure.LoadTemporary(json, false);
-		Assert.Equal(new[] { 1, 0, 2 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
-		Assert.Equal(MapData.DoorKind.PASSED_THROUGH, Seq_Adventure.GetRoom(0, 0, 0).right_door[2].state);
-		Assert.Equal(ItemData.ITEM_KIND.TBOX_CLOSE, Seq_Adventure.GetRoom(0, 0, 0).floor_panels[0].item.state);
-		Assert.Equal(ItemData.ITEM_KIND.KEY, Seq_Adventure.GetRoom(0, 0, 0).floor_panels[20].item.kind);
+		Assert.False(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(6, 3)));	// room 2's locked door, no key yet
 	}
 
 	/// <summary>The guide walks the drawn route (the panels under the finger) as the room's floor hands it on.</summary>

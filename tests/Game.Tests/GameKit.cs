@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,5 +38,52 @@ public static class GameKit
 		Type("NameEntry/input", name);
 		Tap("NameEntry/okButton", 3000);
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000), "the room was not reached: " + Seq);
+	}
+
+	/// <summary>A new player through the tutorial's end: FinishTutorial registers (Entry, Login, MakeUserData) and returns to the room.</summary>
+	public static GameServer.User ToRegisteredRoom(string name = "ユウシャ")
+	{
+		ToRoom(name);
+		TalkThrough("MyRoom");	// the first room talk
+		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);	// what clearing the tutorial quest does (Pop_QuestResult)
+		TutorialManager.Instance.AllFinishTutorial();
+		TutorialManager.Instance.AllFinishTutorialDebug();	// and the guided steps after it skipped, as the debug menu does (Pop_OptionDebug)
+		Assert.True(Until(() => Seq == "FinishTutorial", 300));
+		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 3000), "no room after FinishTutorial: " + Seq);
+		lock (GameHost.Server.State) return GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id];
+	}
+
+	/// <summary>Taps the screen until the talk of the screen (MyRoom, KoARoom) has ended (its blocker is off); returns what was said.</summary>
+	public static List<string> TalkThrough(string screen)
+	{
+		var said = new List<string>();
+		Assert.True(Until(() => {
+			string text = GameHost.Find(screen + "/talk/talkWindow/label")?.GetComponent<UILabel>().text;
+			if (!string.IsNullOrEmpty(text) && !said.Contains(text)) said.Add(text);
+			if (GameHost.Find(screen + "/talk/blocker") == null) return true;
+			Host.Click(Vector2.zero);
+			return false;
+		}, 3000), "the talk did not end in " + screen);
+		return said;
+	}
+
+	/// <summary>The room after entering: its talk, the server's news page and the day's login bonus, each closed.</summary>
+	public static List<string> SettleRoom()
+	{
+		var said = TalkThrough("MyRoom");
+		TapLabel("閉じる");	// the news page the server names (CheckNews), shown before the bonus
+		Tap("WindowLoginBonus/closeButton", 1200);
+		return said;
+	}
+
+	/// <summary>Taps the button whose label reads text (a list item made at run time).</summary>
+	public static void TapLabel(string text)
+	{
+		UILabel label = null;
+		Assert.True(Until(() => (label = Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UILabel>())
+			.LastOrDefault(l => l != null && l.text == text)) != null, 600), "no button " + text);
+		for (Transform t = label.transform; t != null; t = t.parent)
+			if (NGUIHost.Click(t.GetComponent<ButtonItem>()?.button.gameObject ?? t.gameObject)) return;
+		Assert.Fail("the tap on " + text + " did nothing");
 	}
 }

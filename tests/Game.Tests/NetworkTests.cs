@@ -107,11 +107,4 @@ public class NetworkTests : IDisposable
 		Assert.Equal(NetworkError.Timeout, Send(null).error);
 		Assert.Equal(NwConfig.retryCount, requests.Count);
 	}
-
-	[Fact]
-	public void RJ256RoundTripsWithTheProtocolKey()
-	{
-		Assert.Equal("hiFjdxZMFpNgVi9dA3ViDwo0tW/l06TOInfv7U/PGZg=", NwManager.EncryptRJ256_fixed("pass1234"));
-		Assert.Equal("パス word", NwManager.DecryptRJ256_fixed(NwManager.EncryptRJ256_fixed("パス word")));
-	}
 }

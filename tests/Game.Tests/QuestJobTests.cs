@@ -23,7 +23,7 @@ public class QuestJobTests : IDisposable
 	static void ToQuestMap()
 	{
 		ToRoom();
-		RoomJobTests.TalkThrough("MyRoom");
+		TalkThrough("MyRoom");
 		Tap("BottomMenu/questButton");
 		Assert.True(Until(() => Seq == "QuestMap" && FadeManager.Instance.IsFinish, 600));
 	}
@@ -80,9 +80,9 @@ public class QuestJobTests : IDisposable
 		// too little meat: the warning is shown and declining keeps the quest unchosen
 		HeroData.userData.meat_stamina = 0;
 		Tap("QuestItem(Clone)/button");
-		RoomJobTests.TapLabel("やめとく");
+		TapLabel("やめとく");
 		var select = UnityEngine.Object.FindObjectOfType<QuestSelect>();
-		Until(() => false, 30);
+		Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<Pop_SystemMessage>() == null, 60), "the warning stayed open");
 		Assert.Equal("", select.questTitle.text);
 
 		HeroData.userData.meat_stamina = HeroData.userData.meat_max;
@@ -187,15 +187,15 @@ public class QuestJobTests : IDisposable
 	[Fact]
 	public void Job10_MemoryQuests()
 	{
-		RoomJobTests.ToRegisteredRoom();
-		RoomJobTests.SettleRoom();
+		ToRegisteredRoom();
+		SettleRoom();
 		QuestData.Row memory = QuestData.getRowData("E0001");
 		FlagManager.Quest.QuestClear(QuestData.getRowData("A0003"));	// the tutorial's last quest cleared: its result talk opens the first memory quest
 		EventData.EventFinish(EventData.getEventData("A00004"));
 		Tap("BottomMenu/questButton");
 		Tap("MemoryQuest/window/NextButton", 600);	// the map offers the memory quest first
 		Assert.True(Until(() => Seq == "MyRoom", 600));
-		Assert.Contains("[000000]なにかを思い出しそうだ……。", RoomJobTests.TalkThrough("MyRoom"));	// its talk, then the confirmation
+		Assert.Contains("[000000]なにかを思い出しそうだ……。", TalkThrough("MyRoom"));	// its talk, then the confirmation
 		int meat = HeroData.userData.meat_stamina;
 		Tap("MemoryQuestConfirm/window/NextButton", 600);
 		Assert.True(Until(() => Seq == "Adventure" && 1 == Seq_Adventure.DungeonState, 3000), "no memory dungeon: " + Seq);
@@ -209,12 +209,12 @@ public class QuestJobTests : IDisposable
 		Assert.Equal("", QuestData.GetStartMemoryQuest());
 
 		// seen again from the KoA room's memories: the result goes back there
-		RoomJobTests.TalkThrough("MyRoom");
+		TalkThrough("MyRoom");
 		Tap("BottomMenu/koaButton", 600);
 		Assert.True(Until(() => Seq == "KoARoom", 300));
-		RoomJobTests.TalkThrough("KoARoom");
+		TalkThrough("KoARoom");
 		Tap("思い出/button", 1200);
-		RoomJobTests.TapLabel("最初の記憶");
+		TapLabel("最初の記憶");
 		Tap("RememberMemory/window/detail/GotoButton", 600);
 		Assert.True(Until(() => Seq == "Adventure" && 1 == Seq_Adventure.DungeonState, 3000), "no memory dungeon: " + Seq);
 		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.RememberMemoryNow));
@@ -222,7 +222,7 @@ public class QuestJobTests : IDisposable
 		Assert.True(Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 300));
 		DungeonTests.Walk(2, 5, 3, 5, 3, 4, 3, 3, 3, 2, 3, 1, 3, 0, 2, 0, 2, -1);
 		Assert.True(Until(() => Seq == "KoARoom", 1200), "not back in the KoA room: " + Seq);
-		RoomJobTests.TalkThrough("KoARoom");
+		TalkThrough("KoARoom");
 		Assert.True(Until(() => GameHost.Find("RememberMemory") != null, 600), "the memories did not reopen");	// the list reopens, the replay's mark is off
 		Assert.False(FlagManager.GetOtherFlag(OtherFlagList.RememberMemoryNow));
 		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));

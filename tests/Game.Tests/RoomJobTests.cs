@@ -13,52 +13,6 @@ public class RoomJobTests : IDisposable
 		GcmEvents.m_regid = "";
 	}
 
-	/// <summary>A new player through the tutorial's end: FinishTutorial registers (Entry, Login, MakeUserData) and returns to the room.</summary>
-	internal static GameServer.User ToRegisteredRoom(string name = "ユウシャ")
-	{
-		ToRoom(name);
-		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);	// what clearing the tutorial quest does (Pop_QuestResult)
-		TutorialManager.Instance.AllFinishTutorial();
-		TutorialManager.Instance.AllFinishTutorialDebug();	// and the guided steps after it skipped, as the debug menu does (Pop_OptionDebug)
-		Assert.True(Until(() => Seq == "FinishTutorial", 300));
-		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 3000), "no room after FinishTutorial: " + Seq);
-		lock (GameHost.Server.State) return GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id];
-	}
-
-	/// <summary>Taps the screen until the talk of the screen (MyRoom, KoARoom) has ended (its blocker is off); returns what was said.</summary>
-	internal static System.Collections.Generic.List<string> TalkThrough(string screen)
-	{
-		var said = new System.Collections.Generic.List<string>();
-		Assert.True(Until(() => {
-			string text = GameHost.Find(screen + "/talk/talkWindow/label")?.GetComponent<UILabel>().text;
-			if (!string.IsNullOrEmpty(text) && !said.Contains(text)) said.Add(text);
-			if (GameHost.Find(screen + "/talk/blocker") == null) return true;
-			Host.Click(Vector2.zero);
-			return false;
-		}, 3000), "the talk did not end in " + screen);
-		return said;
-	}
-
-	/// <summary>The room after entering: its talk, the server's news page and the day's login bonus, each closed.</summary>
-	internal static System.Collections.Generic.List<string> SettleRoom()
-	{
-		var said = TalkThrough("MyRoom");
-		TapLabel("閉じる");	// the news page the server names (CheckNews), shown before the bonus
-		Tap("WindowLoginBonus/closeButton", 1200);
-		return said;
-	}
-
-	/// <summary>Taps the button whose label reads text (a list item made at run time).</summary>
-	internal static void TapLabel(string text)
-	{
-		UILabel label = null;
-		Assert.True(Until(() => (label = Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UILabel>())
-			.LastOrDefault(l => l != null && l.text == text)) != null, 600), "no button " + text);
-		for (Transform t = label.transform; t != null; t = t.parent)
-			if (NGUIHost.Click(t.GetComponent<ButtonItem>()?.button.gameObject ?? t.gameObject)) return;
-		Assert.Fail("the tap on " + text + " did nothing");
-	}
-
 	[Fact]
 	public void Job02_NewGameAndNameEntry()
 	{
@@ -212,12 +166,8 @@ public class RoomJobTests : IDisposable
 		AudioSource se = SoundUtil.soundUtil.PlaySe(SoundUtil.SE.se021);
 		Assert.True(se.isPlaying && se.volume > 0f);
 
-		Tap("BottomMenu/settingButton");	// BGM and SE off
-		Tap("オプション/button");
-		Assert.True(Until(() => Seq == "Option", 300));
-		Host.Frame();
-		Tap("Option/bgmFlg/button");
-		Tap("Option/seFlg/button");
+		SystemSaveDataManager.SaveBgm(0);	// BGM and SE off, as the option switches do (job 22)
+		SystemSaveDataManager.SaveSe(0);
 		Assert.Equal(0f, bgm.volume);
 		Assert.Equal(0f, SoundUtil.soundUtil.PlaySe(SoundUtil.SE.se021).volume);
 

@@ -10,33 +10,6 @@ public class ServiceJobTests : IDisposable
 {
 	public void Dispose() => GameHost.Stop();
 
-	/// <summary>The room after the tutorial: clearing quest A0003 ends it (as Pop_QuestResult does), FinishTutorial registers, then the room.</summary>
-	static void ToRoomAfterTutorial()
-	{
-		ToRoom();
-		TalkThrough(() => FlagManager.IsEventCleared("A00001"));	// the first room talk
-		FlagManager.SetOtherFlag(OtherFlagList.TutorialFinished, true);
-		TutorialManager.Instance.AllFinishTutorial();
-		TutorialManager.Instance.AllFinishTutorialDebug();	// and the guided steps after it skipped, as the debug menu does (Pop_OptionDebug)
-		Assert.True(Until(() => Seq == "FinishTutorial", 300));
-		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish && !TutorialManager.IsTutorial, 6000), "no room after the tutorial: " + Seq);
-		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")));
-	}
-
-	/// <summary>Taps the screen through the room talk (and the news and login bonus windows it leads to) until done.</summary>
-	static void TalkThrough(Func<bool> done)
-	{
-		for (int i = 0; i < 400 && !done(); i++)
-		{
-			var msg = All<Pop_SystemMessage>().LastOrDefault();
-			if (msg != null && msg.buttons[0].gameObject.activeInHierarchy) NGUIHost.Click(msg.buttons[0].gameObject);
-			if (GameHost.Find("WindowLoginBonus/closeButton") is GameObject close) NGUIHost.Click(close);
-			Host.Click(Vector2.zero);
-			Host.Frames(10);
-		}
-		Assert.True(done(), "the room talk did not end");
-	}
-
 	static T[] All<T>() where T : Component => Host.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();
 
 	[Fact]
@@ -45,7 +18,8 @@ public class ServiceJobTests : IDisposable
 		ToRoom();
 		Assert.True(TutorialManager.IsTutorial);	// no account yet: the tutorial's quests come first, without the server
 		Assert.Equal(TutorialManager.SEQUENCE.DO_QUEST, TutorialManager.GetSequence);
-		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/questButton")));	// the room enables the quest button alone
+		TalkThrough("MyRoom");	// the room enables the quest button alone
+		Assert.True(Until(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/questButton")), 300));
 		Assert.False(NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")));
 		Tap("BottomMenu/questButton");	// the server check refuses in the tutorial; the quest map opens all the same
 		Assert.True(Until(() => Seq == "QuestMap" && FadeManager.Instance.IsFinish, 600), "no quest map: " + Seq);
@@ -61,7 +35,8 @@ public class ServiceJobTests : IDisposable
 
 		// the guided steps follow with the account: first the gacha, its button alone enabled, now answered by the server
 		Assert.Equal(TutorialManager.SEQUENCE.DO_GACHA, TutorialManager.GetSequence);
-		TalkThrough(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")));
+		SettleRoom();
+		Assert.True(Until(() => NGUIHost.CanTap(GameHost.Find("BottomMenu/gachaButton")), 300));
 		Assert.False(NGUIHost.CanTap(GameHost.Find("BottomMenu/settingButton")));
 		Tap("BottomMenu/gachaButton");
 		Assert.True(Until(() => Seq == "GachaMenu" && NwManager.Instance.GetCmd<NwCmdGachaGetBoxList>().boxList.Count > 0, 600), "no gacha: " + Seq);
@@ -80,7 +55,8 @@ public class ServiceJobTests : IDisposable
 	[Fact]
 	public void Job20_News()
 	{
-		ToRoomAfterTutorial();
+		ToRegisteredRoom();
+		SettleRoom();
 		Tap("MyRoom/noticeButton");
 		NewsListItem[] items = null;
 		Assert.True(Until(() => Seq == "NewsList" && (items = All<NewsListItem>()).Length > 0, 600), "no news list: " + Seq);
@@ -120,7 +96,8 @@ public class ServiceJobTests : IDisposable
 	[Fact]
 	public void Job24_InviteAndSerialCode()
 	{
-		ToRoomAfterTutorial();
+		ToRegisteredRoom();
+		SettleRoom();
 		var inviter = new GameServer.User { Id = 99999, Id3 = "INVITER00001", Password = "x" };
 		lock (GameHost.Server.State) GameHost.Server.State.Users[inviter.Id] = inviter;
 		ToSetting("ゲーム招待");
@@ -165,7 +142,8 @@ public class ServiceJobTests : IDisposable
 	[Fact]
 	public void Job25_SupportForm()
 	{
-		ToRoomAfterTutorial();
+		ToRegisteredRoom();
+		SettleRoom();
 		ToSetting("サポート");
 		Tap("Support/supportButton");
 		Assert.True(Until(() => Seq == "SupportForm" && All<SupportFormItem>().Length > 0, 600), "no form: " + Seq);
@@ -193,7 +171,8 @@ public class ServiceJobTests : IDisposable
 	public void Job28_ReviewAndStore()
 	{
 		const string store = "https://play.google.com/store/apps/details?id=";
-		ToRoomAfterTutorial();
+		ToRegisteredRoom();
+		SettleRoom();
 		main.Instance.ShowReviewWindow();	// what clearing event A03046 (the ending) does
 		Tap("WindowWriteReview/okButton");
 		Assert.StartsWith(store, Assert.Single(Host.OpenedUrls));
@@ -219,7 +198,8 @@ public class ServiceJobTests : IDisposable
 	[Fact]
 	public void Job23_DataTransfer()
 	{
-		ToRoomAfterTutorial();
+		ToRegisteredRoom();
+		SettleRoom();
 		int uid = SystemSaveDataManager.SystemData.user_id;
 		string name = HeroData.userData.name;
 		ToSetting("機種変更");
@@ -264,7 +244,8 @@ public class ServiceJobTests : IDisposable
 	[Fact]
 	public void Job21_Phone()
 	{
-		ToRoomAfterTutorial();
+		ToRegisteredRoom();
+		SettleRoom();
 		Tap("MyRoom/phoneButton");
 		ButtonItem[] partners = null;
 		Assert.True(Until(() => Seq == "PhoneSelect" && (partners = All<ButtonItem>()).Length > 0, 600), "no phone list: " + Seq);
@@ -294,7 +275,8 @@ public class ServiceJobTests : IDisposable
 		NwConfig.is_debug_mode = true;
 		try
 		{
-			ToRoomAfterTutorial();
+			ToRegisteredRoom();
+		SettleRoom();
 			int uid = SystemSaveDataManager.SystemData.user_id, orb = HeroData.userData.orb;
 			Tap("MyRoom/go_debug_button");
 			Tap("RoomScriptDebugButton/addOrbButton");
@@ -316,11 +298,13 @@ public class ServiceJobTests : IDisposable
 			Assert.True(Until(() => GameHost.Find("WindowTitleDebug") != null, 60));
 			Host.Frames(2);
 			Tap("WindowTitleDebug/04_ButtonGridOnOff");
-			Tap("WindowAccountInfoInput/confirmButton");	// nothing entered: refused
-			Host.Frames(10);
-			Assert.Null(GameHost.Find("WindowTransferFail"));
 			Type("WindowAccountInfoInput/uid1Input", uid.ToString());
 			lock (GameHost.Server.State) Type("WindowAccountInfoInput/uid2Input", GameHost.Server.State.Users[uid].Id2.ToString());
+			string id3 = SystemSaveDataManager.SystemData.user_id3;
+			Tap("WindowAccountInfoInput/confirmButton");	// no password entered: refused, the window stays and nothing is saved
+			Host.Frames(10);
+			Assert.NotNull(GameHost.Find("WindowAccountInfoInput"));
+			Assert.Equal(id3, SystemSaveDataManager.SystemData.user_id3);
 			Type("WindowAccountInfoInput/passwordInput", "wrong-password");
 			Tap("WindowAccountInfoInput/confirmButton");	// the server refuses the login
 			Tap("WindowTransferFail/okButton");

@@ -12,12 +12,8 @@ public class ShopJobTests : IDisposable
 	/// <summary>A player past the tutorial with gems on the server: the app restarts and loads them at boot.</summary>
 	static GameServer.User ToRoomWithGems(int gems)
 	{
-		ToRoom();
-		TutorialManager.Instance.AllFinishTutorial();	// as the tutorial's last quest does: FinishTutorial makes the account
-		TutorialManager.Instance.AllFinishTutorialDebug();	// and the guided steps after it skipped, as the debug menu does (Pop_OptionDebug)
-		Assert.True(Until(() => Seq == "MyRoom" && TutorialManager.GetProgress == TutorialManager.PROGRESS.COMPLETE && FadeManager.Instance.IsFinish, 6000), Seq);
-		GameServer.User u;
-		lock (GameHost.Server.State) { u = GameHost.Server.State.Users.Values.Single(); u.Gem = gems; }
+		GameServer.User u = ToRegisteredRoom();
+		lock (GameHost.Server.State) u.Gem = gems;
 		if (gems == 0) return u;
 		Restart();
 		Assert.Equal(gems, HeroData.userData.gem);

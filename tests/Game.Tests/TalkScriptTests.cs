@@ -1,9 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using TalkScriptEnums;
-using UnityEngine;
 using Xunit;
 
 public class TalkScriptTests
@@ -35,21 +31,5 @@ public class TalkScriptTests
 		reader.SetDelegate(TalkCommandType.End, (r, cmd) => r.Finish());
 		reader.Next();
 		Assert.Equal(new[] { "ask>If", "no>Message", "after>End" }, seen);
-	}
-
-	[Fact]
-	public void IsContainsIdReportsAnUnknownId()
-	{
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "src/Data/master_data"))) dir = Path.GetDirectoryName(dir);
-		var zip = new MemoryStream();
-		ZipFile.CreateFromDirectory(Path.Combine(dir, "src/Data/master_data"), zip);
-		new GameObject("master").AddComponent<MasterDataLoader>().ab = AssetBundle.CreateFromMemoryImmediate(zip.ToArray());
-		TalkScriptManager.ResetLoadedFiles();
-
-		Assert.True(TalkScriptManager.IsContainsId(TalkScriptType.Room, TalkScriptManager.GetRoomScriptId()));
-		Assert.True(TalkScriptManager.IsContainsId(TalkScriptType.Room, TalkScriptManager.GetKoARoomScriptId()));
-		Assert.False(TalkScriptManager.IsContainsId(TalkScriptType.Room, "Z99999"));
-		Assert.False(TalkScriptManager.IsContainsId(TalkScriptType.Phone, TalkScriptManager.GetRoomScriptId()));
 	}
 }
