@@ -131,14 +131,14 @@ public static class Program
 			Camera cam = null;
 			for (Transform t = go.transform; t != null && cam == null; t = t.parent)
 				cam = t.GetComponent<Camera>() ?? Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).GetComponent<Camera>()).FirstOrDefault(c => c != null);
-			Vector3 s = (cam ?? Camera.main).WorldToScreenPoint(go.transform.position);
+			Vector3 s = cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
 			points.Add(new Vector2(s.x, s.y));
 		}
 		if (points.Count == 0) return;
 		void Touch(Vector2 at, TouchPhase ph) { Host.SetTouches(new Touch { position = at, phase = ph, tapCount = 1 }); Step(1); }
 		Touch(points[0], TouchPhase.Began);
 		for (int i = 1; i < points.Count; i++)
-			for (int f = 1; f <= 4; f++) Touch(Vector2.Lerp(points[i - 1], points[i], f / 4f), TouchPhase.Moved);
+			for (int f = 1; f <= 4; f++) Touch(points[i - 1] + (points[i] - points[i - 1]) * (f / 4f), TouchPhase.Moved);
 		Touch(points[^1], TouchPhase.Ended);
 		Host.SetTouches();
 		Step(1);
