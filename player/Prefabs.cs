@@ -39,7 +39,7 @@ public static class Prefabs
 
 	/// <summary>
 	/// Per component type (or name of a prefab without one): what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
-	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit) calls Method of the component, "field*N" N entries
+	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit, popup list whose onChange unless the part names UIButton) calls Method of the component, "field*N" N entries
 	/// for an array field (default 4), ":Type" Type on the prefab itself. A first segment naming a field starts at that field's placeholder or prefab.
 	/// A trailing "!" makes the part start hidden.
 	/// </summary>
@@ -50,6 +50,7 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1",
 			"go_debug_buttons0=OnClickDebugButton" },
 		["Seq_Boot"] = new[] { "EventRoot" },
+		["Seq_FinishTutorial"] = new[] { "EventRoot" },
 		["Seq_Room"] = new[] { "medalButton=MedalButton", "phoneButton=PhoneButton", "presentButton=PresentButton", "noticeButton=NoticeButton", "go_debug_button=DebugButton" },
 		["Pop_TitleDebug"] = new[] { "ButtonClose/Button", "01_ButtonAllSaveDel", "02_ButtonDungeonTempDel", "03_ButtonCachDel", "04_ButtonGridOnOff/Label:UILabel" },
 		["Pop_OptionDebug"] = new[] { "ButtonClose/Button", "01_Button", "02_Button", "03_Button/Image/Label:UILabel" },
@@ -62,6 +63,7 @@ public static class Prefabs
 		["Pop_WindowTransfer"] = new[] { "codeInput:UIInput=OnSubmitCode", "idInput:UIInput=OnSubmitId", "confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["Pop_WindowTransferFail"] = new[] { "okButton=OnClickOK" },
 		["Pop_WindowTransferSuccess"] = new[] { "okButton=OnClickOK" },
+		["Pop_WindowConfirm"] = new[] { "okButton=OnClickOK" },
 		["Pop_WindowAccountInfoInput"] = new[] { "uid1Input:UIInput=OnSubmitUid1", "uid2Input:UIInput=OnSubmitUid2", "passwordInput:UIInput=OnSubmitPassword",
 			"confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["Seq_Phone"] = new[] { "buttons/yesButton=YesButton", "buttons/noButton=NoButton" },
@@ -79,20 +81,27 @@ public static class Prefabs
 		["Seq_GachaAnim"] = new[] { "capsules*6", "KoA_Root:GachaShadowController", "Master_Root:GachaShadowController", "KoA_Prefab:ModelEquipControllerHero",
 			"KoA_Prefab/Bone Pelvis", "KoA_Prefab/circleShadow", "Master_Prefab:ModelEquipControllerMaster", "Master_Prefab/Bone Pelvis", "Master_Prefab/circleShadow" },
 		["Seq_MedalTradeList"] = new[] { "totalBonus:MedalTrade_TotalBonus", "tradeList:MedalTrade_TradeList", "totalList:MedalTrade_TotalList" },
+		["MedalTrade_TotalBonus"] = new[] { "getButton=BackButton" },	// receives the bonus (the screen hides the back button)
+		["MedalTrade_TradeList"] = new[] { "totalButton=TotalButton" },
+		["MedalTrade_TotalList"] = new[] { "tradeButton=TradeButton" },
 		["EquipIcon"] = new[] { "button:BoxCollider" },
 		["EquipDetail"] = Enumerable.Range(0, 11).Select(i => $"buttons{i}/Label:UILabel").Prepend("buttons*11").ToArray(),
 		["ModelEquipControllerHero"] = new[] { "model:Animator" },
 		["ModelEquipControllerMaster"] = new[] { "model:Animator" },
 		["Seq_EquipBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
 			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
-			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab", "okButton=OkButton" },
+			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab", "okButton=OkButton", "sortList=SortButton", "sortList=SortListCloseSound",
+			"sortList:UIButton=SortListSound", "prevButton=PrevPage", "nextButton=NextPage" },	// a choice of the sort list sorts (its close sound); a tap on it opens or closes it (its sound)
+		["Seq_EquipChange"] = new[] { "buttonClose=BackButton", "buttonAutoEquip=OnClickAutoEquipButton", "buttonSeries=OnClickSeriesButton" },
+		["Seq_ItemBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=EventTab", "tabGrid/tab1:UISprite=ItemTab", "tabGrid/tab0#spriteName=EventTabLong",
+			"tabGrid/tab1#spriteName=ItemTabLong", "sortList=SortButton", "prevButton=PrevPage", "nextButton=NextPage", "go_debug_button=Debug_AddItem" },
 		["Seq_EquipLibrary"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
 			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
 			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab" },
 		["Seq_MonsterLibrary"] = new[] { "itemGrid#maxPerLine=5" },
 		["EquipSeriesListItem"] = new[] { "go_buttons3=OnClickEquip" },	// the OK state's button equips the set
 		["Seq_EquipSell"] = new[] { "sellButton=SellButton" },
-		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
+		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton", "backButton=BackButton" },
 		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton" },
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
 		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Slot:SlotManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
@@ -117,8 +126,8 @@ public static class Prefabs
 		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
 		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
 		["BoostMenuWindowManager"] = new[] { "ButtonDecide=OnDecide" },
-		["Pop_MemoryQuest"] = new[] { "window/NextButton=NextButton" },
-		["Pop_MemoryQuestConfirm"] = new[] { "window/NextButton=NextButton" },
+		["Pop_MemoryQuest"] = new[] { "window/NextButton=NextButton", "window/PrevButton=PrevButton" },
+		["Pop_MemoryQuestConfirm"] = new[] { "window/NextButton=NextButton", "window/PrevButton=PrevButton" },
 		["Pop_RememberMemory"] = new[] { "window/detail/GotoButton=GotoQuest" },
 		["Pop_DungeonContinue"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
 		["Pop_DungeonContinueNoConfirm"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
@@ -326,6 +335,8 @@ public static class Prefabs
 		if (hidden) go.SetActive(false);
 		if (method != null && go.GetComponent<UIInput>() is UIInput input)	// an input's Done (onSubmit) calls Method
 			EventDelegate.Add(input.onSubmit, new EventDelegate((MonoBehaviour)c, method));
+		else if (method != null && type != "UIButton" && go.GetComponent<UIPopupList>() is UIPopupList list)	// a popup list's choice (onChange) calls Method
+			EventDelegate.Add(list.onChange, new EventDelegate((MonoBehaviour)c, method));
 		else if (method != null)
 		{
 			var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();

@@ -47,11 +47,33 @@ public class UIPopupList : UIWidgetContainer
     public void AddItem(string text, object data) { items.Add(text); itemData.Add(data); }
     public void Clear() { items.Clear(); itemData.Clear(); }
 
-    /// <summary>Opens the list of choices.</summary>
-    public void Show() { if (enabled && items.Count > 0) mOpened = this; }
+    GameObject mChoices;
+
+    /// <summary>Opens the list of choices: a child "Drop-down List" with a row per item, named and labelled by it, that a tap chooses.</summary>
+    public void Show()
+    {
+        if (!enabled || items.Count == 0) return;
+        if (mOpened != null) mOpened.Close();
+        mOpened = this;
+        mChoices = new GameObject("Drop-down List");
+        mChoices.transform.parent = transform;
+        foreach (string item in items)
+        {
+            var row = new GameObject(item);
+            row.transform.parent = mChoices.transform;
+            row.AddComponent<UILabel>().text = item;
+            UIEventListener.Get(row).onClick = go => { value = item; Close(); };
+        }
+    }
 
     /// <summary>Closes the list of choices.</summary>
-    public void Close() { if (mOpened == this) mOpened = null; }
+    public void Close()
+    {
+        if (mOpened != this) return;
+        mOpened = null;
+        Destroy(mChoices);
+        mChoices = null;
+    }
 
     // A tap opens the list, a second tap closes it (as NGUI's popup does).
     void OnClick()
