@@ -120,6 +120,7 @@ public class Seq_EquipEnhance : SeqBase
 			else
 			{
 				EquipIcon icon = EquipIcon.Generate(tf, Vector3.zero, 82, false);
+				icon.ShowQuestion(-1);	// before Init, which decides whether the empty slot takes a tap
 				if (TutorialManager.GetSequence == TutorialManager.SEQUENCE.DO_ENHANCE)
 				{
 					// During the tutorial only the first empty slot is tappable, and not on the
@@ -131,7 +132,6 @@ public class Seq_EquipEnhance : SeqBase
 				{
 					icon.Init(TouchIcon, null, false);
 				}
-				icon.ShowQuestion(-1);
 			}
 		}
 
