@@ -77,7 +77,8 @@ public static class Program
 				break;
 			case "drag": Drag(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
 			case "buttons":
-				var buttons = Host.SceneObjects().Where(o => NGUIHost.CanTap(o) && (o.GetComponent<UIButton>() != null || o.GetComponent<UIEventListener>() != null || o.GetComponent<UIButtonMessage>() != null)).ToList();
+				var buttons = Host.SceneObjects().Where(o => NGUIHost.CanTap(o) && (o.GetComponent<UIButton>() != null || o.GetComponent<UIEventListener>() != null || o.GetComponent<UIButtonMessage>() != null
+					|| o.GetComponent<UIPopupList>() != null)).ToList();
 				var twins = buttons.GroupBy(Path).Where(g => g.Count() > 1).ToDictionary(g => g.Key, g => GameHost.FindAll(g.Key));
 				foreach (GameObject b in buttons)
 				{	// the one button of a row (an instance of a prefab) shows its row's labels
