@@ -95,7 +95,7 @@ public static class Prefabs
 		["MedalTrade_TotalList"] = new[] { "tradeButton=TradeButton" },
 		["EquipIcon"] = new[] { "button:BoxCollider" },
 		["EquipDetail"] = Enumerable.Range(0, 11).Select(i => $"buttons{i}/Label:UILabel").Prepend("buttons*11").ToArray(),
-		["ModelEquipControllerHero"] = new[] { "model:Animator" },
+		["ModelEquipControllerHero"] = new[] { "model:Animator", "Dummy_effectPos" },	// where a battle's effects on the hero show
 		["ModelEquipControllerMaster"] = new[] { "model:Animator" },
 		["Seq_EquipBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
 			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
@@ -131,7 +131,11 @@ public static class Prefabs
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countHammer:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countGem:UILabel" },
 		["SlotManager"] = new[] { "go_camera_root:Camera", "go_camera_root:SlotCameraManager" }	// the slot's camera; each slot's monster and three reels
 			.Concat(new[] { "go_slot_prefab", "go_slot_prefab_2" }.SelectMany(s => new[] { "slotMonster", "center", "left", "right" }.Select(r => s + "/" + r + ":Animator"))).ToArray(),
-		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset" },
+		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset",
+			"go_camera_prefab/Camera_Battle:Camera", "Models/Effect" },
+		["BattleFieldManager"] = new[] { "Offset" },
+		["BattleHeroManager"] = new[] { "Sword", "Arrow", "Magic" }.SelectMany(w => new[] { 1, 2, 3 }.Select(i => $"weapon_effect_prefab/eff_Buff{w}0{i}")).ToArray(),	// the boost effects on the weapon
+		["DungeonRoomManager"] = Enumerable.Range(1, 24).Select(i => $"go_room3D_prefab/{"ABCD"[(i - 1) / 6]}/wall{i:d2}").Prepend("go_room3D_prefab/Room").ToArray(),	// the walls' door places (6 a wall)
 		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
 			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
 		["DungeonNPCManager"] = new[] { "prefab_npc:DungeonNPCController" },
