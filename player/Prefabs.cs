@@ -39,7 +39,7 @@ public static class Prefabs
 
 	/// <summary>
 	/// Per component type (or name of a prefab without one): what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
-	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit) calls Method of the component, "field*N" N entries
+	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit, popup list whose onChange unless the part names UIButton) calls Method of the component, "field*N" N entries
 	/// for an array field (default 4), ":Type" Type on the prefab itself. A first segment naming a field starts at that field's placeholder or prefab.
 	/// A trailing "!" makes the part start hidden.
 	/// </summary>
@@ -50,18 +50,27 @@ public static class Prefabs
 		["Seq_Title"] = new[] { "go_root/TapArea=titlePush", "prefab_first:TitleTransButtonController", "prefab_usual:TitleTransButtonController", "go_debug_buttons*1",
 			"go_debug_buttons0=OnClickDebugButton" },
 		["Seq_Boot"] = new[] { "EventRoot" },
+		["Seq_FinishTutorial"] = new[] { "EventRoot" },
 		["Seq_Room"] = new[] { "medalButton=MedalButton", "phoneButton=PhoneButton", "presentButton=PresentButton", "noticeButton=NoticeButton", "go_debug_button=DebugButton" },
+		["RoomTalk"] = new[] { "phoneAnim=PhoneButton!" },	// the ringing phone: shown when a phone event waits
+		["Seq_KoARoom"] = new[] { "expButton=NextExpButton" },
+		["MenuBackGround"] = new[] { "go_debug_button=DebugButton" },
 		["Pop_TitleDebug"] = new[] { "ButtonClose/Button", "01_ButtonAllSaveDel", "02_ButtonDungeonTempDel", "03_ButtonCachDel", "04_ButtonGridOnOff/Label:UILabel" },
 		["Pop_OptionDebug"] = new[] { "ButtonClose/Button", "01_Button", "02_Button", "03_Button/Image/Label:UILabel" },
 		["Pop_MyRoom_TalkDebug"] = new[] { "addOrbButton=AddOrb", "prevLevelButton=prevLevelButton", "nextLevelButton=nextLevelButton", "setLevelButton=setLevelButton",
-			"finishTutorialButton=FinishTutorial", "talkButton=TalkStartFromInput", "eventButton=EventStartFromInput" },
+			"finishTutorialButton=FinishTutorial", "talkButton=TalkStartFromInput", "eventButton=EventStartFromInput", "textSpeed1=BeginTextSpeed", "textSpeed2=ScrollTextSpeed",
+			"textSpeed3=FinishTextSpeed", "openSpeed=OpenSpeed", "closeSpeed=CloseSpeed", "questOpen=AllQuestOpen", "addMedalButton=AddMedal", "meatEraserButton=MeatEraser",
+			"addGemButton=AddGem", "memoryQuestButton=MemoryQuest", "universalButton=OnClickUniversalDebugButton", "closeButton=Close" },	// a setting's button is its label
 		["ModelEquipControllerMaster"] = new[] { ":Animator" },
-		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button" },
+		["Seq_Support"] = new[] { "questionButton=Question_Button", "supportButton=Support_Button", "go_debug_buttons*2", "go_debug_buttons0=Debug_ShowWebView",
+			"go_debug_buttons1=Debug_ShowDefaultWeb" },
+		["Pop_ItemDetailsTest"] = new[] { "itemDetailButton=ItemDetail", "fourButton=FourButton", "twoButton=TwoButton" },
 		["Pop_WindowWriteReview"] = new[] { "okButton=OnClickOK", "noButton=OnClickNO" },
 		["Seq_Inheritance"] = new[] { "guideButton=GuideButton", "inheriButton=InheriButton" },
 		["Pop_WindowTransfer"] = new[] { "codeInput:UIInput=OnSubmitCode", "idInput:UIInput=OnSubmitId", "confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["Pop_WindowTransferFail"] = new[] { "okButton=OnClickOK" },
 		["Pop_WindowTransferSuccess"] = new[] { "okButton=OnClickOK" },
+		["Pop_WindowConfirm"] = new[] { "okButton=OnClickOK" },
 		["Pop_WindowAccountInfoInput"] = new[] { "uid1Input:UIInput=OnSubmitUid1", "uid2Input:UIInput=OnSubmitUid2", "passwordInput:UIInput=OnSubmitPassword",
 			"confirmButton=OnClickConfirm", "cancelButton=OnClickCancel" },
 		["Seq_Phone"] = new[] { "buttons/yesButton=YesButton", "buttons/noButton=NoButton" },
@@ -71,7 +80,9 @@ public static class Prefabs
 		["Pop_LoginBonus"] = new[] { "closeButton=OnClickClose" },
 		["Pop_WindowWarning"] = new[] { "label_title:UILabel", "label_description:UILabel", "button_confirm:BoxCollider" },
 		["LoadingEventManager"] = new[] { "Message/Yuusya:LoadingMessageManager", "Message/Father:LoadingMessageManager", "Character/Yuusya", "Character/Father" },
-		["Pop_AreaSelect"] = new[] { "typeButtons*5", "selectTF/upper", "selectTF/downner" },
+		["Pop_AreaSelect"] = new[] { "typeButtons*5", "selectTF/upper", "selectTF/downner", "window/backButton=BackButton" },
+		["Pop_WindowStartPlay"] = new[] { "continueButton=OnClickContinue", "label_new_play=OnClickNew", "backButton=OnClickBack" },	// the new round's button is its label
+		["Pop_WindowStartPlayConfirm"] = new[] { "label_new_play_1=OnClickYes", "noButton=OnClickNo" },
 		["QuestSelect"] = new[] { "goButton=GoButton", "backButton=BackButton" },
 		["Pop_QuestResult"] = new[] { "resultPage:QuestResultEXP", "levelupPage:QuestResultLevelup", "itemPage:QuestResultItems", "commentPage:QuestResultComment", "window/next=NextPage" },
 		["Pop_GachaSystemMessage"] = new[] { "buttons1/singleButton/Label:UILabel", "buttons1/multiButton/Label:UILabel", "buttons1/longButton/Label:UILabel",
@@ -79,21 +90,34 @@ public static class Prefabs
 		["Seq_GachaAnim"] = new[] { "capsules*6", "KoA_Root:GachaShadowController", "Master_Root:GachaShadowController", "KoA_Prefab:ModelEquipControllerHero",
 			"KoA_Prefab/Bone Pelvis", "KoA_Prefab/circleShadow", "Master_Prefab:ModelEquipControllerMaster", "Master_Prefab/Bone Pelvis", "Master_Prefab/circleShadow" },
 		["Seq_MedalTradeList"] = new[] { "totalBonus:MedalTrade_TotalBonus", "tradeList:MedalTrade_TradeList", "totalList:MedalTrade_TotalList" },
+		["MedalTrade_TotalBonus"] = new[] { "getButton=BackButton" },	// receives the bonus (the screen hides the back button)
+		["MedalTrade_TradeList"] = new[] { "totalButton=TotalButton" },
+		["MedalTrade_TotalList"] = new[] { "tradeButton=TradeButton" },
 		["EquipIcon"] = new[] { "button:BoxCollider" },
 		["EquipDetail"] = Enumerable.Range(0, 11).Select(i => $"buttons{i}/Label:UILabel").Prepend("buttons*11").ToArray(),
-		["ModelEquipControllerHero"] = new[] { "model:Animator" },
+		["ModelEquipControllerHero"] = new[] { "model:Animator", "Dummy_effectPos" },	// where a battle's effects on the hero show
 		["ModelEquipControllerMaster"] = new[] { "model:Animator" },
 		["Seq_EquipBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
 			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
-			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab", "okButton=OkButton" },
+			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab", "okButton=OkButton", "sortList=SortButton", "sortList=SortListCloseSound",
+			"sortList:UIButton=SortListSound", "prevButton=PrevPage", "nextButton=NextPage" },	// a choice of the sort list sorts (its close sound); a tap on it opens or closes it (its sound)
+		["Seq_EquipChange"] = new[] { "buttonClose=BackButton", "buttonAutoEquip=OnClickAutoEquipButton", "buttonSeries=OnClickSeriesButton" },
+		["Seq_ItemBox"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=EventTab", "tabGrid/tab1:UISprite=ItemTab", "tabGrid/tab0#spriteName=EventTabLong",
+			"tabGrid/tab1#spriteName=ItemTabLong", "sortList=SortButton", "prevButton=PrevPage", "nextButton=NextPage", "go_debug_button=Debug_AddItem" },
+		["Pop_ItemDetail"] = new[] { "arrows/left=PrevPage", "arrows/right=NextPage", "closeButton=Close" },	// a library's card has no other way out
+		["Pop_MonsterDetail"] = new[] { "closeButton=Close" },
+		["Pop_ItemShop"] = new[] { "closeButton=Close" },
 		["Seq_EquipLibrary"] = new[] { "itemGrid#maxPerLine=5", "tabGrid/tab0:UISprite=WeaponTab", "tabGrid/tab1:UISprite=ShieldTab",
 			"tabGrid/tab2:UISprite=ArmorTab", "tabGrid/tab3:UISprite=HelmTab", "tabGrid/tab0#spriteName=WeaponTab", "tabGrid/tab1#spriteName=ShieldTab",
-			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab" },
-		["Seq_MonsterLibrary"] = new[] { "itemGrid#maxPerLine=5" },
+			"tabGrid/tab2#spriteName=ArmorTab", "tabGrid/tab3#spriteName=HelmTab", "prevButton=PrevPage", "nextButton=NextPage", "searchButton=SearchButton",
+			"go_debug_buttons*2", "go_debug_buttons0=Debug_OpenClose", "go_debug_buttons1=Debug_ItemLib" },
+		["Seq_MonsterLibrary"] = new[] { "itemGrid#maxPerLine=5", "prevButton=PrevPage", "nextButton=NextPage", "searchButton=SearchButtonTest", "go_debug_buttons*1",
+			"go_debug_buttons0=Debug_OpenClose" },
 		["EquipSeriesListItem"] = new[] { "go_buttons3=OnClickEquip" },	// the OK state's button equips the set
 		["Seq_EquipSell"] = new[] { "sellButton=SellButton" },
-		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton" },
-		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton" },
+		["Seq_EquipEnhance"] = new[] { "okButton=CompositionButton", "backButton=BackButton", "go_debug_buttons*1", "go_debug_buttons0=DebugButton" },
+		["Seq_EquipEvolution"] = new[] { "okButton=CompositionButton", "go_debug_buttons*1", "go_debug_buttons0=DebugButton" },
+		["Seq_EquipEnhanceResult"] = new[] { "okButton=OkButton" },
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
 		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Slot:SlotManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
 			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
@@ -107,7 +131,11 @@ public static class Prefabs
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countHammer:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCountMindDungeon/Label_countGem:UILabel" },
 		["SlotManager"] = new[] { "go_camera_root:Camera", "go_camera_root:SlotCameraManager" }	// the slot's camera; each slot's monster and three reels
 			.Concat(new[] { "go_slot_prefab", "go_slot_prefab_2" }.SelectMany(s => new[] { "slotMonster", "center", "left", "right" }.Select(r => s + "/" + r + ":Animator"))).ToArray(),
-		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset" },
+		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset",
+			"go_camera_prefab/Camera_Battle:Camera", "Models/Effect" },
+		["BattleFieldManager"] = new[] { "Offset" },
+		["BattleHeroManager"] = new[] { "Sword", "Arrow", "Magic" }.SelectMany(w => new[] { 1, 2, 3 }.Select(i => $"weapon_effect_prefab/eff_Buff{w}0{i}")).ToArray(),	// the boost effects on the weapon
+		["DungeonRoomManager"] = Enumerable.Range(1, 24).Select(i => $"go_room3D_prefab/{"ABCD"[(i - 1) / 6]}/wall{i:d2}").Prepend("go_room3D_prefab/Room").ToArray(),	// the walls' door places (6 a wall)
 		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
 			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
 		["DungeonNPCManager"] = new[] { "prefab_npc:DungeonNPCController" },
@@ -117,11 +145,14 @@ public static class Prefabs
 		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
 		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
 		["BoostMenuWindowManager"] = new[] { "ButtonDecide=OnDecide" },
-		["Pop_MemoryQuest"] = new[] { "window/NextButton=NextButton" },
-		["Pop_MemoryQuestConfirm"] = new[] { "window/NextButton=NextButton" },
-		["Pop_RememberMemory"] = new[] { "window/detail/GotoButton=GotoQuest" },
+		["Pop_MemoryQuest"] = new[] { "window/NextButton=NextButton", "window/PrevButton=PrevButton" },
+		["Pop_MemoryQuestConfirm"] = new[] { "window/NextButton=NextButton", "window/PrevButton=PrevButton" },
+		["Pop_RememberMemory"] = new[] { "window/detail/GotoButton=GotoQuest", "window/BackButton=BackButton" },
+		["Seq_QuestSelectMemory"] = new[] { "okButton=OKButton", "cancelButton=CancelButton" },
 		["Pop_DungeonContinue"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
 		["Pop_DungeonContinueNoConfirm"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
+		["Pop_DungeonContinueBuyItem"] = new[] { "Message:UILabel", "Buttons/01_No", "Buttons/02_Yes" },
+		["Pop_WindowGeneral"] = new[] { "Button_Yes", "Button_No", "message:UILabel" },
 		["BattleBoostMenuManager3"] = new[] { ":BoostButtonManager3" },
 		["BoostButtonManager3"] = new[] { "BoostSword:Animator", "BoostArrow:Animator", "BoostMagic:Animator" }	// each weapon's count buttons 0-3 and its top count
 			.Concat(new[] { "BoostSword", "BoostArrow", "BoostMagic" }.SelectMany(w => new[] { "0", "1", "2", "3" }.Select(i => w + "/button_boost_Each/button" + i + ":BoostButtonController3")
@@ -326,6 +357,8 @@ public static class Prefabs
 		if (hidden) go.SetActive(false);
 		if (method != null && go.GetComponent<UIInput>() is UIInput input)	// an input's Done (onSubmit) calls Method
 			EventDelegate.Add(input.onSubmit, new EventDelegate((MonoBehaviour)c, method));
+		else if (method != null && type != "UIButton" && go.GetComponent<UIPopupList>() is UIPopupList list)	// a popup list's choice (onChange) calls Method
+			EventDelegate.Add(list.onChange, new EventDelegate((MonoBehaviour)c, method));
 		else if (method != null)
 		{
 			var b = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
