@@ -97,7 +97,7 @@ public static class Prefabs
 		["Seq_MoneyCheck"] = new[] { "buttons*2", "buttons0/Label:UILabel", "buttons1/Label:UILabel" },
 		["Seq_Adventure"] = new[] { "PanelDungeon/AdventureEvent:AdventureEventManager", "PanelDungeon/Slot:SlotManager", "PanelDungeon/Teacher:TeacherData", "PanelDungeon/HUD/StepCountGuide/TR/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BR/Offset/Count:UILabel",
 			"PanelDungeon/HUD/StepCountGuide/TL/Offset/Count:UILabel", "PanelDungeon/HUD/StepCountGuide/BL/Offset/Count:UILabel", "PanelTower/Tower3D:Tower3DManager", "PanelTower/Battle3D:Battle3DManager", "PanelTower/TowerData:TowerData",
-			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Frame:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Mask:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
+			"PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMenu=OnClickMenuButton", "PanelTower/HUD/Panel_Far/UnderHUDs/ButtonMiniMap=OnClickMiniMapButton", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Frame:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/Sp_Mask:UISprite", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/TL", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BR", "PanelTower/HUD/Panel_Near/BattleHUDs/Frame/pos/BL",
 			"PanelTower/HUD/Panel_Near/BattleHUDs/GUTSGauge/guts:MeshRenderer",
 			"PanelTower/HUD/Panel_Near/UpperHUDs/ItemsCount", "PanelTower/HUD/Panel_Near/UpperHUDs/TreasureCount",
 			"PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step1:UILabel", "PanelTower/HUD/Panel_Far/UnderHUDs/ItemsCount/Label_step2:UILabel",
@@ -110,12 +110,13 @@ public static class Prefabs
 		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset" },
 		["DungeonRoomFloorManager"] = new[] { "prefab_panel:DungeonRoomFloorPanelController", "prefab_panel/DoorEffects/DoorRight_U:UISprite", "prefab_panel/DoorEffects/DoorRight_R:UISprite",
 			"prefab_panel/DoorEffects/DoorRight_D:UISprite", "prefab_panel/DoorEffects/DoorRight_L:UISprite" },
+		["DungeonRoomFloorPanelController"] = new[] { "sp_line#spriteName=RouteLine_Y" },	// the route line's sprite, named base_colour as SetColor reads it
 		["DungeonNPCManager"] = new[] { "prefab_npc:DungeonNPCController" },
 		["Pop_DungeonTalk"] = new[] { "ButtonClose/Button", "ButtonOK/Button", "go_face:UISprite" },
 		["Pop_DungeonMessage"] = new[] { "ButtonClose/Button", "ButtonOK/Button" },
-		["Pop_DungeonMenu"] = new[] { "ButtonClose/Button", "Contents/01_item", "Contents/02_exit", "Contents/debug_enemy_death/Image/Label:UILabel" },
+		["Pop_DungeonMenu"] = new[] { "ButtonClose/Button", "Contents/01_item", "Contents/02_exit", "go_debug_button/Image/Label:UILabel" },
 		["Pop_DungeonItem"] = new[] { "ButtonClose/Button" },
-		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel", "Contents/01/Buttons/debug_success" },
+		["Pop_DungeonExit"] = new[] { "ButtonClose/Button", "Contents/01/Buttons/01_return", "Contents/01/Buttons/02_cancel" },
 		["BoostMenuWindowManager"] = new[] { "ButtonDecide=OnDecide" },
 		["Pop_MemoryQuest"] = new[] { "window/NextButton=NextButton" },
 		["Pop_MemoryQuestConfirm"] = new[] { "window/NextButton=NextButton" },
@@ -135,8 +136,10 @@ public static class Prefabs
 	static readonly Dictionary<string, (string Field, string Member, string Value)[]> Links = new()
 	{
 		["Pop_NameEntry"] = new[] { ("input", "label", "myName") },
-		// "parent": the field's object sits under the child named by the value (the room's badges on their buttons)
+		// "parent": the field's object sits under the child named by the value (the room's badges on their buttons); "at": it is the child at the value's path
 		["Seq_Room"] = new[] { ("alertMedal", "parent", "medalButton"), ("alertPhone", "parent", "phoneButton"), ("alertPresent", "parent", "presentButton"), ("alertNotice", "parent", "noticeButton") },
+		["Pop_DungeonMenu"] = new[] { ("go_debug_button", "at", "Contents/debug_enemy_death") },	// the debug buttons the code shows in debug mode
+		["Pop_DungeonExit"] = new[] { ("go_debug_button", "at", "Contents/01/Buttons/debug_success") },
 	};
 
 	/// <summary>Host.ResourceFactory: the asset for a Resources path, or null.</summary>
@@ -245,6 +248,7 @@ public static class Prefabs
 			{
 				object target = c.GetType().GetField(field).GetValue(c);
 				if (member == "parent") ((GameObject)target).transform.parent = Child(go, value).transform;
+				else if (member == "at") { ((GameObject)target).transform.parent = Child(go, value.Substring(0, value.LastIndexOf('/'))).transform; ((GameObject)target).name = value.Substring(value.LastIndexOf('/') + 1); }
 				else target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
 			}
 	}

@@ -181,10 +181,10 @@ public class Seq_Adventure : SeqBase
 	/// </summary>
 	public static Vector2 DoorCell(int _position)
 	{
-		if (_position <= 6) return new Vector2(_position - 1, -1);
-		if (_position <= 12) return new Vector2(6, _position - 7);
-		if (_position <= 18) return new Vector2(18 - _position, 6);
-		return new Vector2(-1, 24 - _position);
+		if (_position <= 6) return new Vector2(_position - 1, 0);
+		if (_position <= 12) return new Vector2(5, _position - 7);
+		if (_position <= 18) return new Vector2(18 - _position, 5);
+		return new Vector2(0, 24 - _position);
 	}
 
 	public static DoorData GetDoorAt(int _x, int _y)
@@ -323,9 +323,8 @@ public class Seq_Adventure : SeqBase
 			dungeon.floorList[0].mapData.Add(MakeRandomRoom(MapData.getRandomMap(current_quest_id), 0, 0));
 		} else {
 			SetTeachPos(TeacherData.TeachF, next.x, next.y, px, py);
-			// the door on the facing wall, one cell beyond the panel the guide now stands on
-			Vector2 back = new Vector2(px + ((wall == 1) ? -1 : (wall == 3) ? 1 : 0), py + ((wall == 0) ? 1 : (wall == 2) ? -1 : 0));
-			DoorData d = GetDoorAt((int)back.x, (int)back.y);
+			// the door on the facing wall, in front of the panel the guide now stands on
+			DoorData d = GetDoorAt(px, py);
 			if (null != d) d.state = MapData.DoorKind.PASSED_THROUGH;
 		}
 		CurrentRoom.room_state = RoomState.SEARCHED;
@@ -395,6 +394,7 @@ public class Seq_Adventure : SeqBase
 			SaveDataManager.loadDungeonTemporaryDungeon(random);
 			TeacherData.adventureTeacherData = SaveDataManager.loadDungeonTemporaryTeacher();
 			SaveDataManager.loadDungeonTemporaryTower();
+			TowerData.getHeroState().canUserInput = true;	// saved mid-move, when the route had taken the input
 		} else {
 			TowerData.InitData(_quest_id);
 			BuildDungeon(_quest_id);
@@ -501,8 +501,8 @@ public class Seq_Adventure : SeqBase
 
 	/// <summary>
 	/// Walks the route a panel at a time: a barrier costs a hammer, each step is a turn of the
-	/// hero's walk (and maybe a fight), items are taken on the way; the last panel may be a door,
-	/// stairs or a warp.
+	/// hero's walk (and maybe a fight), items are taken on the way; the last panel may be stairs, a warp
+	/// or in front of a door, which the guide then goes through.
 	/// </summary>
 	IEnumerator coMove(List<Vector2> _cells, DungeonRoomFloorManager _floor_man)
 	{
@@ -514,17 +514,6 @@ public class Seq_Adventure : SeqBase
 		int slot_dir = 0;
 		for (int i = 1; i < _cells.Count && !is_finished; i++) {
 			int x = (int)_cells[i].x, y = (int)_cells[i].y;
-			DoorData door = GetDoorAt(x, y);
-			if (null != door) {
-				if (door.kind == MapData.DoorKind.GOAL && !IsRandomDungeon && null == RoomBehind(door)) {
-					OnClickSuccessFinish();
-					yield break;
-				}
-				room_changed = PassDoor(door);
-				slot_dir = (door.position - 1) / 6 + 1;
-				if (!room_changed && null != message_window) message_window.PutMessage("扉が開かない");
-				break;
-			}
 			RoomFloorPanel panel = GetPanel(x, y);
 			DungeonRoomFloorPanelController ctrl = FindPanelController(_floor_man, x, y);
 			if (panel.panel_kind == MapData.RoomFloorPanelKind.BARRIER && panel.panel_state == MapData.RoomFloorPanelKind.BARRIER) {
@@ -555,6 +544,16 @@ public class Seq_Adventure : SeqBase
 			if (IsRandomDungeon && !IsBonusRoom()) yield return StartCoroutine(coHeroTurn());
 			if (null != mini_map_man && !IsRandomDungeon) mini_map_man.SetTeacherPos(TeacherData.TeachF, TeacherData.TeachRoomX, TeacherData.TeachRoomY, x, y);
 			if (i == _cells.Count - 1 && UseStairOrWarp(panel)) room_changed = true;
+			DoorData door = (i == _cells.Count - 1 && !room_changed && !is_finished) ? GetDoorAt(x, y) : null;
+			if (null != door) {
+				if (door.kind == MapData.DoorKind.GOAL && !IsRandomDungeon && null == RoomBehind(door)) {
+					OnClickSuccessFinish();
+					yield break;
+				}
+				room_changed = PassDoor(door);
+				slot_dir = (door.position - 1) / 6 + 1;
+				if (!room_changed && null != message_window) message_window.PutMessage("扉が開かない");
+			}
 		}
 		TeacherData.LastCombo = TeacherData.Combo;
 		if (is_finished) yield break;
@@ -624,6 +623,7 @@ public class Seq_Adventure : SeqBase
 		Battle3DManager b3d = Battle3DManager.Instance;
 		EnemyData.Row enemy = EnemyData.getEnemyFromIndex(_m.monster);
 		bool is_boss = QuestData.BOSS_INDEX == _m.index;
+		Seq_MonsterLibrary.EncountMonster(enemy);	// met: the monster library opens its entry
 		yield return StartCoroutine(b3d.BattleStart(_m.monster, false));
 		while (!is_finished) {
 			OpenBoostMenu(enemy.gen, false);

@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// A run of quest A0001 on its fixed map (src/Data/master_data/map_A0001.csv). Floor 1: room 1 (0,0)
-/// has START at (2,5), a key at (2,3) and an open door on the right wall (cell (6,2)); room 2 (1,0)
-/// has the door back at (-1,2), stairs up at (3,4) and a locked door on the right wall (cell (6,3));
+/// has START at (2,5), a key at (2,3) and an open door on the right wall (in front of cell (5,2)); room 2 (1,0)
+/// has the door back at (0,2), stairs up at (3,4) and a locked door on the right wall (at (5,3));
 /// room 3 (2,0) a hammer. Floor 2: room 2 with stairs down at (3,4) and the goal door.
 /// </summary>
 public class DungeonTests : IDisposable
@@ -53,11 +53,11 @@ public class DungeonTests : IDisposable
 	public void DoorsLeadToTheNextRoomsAndStairsToTheNextFloor()
 	{
 		StartQuest();
-		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(6, 2)));
+		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(5, 2)));
 		Assert.Equal(new[] { 1, 0, 0, 2 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachRoomY, TeacherData.TeachPosX, TeacherData.TeachPosY });
-		Assert.Equal(MapData.DoorKind.PASSED_THROUGH, Seq_Adventure.GetDoorAt(-1, 2).state);
+		Assert.Equal(MapData.DoorKind.PASSED_THROUGH, Seq_Adventure.GetDoorAt(0, 2).state);
 
-		Seq_Adventure.DoorData locked = Seq_Adventure.GetDoorAt(6, 3);
+		Seq_Adventure.DoorData locked = Seq_Adventure.GetDoorAt(5, 3);
 		Assert.False(Seq_Adventure.PassDoor(locked));
 		TeacherData.adventureTeacherData.keyCount = 1;
 		Assert.True(Seq_Adventure.PassDoor(locked));
@@ -65,12 +65,12 @@ public class DungeonTests : IDisposable
 		Assert.Equal(new[] { 2, 0, 3 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
 
 		Walk(0, 3);
-		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(-1, 3)));
+		Assert.True(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(0, 3)));
 		Assert.True(Seq_Adventure.UseStairOrWarp(Seq_Adventure.GetPanel(3, 4)));
 		Assert.Equal(new[] { 1, 1, 3, 4 }, new[] { TeacherData.TeachF, TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
 		Assert.Equal(2, Seq_Adventure.ArrivedFloor);
-		Assert.Equal(MapData.DoorKind.GOAL, Seq_Adventure.GetDoorAt(2, -1).kind);
-		Assert.Null(Seq_Adventure.RoomBehind(Seq_Adventure.GetDoorAt(2, -1)));
+		Assert.Equal(MapData.DoorKind.GOAL, Seq_Adventure.GetDoorAt(2, 0).kind);
+		Assert.Null(Seq_Adventure.RoomBehind(Seq_Adventure.GetDoorAt(2, 0)));
 	}
 
 	[Fact]
@@ -84,7 +84,7 @@ public class DungeonTests : IDisposable
 		Assert.Null(Seq_Adventure.PickUpItem(Seq_Adventure.GetPanel(0, 0)));
 		Assert.Equal(10001, TowerData.getHeroState().treasure_list[0].item_id);
 
-		Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(6, 2));
+		Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(5, 2));
 		string json = Seq_Adventure.SaveTemporary(false);
 		StartQuest();
 		Seq_Adventure.LoadTemporary(json, false);
@@ -94,14 +94,23 @@ public class DungeonTests : IDisposable
 		Assert.Equal(ItemData.ITEM_KIND.KEY, Seq_Adventure.GetRoom(0, 0, 0).floor_panels[20].item.kind);
 	}
 
-	/// <summary>The guide walks the drawn route (the panels under the finger) as the room's floor hands it on.</summary>
-	internal static void Walk(params int[] _xy)
+	/// <summary>A finger draws a route over the current room's panels (x, y pairs): it touches the first, moves over each next a frame apiece, and lifts.</summary>
+	internal static void Draw(params int[] _xy)
 	{
 		DungeonRoomFloorManager fm = Seq_Adventure.Instance.room_man.floor_man;
-		List<GameObject> route = new List<GameObject>();
-		for (int i = 0; i < _xy.Length; i += 2)
-			route.Add(fm.go_panels_root.transform.Find((_xy[i + 1] < 0 ? "-1" : _xy[i + 1].ToString("d2")) + "_" + (_xy[i] < 0 ? "-1" : _xy[i].ToString("d2"))).gameObject);
-		Seq_Adventure.Instance.moveRoomFloor(route, fm);
+		for (int i = 0; i < _xy.Length; i += 2) {
+			Transform panel = fm.go_panels_root.transform.Find(_xy[i + 1].ToString("d2") + "_" + _xy[i].ToString("d2"));
+			Host.SetTouches(new Touch { position = Seq_Adventure.Instance.camera_dungeon.WorldToScreenPoint(panel.position), phase = 0 == i ? TouchPhase.Began : TouchPhase.Moved });
+			Host.Frame();
+		}
+		Host.SetTouches();
+		Host.Frame();
+	}
+
+	/// <summary>The guide walks the route drawn, to its end.</summary>
+	internal static void Walk(params int[] _xy)
+	{
+		Draw(_xy);
 		Assert.True(GameKit.Until(() => TowerData.getHeroState().canUserInput || 0 == Seq_Adventure.DungeonState, 600));
 	}
 
@@ -118,7 +127,7 @@ public class DungeonTests : IDisposable
 		GameKit.ToRoom();
 		main.Instance.GotoTower("A0001", true, false);
 		Assert.True(GameKit.Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000));
-		Walk(2, 5, 2, 4, 2, 3, 3, 2, 4, 2, 5, 2, 6, 2);		// over the key, through the door
+		Walk(2, 5, 2, 4, 2, 3, 3, 2, 4, 2, 5, 2);			// over the key, through the door
 		Assert.Equal(1, TeacherData.adventureTeacherData.keyCount);
 		Assert.Equal(new[] { 1, 0, 2 }, new[] { TeacherData.TeachRoomX, TeacherData.TeachPosX, TeacherData.TeachPosY });
 
@@ -133,14 +142,18 @@ public class DungeonTests : IDisposable
 		TapButton("WindowDungeonMenu/Contents/01_item");
 		TapButton("WindowDungeonItem/ButtonClose/Button");
 		TapButton("WindowDungeonMenu/ButtonClose/Button");
+		GameKit.Tap("UnderHUDs/ButtonMiniMap");				// the mini map opens; a tap on it closes it
+		Assert.True(GameKit.Until(() => Seq_Adventure.Instance.mini_map_man.IsOpen, 60));
+		GameKit.Tap("mini_map_man");
 		Assert.True(GameKit.Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 60));
-		Walk(0, 2, 1, 3, 2, 3, 3, 3, 4, 3, 5, 3, 6, 3);		// the locked door takes the key
+		Walk(0, 2, 1, 3, 2, 3, 3, 3, 4, 3, 5, 3);			// the locked door takes the key
 		Assert.Equal(new[] { 2, 0 }, new[] { TeacherData.TeachRoomX, TeacherData.adventureTeacherData.keyCount });
-		Walk(0, 3, -1, 3);
+		Walk(0, 3, 1, 3);
+		Walk(1, 3, 0, 3);									// back through the door it came in by
 		Walk(5, 3, 4, 4, 3, 4);								// stairs up
 		Assert.Equal(1, TeacherData.TeachF);
 		Assert.Empty(Host.Errors);
-		Walk(3, 4, 3, 3, 3, 2, 3, 1, 3, 0, 2, -1);			// the goal door
+		Walk(3, 4, 3, 3, 3, 2, 3, 1, 2, 0);					// the goal door
 		Assert.True(GameKit.Until(() => "QuestMap" == GameKit.Seq, 600));
 	}
 }

@@ -37,15 +37,6 @@ public class QuestJobTests : IDisposable
 		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
 	}
 
-	/// <summary>The guide is sent along a line of panels of the current room (x, y pairs) as the finger draws it.</summary>
-	static void Draw(params int[] _xy)
-	{
-		DungeonRoomFloorManager fm = Seq_Adventure.Instance.room_man.floor_man;
-		var route = new System.Collections.Generic.List<GameObject>();
-		for (int i = 0; i < _xy.Length; i += 2) route.Add(fm.go_panels_root.transform.Find(_xy[i + 1].ToString("d2") + "_" + _xy[i].ToString("d2")).gameObject);
-		Seq_Adventure.Instance.moveRoomFloor(route, fm);
-	}
-
 	static bool MenuOpen => !BoostMenuWindowManager.IsDecide && GameHost.Find("WindowBoostMenu") != null;
 
 	/// <summary>The fight's boost menu is open: its decide button attacks with the boost chosen (none by default).</summary>
@@ -100,7 +91,7 @@ public class QuestJobTests : IDisposable
 	{
 		StartRun("A0002");
 		TowerData.heroState.swordCount = 5;	// swords picked up on the way
-		Draw(2, 5, 2, 4, 2, 3, 2, 2, 2, 1, 2, 0);	// four a step: a monster at 8, another at 16, the golem at the end (20)
+		DungeonTests.Draw(2, 5, 2, 4, 2, 3, 2, 2, 1, 1, 0, 0);	// four a step: a monster at 8, another at 16, the golem at the end (20)
 		Assert.True(Until(() => GameHost.Find("WindowBoostMenu") != null, 3000), "no fight");
 		EnemyData.Row first = EnemyData.getEnemyFromIndex(TowerData.heroState.encount_monster.monster);
 		Tap("BoostSword/button_boost_Each/button0");	// the sword's counts open; 5 swords chosen
@@ -110,6 +101,7 @@ public class QuestJobTests : IDisposable
 		Assert.Equal("スライム", first.monster_name);	// weak against swords
 		Attack();
 		Assert.True(Until(() => TowerData.heroState.exp == first.exp, 3000), "the slime was not beaten");
+		Assert.Contains(first.monster_id, Seq_MonsterLibrary.KnownMonsterIds());	// met: the monster library shows it
 		Assert.Equal(0, TowerData.heroState.swordCount);	// the boost spent the swords
 
 		FightUntil(() => TowerData.heroState.exp > first.exp, "the second monster was not beaten");	// plain attacks
@@ -128,7 +120,7 @@ public class QuestJobTests : IDisposable
 	{
 		StartRun("A0002");
 		int exp = HeroData.userData.exp, level = HeroData.userData.level, meat = ItemManager.getItemCount(1100);
-		Draw(2, 5, 2, 4, 2, 3, 2, 2, 2, 1, 2, 0);
+		DungeonTests.Draw(2, 5, 2, 4, 2, 3, 2, 2, 1, 1, 0, 0);
 		FightUntil(() => Seq == "QuestMap", "the golem's defeat did not end the run");	// two monsters and the golem
 		int gained = TowerData.heroState.exp;
 		var treasure = TowerData.heroState.treasure_list.Select(t => t.item_id).ToList();
@@ -147,6 +139,8 @@ public class QuestJobTests : IDisposable
 		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000));
 		Tap("UnderHUDs/ButtonMenu");
 		DungeonTests.TapButton("WindowDungeonMenu/Contents/02_exit");
+		Assert.True(Until(() => GameHost.Find("WindowDungeonExit/Contents/01/Buttons/01_return") != null, 60));
+		Assert.Null(GameHost.Find("debug_success") ?? GameHost.Find("debug_enemy_death"));	// debug buttons only in a debug build
 		DungeonTests.TapButton("WindowDungeonExit/Contents/01/Buttons/01_return");
 		TapUntil("YuusyaQuestFailure", () => Seq == "MyRoom");
 		Assert.False(FlagManager.Quest.IsClear(QuestData.getRowData("A0001")));
@@ -162,7 +156,7 @@ public class QuestJobTests : IDisposable
 		main.Instance.GotoTower("A0002", true, false);
 		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
 		SlotManager.getSlot("A0002").failed = 0;	// the quest's slot table: every spin hits
-		DungeonTests.Walk(2, 5, 3, 5, 3, 6);	// through the door: the slot spins for the next room
+		DungeonTests.Walk(2, 5, 3, 5);	// to the door: the slot spins for the next room
 		Assert.True(SlotManager.Instance.IsFinished, "no spin");
 		MapData.RoomKind[] reels = SlotManager.Instance.lot_result;
 		Assert.True(reels[0] == reels[1] && reels[1] == reels[2], "a hit shows three matching reels");
@@ -202,7 +196,7 @@ public class QuestJobTests : IDisposable
 		Assert.Equal(meat - memory.use_meat, HeroData.userData.meat_stamina);
 		DungeonTalkThrough();	// the one met in the room talks
 		Assert.True(Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 300));
-		DungeonTests.Walk(2, 5, 3, 5, 3, 4, 3, 3, 3, 2, 3, 1, 3, 0, 2, 0, 2, -1);	// around them to the goal
+		DungeonTests.Walk(2, 3, 3, 2, 3, 1, 2, 0);	// around them to the goal
 		Assert.True(Until(() => Seq == "MemoryQuestResult", 600), "no result: " + Seq);
 		Assert.True(Until(() => Seq == "MyRoom", 600));
 		Assert.True(FlagManager.Quest.IsClear(memory));
@@ -220,7 +214,7 @@ public class QuestJobTests : IDisposable
 		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.RememberMemoryNow));
 		DungeonTalkThrough();
 		Assert.True(Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 300));
-		DungeonTests.Walk(2, 5, 3, 5, 3, 4, 3, 3, 3, 2, 3, 1, 3, 0, 2, 0, 2, -1);
+		DungeonTests.Walk(2, 3, 3, 2, 3, 1, 2, 0);
 		Assert.True(Until(() => Seq == "KoARoom", 1200), "not back in the KoA room: " + Seq);
 		RoomJobTests.TalkThrough("KoARoom");
 		Assert.True(Until(() => GameHost.Find("RememberMemory") != null, 600), "the memories did not reopen");	// the list reopens, the replay's mark is off
