@@ -42,7 +42,7 @@ public class ServiceJobTests : IDisposable
 	{
 		main.Instance.GotoTower(quest_id, true, false);
 		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && Seq_Adventure.Instance.room_man.floor_man.DoTrace, 3000), "the dungeon did not start");
-		DungeonTests.Walk(2, 5, 2, 4, 2, 3, 2, 2, 2, 1, 2, 0, 2, -1);
+		DungeonTests.Walk(2, 5, 2, 4, 2, 3, 2, 2, 2, 1, 2, 0);
 		for (int i = 0; i < 20 && !done(); i++)
 			if (Until(() => done() || GameHost.Find("window/next") != null, 600) && !done())
 			{
