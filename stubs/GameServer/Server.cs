@@ -25,11 +25,12 @@ public class Server
 	public int ClientVersion = 10032;
 
 	// Fixed catalogue data. Item ids in ItemData's ranges: 1100 meat, 1200 gem meat, 1401 gem, 1600 equipment box,
-	// 7000 gacha ticket; the gacha box holds the equipment (10000-49999) of the master data.
-	record Gacha(int Id, string Name, int MaxPull, int UseItemId, int Gem, int Medal);
+	// 7000 gacha ticket; the gacha box holds the equipment (10000-49999) of the master data. A gacha with a rarity
+	// gives only the box's items of that rarity: the ticket gacha (a new player's guided draw) ☆4, as the guided equip asks.
+	record Gacha(int Id, string Name, int MaxPull, int UseItemId, int Gem, int Medal, int Rarity = 0);
 	static readonly Gacha[] Gachas = {
 		new(1, "ジェムガチャ", 10, -1, 300, -1),
-		new(2, "チケットガチャ", 10, 7000, 300, -1),
+		new(2, "チケットガチャ", 10, 7000, 300, -1, 4),
 		new(3, "メダルガチャ", 10, -1, -1, 100),
 	};
 	static readonly int[] BoxCopies = { 6, 6, 4, 3, 2, 1 };	// copies of an item in the gacha box, by rarity 0-5
@@ -337,7 +338,8 @@ public class Server
 		return u.Box = (ids.Count > 0 ? ids : FallbackEquipment.ToList()).ToDictionary(id => id, Copies);
 	}
 
-	// Codes: 1 too few gems, 2 no such gacha, 3 a count it doesn't allow. Drawn items leave the box; an empty box is refilled.
+	// Codes: 1 too few gems, 2 no such gacha, 3 a count it doesn't allow. Drawn items leave the box; when the items the
+	// gacha gives are all drawn, they are refilled.
 	object GachaDo(Req r)
 	{
 		User u = r.U;
@@ -350,12 +352,13 @@ public class Server
 		u.Fields["medal"] = r.Str("medal_count");
 		u.Fields["g_cnt"] = r.Str("g_cnt");
 		Dictionary<int, int> box = BoxOf(u);
+		var gives = box.Keys.Where(id => g.Rarity == 0 || Cdn.Items.GetValueOrDefault(id).Rarity == g.Rarity).ToList();
 		var drawn = new List<int>();
 		for (int i = 0; i < count; i++)
 		{
-			if (box.Values.Sum() == 0) foreach (int id in box.Keys.ToList()) box[id] = Copies(id);
-			int pick = random.Next(box.Values.Sum());
-			int item = box.First(kv => (pick -= kv.Value) < 0).Key;
+			if (gives.Sum(id => box[id]) == 0) foreach (int id in gives) box[id] = Copies(id);
+			int pick = random.Next(gives.Sum(id => box[id]));
+			int item = gives.First(id => (pick -= box[id]) < 0);
 			box[item]--;
 			drawn.Add(item);
 		}

@@ -65,6 +65,36 @@ public class ServiceJobTests : IDisposable
 		Assert.Equal(0, ItemManager.getItemCount(7000));
 		Assert.Empty(Host.Errors);
 
+		// then the equip step (the drawn ☆4 sword worn) and the enhance step (the new player's 銅の剣 fed to it): all buttons on
+		ItemManager.ItemRow sword = ItemManager.getItemList().First(r => r.item_id == NwManager.Instance.GetCmd<NwCmdGachaDo>().result_get_item_id[0]);
+		Host.Frames(60);	// the card turns to its picture; a tap turns it back to its 納得
+		Tap("ItemDetail/backGround");
+		Tap("EquipDetail(Clone)/buttons0");
+		Tap("BottomMenu/koaButton");
+		Assert.True(Until(() => Seq == "KoARoom", 300));
+		TalkThrough("KoARoom");
+		Tap("装備変更/button");
+		ShopJobTests.TapIcon(ItemManager.getEquippingItem(ItemData.ITEM_KIND.EQ_WEAPON));
+		Tap("EquipDetail(Clone)/buttons7");	// 装備変更する: the box greys all but ☆4
+		ShopJobTests.TapIcon(sword);
+		Tap("EquipDetail(Clone)/buttons1");	// このアイテムを装備する
+		Host.Frames(30);	// a person taps once the screen has run a while
+		ShopJobTests.TapIcon(sword);
+		Tap("EquipDetail(Clone)/buttons8");	// 強化する
+		Host.Frames(30);
+		Assert.True(NGUIHost.Click(((Seq_EquipEnhance)SequenceManager.Instance.CurSeq).itemGrid.GetComponentInChildren<EquipIcon>().button.gameObject));
+		ShopJobTests.TapIcon(ItemManager.getItemList().First(r => r.item_id == 10057));	// the one material the step allows
+		Tap("EquipBox/okButton");
+		Host.Frames(30);
+		Tap("EquipEnhance/okButton");
+		Tap("EquipEnhanceResult/okButton");
+		Assert.True(Until(() => Seq == "EquipEnhance", 300), Seq);
+		Host.Frames(30);
+		Tap("MenuBackGround/removeButton");	// back, as the emptied enhance screen asks
+		Assert.True(Until(() => TutorialManager.GetSequence == TutorialManager.SEQUENCE.NONE
+			&& new[] { "koa", "room", "quest", "gacha", "setting" }.All(b => NGUIHost.CanTap(GameHost.Find("BottomMenu/" + b + "Button"))), 600), Seq);
+		Assert.Empty(Host.Errors);
+
 		int round = SystemSaveDataManager.SystemData.game_round;
 		ClearAtGoal("A2208", () => Seq == "Ending");	// the last quest's clear plays the ending
 		Assert.True(Until(() => Seq == "Title", 30000), "the ending did not end: " + Seq);

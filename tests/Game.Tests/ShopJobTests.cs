@@ -189,7 +189,7 @@ public class ShopJobTests : IDisposable
 	}
 
 	/// <summary>Taps the icon (EquipIcon) showing the held item row.</summary>
-	static void TapIcon(ItemManager.ItemRow row)
+	internal static void TapIcon(ItemManager.ItemRow row)
 	{
 		EquipIcon icon = null;
 		Assert.True(Until(() => (icon = UnityEngine.Object.FindObjectsOfType<EquipIcon>().LastOrDefault(i => i.nowStatus == row && NGUIHost.CanTap(i.button.gameObject))) != null, 600), "no icon of " + row.item_id);
@@ -210,7 +210,7 @@ public class ShopJobTests : IDisposable
 		ItemManager.ItemRow[] shown = null;
 		Until(() => (shown = ((Seq_EquipBox)SequenceManager.Instance.CurSeq).itemGrid.GetComponentsInChildren<EquipIcon>()
 			.Where(i => i.gameObject.activeSelf && i.nowStatus != null).Select(i => i.nowStatus).ToArray()).Length > 0, 60);
-		Assert.Equal(new[] { sword, worn }, shown);	// the weapons, newest first
+		Assert.Equal(new[] { sword, ItemManager.getItemList().First(r => r.item_id == 10057), worn }, shown);	// the weapons (a new player's 銅の剣 too), newest first
 		TapIcon(sword);
 		Tap("EquipDetail(Clone)/buttons1");	// このアイテムを装備する
 		Assert.True(Until(() => Seq == "EquipChange"), Seq);
@@ -290,9 +290,9 @@ public class ShopJobTests : IDisposable
 		Open("EquipLibrary");
 		EquipIcon[] icons = null;
 		Assert.True(Until(() => (icons = ((Seq_EquipLibrary)SequenceManager.Instance.CurSeq).itemGrid.GetComponentsInChildren<EquipIcon>()
-			.Where(i => i.gameObject.activeSelf && i.nowMaster != null).ToArray()).Length > 0 && icons.All(i => i.button.enabled == (i.nowMaster.item_id != 10003)), 60),
-			"seen swords open, the unseen one a question");
-		Assert.Equal(new[] { 10001, 10002, 10003 }, icons.Select(i => i.nowMaster.item_id));
+			.Where(i => i.gameObject.activeSelf && i.nowMaster != null).ToArray()).Length > 0 && icons.All(i => i.button.enabled == (i.nowMaster.item_id is not (10003 or 10004))), 60),
+			"seen swords open, the unseen ones a question");
+		Assert.Equal(new[] { 10001, 10002, 10003, 10004, 10057 }, icons.Select(i => i.nowMaster.item_id));
 		Assert.True(NGUIHost.Click(icons[1].button.gameObject));
 		Assert.True(Until(() => SequenceManager.Instance.CurPopup is Pop_ItemDetail));
 		SequenceManager.Instance.CurPopup.Close();
