@@ -32,7 +32,8 @@ public class TowerFieldManager : MonoBehaviour
 
 	public bool isScrollStop = true;
 	public bool IsInit { get; private set; }
-	public float RemainDistance { get { return (null == current) ? 0f : current.distance - scrolled; } }
+	/// <summary>What is left of the current field's distance: it is walked in full from the field's start offset.</summary>
+	public float RemainDistance { get { return (null == current) ? 0f : current.start_offset + current.distance - scrolled; } }
 
 	List<SettingData> fields = new List<SettingData>();
 	int field_index = 0;

@@ -97,7 +97,9 @@ public class ServiceJobTests : IDisposable
 
 		int round = SystemSaveDataManager.SystemData.game_round;
 		ClearAtGoal("A2208", () => Seq == "Ending");	// the last quest's clear plays the ending
-		Assert.True(Until(() => Seq == "Title", 30000), "the ending did not end: " + Seq);
+		var shown = new System.Collections.Generic.List<string>();	// the ending's captions and lines as they change
+		Assert.True(Until(() => { string t = GameHost.Find("under_panel/label")?.GetComponent<UILabel>().text; if (t != null && t != shown.LastOrDefault()) shown.Add(t); return Seq == "Title"; }, 30000), "the ending did not end: " + Seq);
+		Assert.Equal("", shown[shown.IndexOf("勇者誕生") + 1]);	// the first part's last caption is gone before its lines begin
 		lock (GameHost.Server.State)
 			Assert.Equal(round, GameHost.Server.State.LastEnding?.Round);
 		Assert.Equal(1, SystemSaveDataManager.SystemData.select_new_game);
