@@ -37,6 +37,8 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value)
         {
+            // a value set in an earlier frame has moved the controller to its state by now, looked at or not
+            GetCurrentAnimatorStateInfo(0);
             if (!(m_params.TryGetValue(name, out var old) && old is int i && i == value)) { m_next = name + "=" + value; m_nextFrame = Time.frameCount + 1; }
             m_params[name] = value;
         }

@@ -337,6 +337,10 @@ public class ServiceJobTests : IDisposable
 			Tap("RoomScriptDebugButton/nextLevelButton");
 			Tap("RoomScriptDebugButton/setLevelButton");
 			Assert.Equal(2, HeroData.userData.level);
+			Type("RoomScriptDebugButton/input", "R00000");
+			Tap("RoomScriptDebugButton/talkButton");	// the room talk of that id, at once
+			Assert.True(Until(() => GameHost.Find("MyRoom/talk/talkWindow/label")?.GetComponent<UILabel>().text.Length > 0, 300), "the talk did not start");
+			TalkThrough("MyRoom");
 
 			Tap("BottomMenu/settingButton");
 			Tap("デバッグ/button");
