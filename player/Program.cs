@@ -18,7 +18,7 @@ public static class Program
 	{
 		NwConfig.is_debug_mode = args.Contains("--debug");	// the build setting: the debug build shows the debug menus
 		int at = Array.IndexOf(args, "--client-version");
-		string port = args.Where((a, i) => !a.StartsWith("--") && i != at + 1).FirstOrDefault();
+		string port = args.Where((a, i) => !a.StartsWith("--") && (at < 0 || i != at + 1)).FirstOrDefault();
 		GameHost.Boot(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), port != null ? int.Parse(port) : 0, at >= 0 ? int.Parse(args[at + 1]) : 0);
 		Console.WriteLine($"player: server 127.0.0.1:{GameHost.Port}, data {Application.persistentDataPath}" + (NwConfig.is_debug_mode ? ", debug build" : ""));
 		Console.WriteLine(Help);
