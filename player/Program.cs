@@ -41,6 +41,7 @@ public static class Program
 	}
 
 	static int urlsShown;
+	static string shared;
 
 	static void Step(int n)
 	{
@@ -50,6 +51,7 @@ public static class Program
 			catch (Exception e) { Console.WriteLine("player: frame: " + e); }
 			if (urlsShown > Host.OpenedUrls.Count) urlsShown = 0;	// a new boot
 			for (; urlsShown < Host.OpenedUrls.Count; urlsShown++) Console.WriteLine("player: opened " + Host.OpenedUrls[urlsShown]);
+			if (SocialWrapper.SocialConnector.LastSharedText != shared) Console.WriteLine("player: shared " + (shared = SocialWrapper.SocialConnector.LastSharedText)?.Replace("\n", " "));	// the share sheet
 		}
 	}
 
@@ -83,9 +85,9 @@ public static class Program
 					|| o.GetComponent<UIPopupList>() != null)).ToList();
 				var twins = buttons.GroupBy(Path).Where(g => g.Count() > 1).ToDictionary(g => g.Key, g => GameHost.FindAll(g.Key));
 				foreach (GameObject b in buttons)
-				{	// the one button of a row (an instance of a prefab) shows its row's labels
+				{	// the one button of a row (an instance of a prefab, or a list's row: a widget) shows its row's labels
 					GameObject row = b.transform.parent?.gameObject;
-					string[] labels = (!Labels(b).Any() && row != null && row.name.EndsWith("(Clone)") && buttons.Count(o => o.transform.IsChildOf(row.transform)) == 1 ? Labels(row) : Labels(b)).ToArray();
+					string[] labels = (!Labels(b).Any() && row != null && (row.name.EndsWith("(Clone)") || row.GetComponent<UIWidget>() != null) && buttons.Count(o => o.transform.IsChildOf(row.transform)) == 1 ? Labels(row) : Labels(b)).ToArray();
 					Console.WriteLine("  " + Path(b) + (twins.TryGetValue(Path(b), out var all) ? " " + (all.IndexOf(b) + 1) : "") + (labels.Length > 0 ? "  \"" + string.Join("\" \"", labels) + "\"" : ""));
 				}
 				break;
@@ -95,7 +97,11 @@ public static class Program
 			case "links":
 				WebViewObject web = Page();
 				if (web == null) Console.WriteLine("player: no web page shown");
-				else for (int i = 0; i < web.links.Count; i++) Console.WriteLine($"  {i + 1} {web.links[i].text} -> {web.links[i].target}");
+				else
+				{
+					Console.WriteLine($"player: page {web.url}: {web.text}");
+					for (int i = 0; i < web.links.Count; i++) Console.WriteLine($"  {i + 1} {web.links[i].text} -> {web.links[i].target}");
+				}
 				break;
 			case "link":
 				var link = Page()?.links.ElementAtOrDefault(int.TryParse(arg, out int k) ? k - 1 : -1);

@@ -1,5 +1,5 @@
 // Stand-in for the unity-webview plug-in: WebViewObject (no browser; keeps the url, margins, visibility and scripts it is given,
-// and the links of the page it loaded, which a tap on the page follows).
+// and the text and links of the page it loaded, which a tap on the page follows).
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -34,6 +34,8 @@ public class WebViewObject : MonoBehaviour
 
     /// <summary>The links of the page loaded last: each one's text and its target (href, or the message of an onclick's Unity.call).</summary>
     public readonly List<(string text, string target)> links = new List<(string text, string target)>();
+    /// <summary>The text of the page loaded last, as it reads on the screen (its tags dropped).</summary>
+    public string text { get; private set; } = "";
 
     static readonly System.Net.Http.HttpClient s_http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -42,9 +44,11 @@ public class WebViewObject : MonoBehaviour
         this.url = url;
         loadedUrls.Add(url);
         links.Clear();
+        text = "";
         string html;
         try { html = url.StartsWith("file://") ? System.IO.File.ReadAllText(url.Substring(7)) : s_http.GetStringAsync(url).Result; }
         catch (Exception) { return; }	// no page: nothing to follow
+        text = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<head>.*?</head>|<[^>]*>", " ", RegexOptions.Singleline), @"\s+", " ")).Trim();
         foreach (Match m in Regex.Matches(html, @"<a\s([^>]*)>(.*?)</a>", RegexOptions.Singleline))
         {
             Match call = Regex.Match(m.Groups[1].Value, @"onclick=""Unity\.call\('([^']*)'\)""");
