@@ -72,6 +72,8 @@ public class Server
 	static readonly JsonSerializerOptions Json = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 	public readonly State State = new();
+	/// <summary>Where each command handled is logged with what was sent (the server started on its own: its console), or null.</summary>
+	public Action<string> Log;
 	public readonly Cdn Cdn;
 	public string DataDir => Cdn.DataDir;
 	public int Port { get; private set; }
@@ -195,6 +197,8 @@ public class Server
 		if (r.U != null && !fixedKey) r.U.Hashes.Add(r.Str("hash"));
 		var answer = new Dictionary<string, object> { ["result"] = data is Err e ? e.Result : 0 };
 		if (data is not Err) answer["data"] = data ?? new Dictionary<string, object>();
+		string sent = string.Join(" ", r.F.Where(kv => kv.Key is not ("uid" or "uid2" or "cver" or "atime" or "hkeys" or "hash" or "pwd")).Select(kv => kv.Key + "=" + kv.Value));
+		Log?.Invoke($"{name} user {r.Int("uid")} (result {answer["result"]}): {(sent.Length > 300 ? sent[..300] + "..." : sent)}");
 		return JsonSerializer.Serialize(answer, Json);
 	}
 
