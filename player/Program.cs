@@ -146,9 +146,9 @@ public static class Program
 		Console.WriteLine("player: dragged through " + string.Join(" ", names));
 	}
 
-	/// <summary>The texts of the labels under go (active ones).</summary>
+	/// <summary>The texts of the labels under go (active and not faded out).</summary>
 	static IEnumerable<string> Labels(GameObject go) =>
-		go.GetComponentsInChildren<UILabel>().Select(l => l.processedText.Replace("\n", " ").Trim()).Where(l => l.Length > 0);
+		go.GetComponentsInChildren<UILabel>().Where(l => l.alpha > 0).Select(l => l.processedText.Replace("\n", " ").Trim()).Where(l => l.Length > 0);
 
 	/// <summary>One line per object: its active flag, its components and a label's text; then its children.</summary>
 	static void Describe(Transform t, int depth)
