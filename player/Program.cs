@@ -42,6 +42,7 @@ public static class Program
 
 	static int urlsShown;
 	static string shared;
+	static readonly Dictionary<AudioSource, (AudioClip clip, bool heard)> sounding = new();
 
 	static void Step(int n)
 	{
@@ -52,6 +53,9 @@ public static class Program
 			if (urlsShown > Host.OpenedUrls.Count) urlsShown = 0;	// a new boot
 			for (; urlsShown < Host.OpenedUrls.Count; urlsShown++) Console.WriteLine("player: opened " + Host.OpenedUrls[urlsShown]);
 			if (SocialWrapper.SocialConnector.LastSharedText != shared) Console.WriteLine("player: shared " + (shared = SocialWrapper.SocialConnector.LastSharedText)?.Replace("\n", " "));	// the share sheet
+			foreach (AudioSource a in SoundUtil.soundUtil?.GetComponentsInChildren<AudioSource>() ?? new AudioSource[0])	// the speaker: a sound as it starts or is muted, at its volume
+				if (a.isPlaying && a.clip != null && sounding.GetValueOrDefault(a) != (a.clip, a.volume > 0))
+					Console.WriteLine("player: sound " + ((sounding[a] = (a.clip, a.volume > 0)).clip.name + " at volume ").TrimStart() + a.volume.ToString("0.##"));
 		}
 	}
 
