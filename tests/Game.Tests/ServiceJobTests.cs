@@ -236,6 +236,7 @@ public class ServiceJobTests : IDisposable
 		Assert.StartsWith(store, Assert.Single(Host.OpenedUrls));
 		Assert.Contains("レビューのお礼", ItemManager.getPresentTitles());
 		Assert.Equal(7100, ItemManager.getPresentIds()[Array.IndexOf(ItemManager.getPresentTitles(), "レビューのお礼")]);
+		Assert.NotNull(ItemData.getRowData(7100));	// an item of the master data: the present box names it
 		Assert.True(Until(() => GameHost.Find("WindowWriteReview") == null, 60));
 		Assert.Empty(Host.Errors);
 		GameHost.Stop();
