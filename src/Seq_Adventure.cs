@@ -630,6 +630,7 @@ public class Seq_Adventure : SeqBase
 			yield return StartCoroutine(b3d.WaitDecideBoost());
 			int atk = HeroData.getAtk();
 			int dmg = Mathf.Max(1, (int)((atk + ItemData.GetHeroAttackFluctuationWidth(atk)) * ItemData.GetDungeonBoost(enemy.gen, true)) - enemy.def);
+			if (Pop_OptionDebug.is_monster_1hit_down) dmg = Mathf.Max(dmg, TowerData.getHeroState().encount_monster.hp);	// the debug build's one-hit kills
 			bool crt = Random.Range(0f, 100f) < HeroData.getCrt();
 			yield return StartCoroutine(b3d.Attack(0, crt ? dmg * 2 : dmg, crt));
 			selected_kind = BoostButtonController3.KIND.NONE;
