@@ -55,7 +55,10 @@ public static class Program
 			if (SocialWrapper.SocialConnector.LastSharedText != shared) Console.WriteLine("player: shared " + (shared = SocialWrapper.SocialConnector.LastSharedText)?.Replace("\n", " "));	// the share sheet
 			foreach (AudioSource a in SoundUtil.soundUtil?.GetComponentsInChildren<AudioSource>() ?? new AudioSource[0])	// the speaker: a sound as it starts or is muted, at its volume
 				if (a.isPlaying && a.clip != null && sounding.GetValueOrDefault(a) != (a.clip, a.volume > 0))
-					Console.WriteLine("player: sound " + ((sounding[a] = (a.clip, a.volume > 0)).clip.name + " at volume ").TrimStart() + a.volume.ToString("0.##"));
+				{
+					sounding[a] = (a.clip, a.volume > 0);
+					Console.WriteLine("player: sound " + (a.clip.name.Length > 0 ? a.clip.name + " " : "") + "at volume " + a.volume.ToString("0.##"));
+				}
 		}
 	}
 
