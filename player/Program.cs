@@ -94,8 +94,10 @@ public static class Program
 				foreach (GameObject b in buttons)
 				{	// the one button of a row (an instance of a prefab, or a list's row: a widget) shows its row's labels
 					GameObject row = b.transform.parent?.gameObject;
-					string[] labels = (!Labels(b).Any() && row != null && (row.name.EndsWith("(Clone)") || row.GetComponent<UIWidget>() != null) && buttons.Count(o => o.transform.IsChildOf(row.transform)) == 1 ? Labels(row) : Labels(b)).ToArray();
-					Console.WriteLine("  " + Path(b) + (twins.TryGetValue(Path(b), out var all) ? " " + (all.IndexOf(b) + 1) : "") + (labels.Length > 0 ? "  \"" + string.Join("\" \"", labels) + "\"" : ""));
+					string path = Path(b);
+					string[] labels = Labels(b).ToArray();
+					if (labels.Length == 0 && row != null && (row.name.EndsWith("(Clone)") || row.GetComponent<UIWidget>() != null) && buttons.Count(o => o.transform.IsChildOf(row.transform)) == 1) labels = Labels(row).ToArray();
+					Console.WriteLine("  " + path + (twins.TryGetValue(path, out var all) ? " " + (all.IndexOf(b) + 1) : "") + (labels.Length > 0 ? "  \"" + string.Join("\" \"", labels) + "\"" : ""));
 				}
 				break;
 			case "scene":
@@ -111,9 +113,10 @@ public static class Program
 				}
 				break;
 			case "link":
-				var link = Page()?.links.ElementAtOrDefault(int.TryParse(arg, out int k) ? k - 1 : -1);
+				WebViewObject shown = Page();
+				var link = shown?.links.ElementAtOrDefault(int.TryParse(arg, out int k) ? k - 1 : -1);
 				if (link?.target == null) Console.WriteLine("player: no link " + arg);
-				else { Page().Follow(link.Value.target); Console.WriteLine("player: followed " + link.Value.target); }
+				else { shown.Follow(link.Value.target); Console.WriteLine("player: followed " + link.Value.target); }
 				break;
 			case "frames": Step(int.Parse(arg)); break;
 			case "wait":
