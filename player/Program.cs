@@ -29,7 +29,7 @@ public static class Program
 		long frame = 0;
 		while (!Host.QuitRequested)
 		{
-			while (lines.TryTake(out string line))
+			while (!Host.QuitRequested && lines.TryTake(out string line))	// the game's Application.Quit ends the player, as the host does
 				if (!Run(line.Trim())) { GameHost.Stop(); return; }
 			if (lines.IsCompleted) break;
 			Step(1);
@@ -37,28 +37,33 @@ public static class Program
 			int ahead = (int)(frame * 1000 / 30 - clock.ElapsedMilliseconds);
 			if (ahead > 0) Thread.Sleep(ahead);
 		}
+		if (Host.QuitRequested) { Step(1); Console.WriteLine("player: the game quit"); }
 		GameHost.Stop();
 	}
 
 	static int urlsShown;
 	static string shared;
-	static readonly Dictionary<AudioSource, (AudioClip clip, bool heard)> sounding = new();
+	static readonly Dictionary<AudioSource, (AudioClip clip, float shown, float last)> sounding = new();
 
 	static void Step(int n)
 	{
 		for (int i = 0; i < n; i++)
 		{
-			try { Host.Frame(); }
-			catch (Exception e) { Console.WriteLine("player: frame: " + e); }
+			if (!Host.QuitRequested)	// once the game has quit, no frame runs: what it did last is shown
+				try { Host.Frame(); }
+				catch (Exception e) { Console.WriteLine("player: frame: " + e); }
 			if (urlsShown > Host.OpenedUrls.Count) urlsShown = 0;	// a new boot
 			for (; urlsShown < Host.OpenedUrls.Count; urlsShown++) Console.WriteLine("player: opened " + Host.OpenedUrls[urlsShown]);
 			if (SocialWrapper.SocialConnector.LastSharedText != shared) Console.WriteLine("player: shared " + (shared = SocialWrapper.SocialConnector.LastSharedText)?.Replace("\n", " "));	// the share sheet
-			foreach (AudioSource a in SoundUtil.soundUtil?.GetComponentsInChildren<AudioSource>() ?? new AudioSource[0])	// the speaker: a sound as it starts or is muted, at its volume
-				if (a.isPlaying && a.clip != null && sounding.GetValueOrDefault(a) != (a.clip, a.volume > 0))
+			foreach (AudioSource a in SoundUtil.soundUtil?.GetComponentsInChildren<AudioSource>() ?? new AudioSource[0])	// the speaker: a sound as it starts or is muted, and the volume a fade settles at
+				if (a.isPlaying && a.clip != null)
 				{
-					sounding[a] = (a.clip, a.volume > 0);
-					Console.WriteLine("player: sound " + (a.clip.name.Length > 0 ? a.clip.name + " " : "") + "at volume " + a.volume.ToString("0.##"));
+					var (clip, shown, last) = sounding.GetValueOrDefault(a, (null, 0f, 0f));
+					bool show = clip != a.clip || (a.volume > 0) != (shown > 0) || (a.volume > 0 && a.volume == last && a.volume != shown);
+					sounding[a] = (a.clip, show ? a.volume : shown, a.volume);
+					if (show) Console.WriteLine("player: sound " + (a.clip.name.Length > 0 ? a.clip.name + " " : "") + "at volume " + a.volume.ToString("0.##"));
 				}
+			if (Host.QuitRequested) break;
 		}
 	}
 

@@ -94,6 +94,8 @@ namespace UnityEngine
                     continue;
                 }
                 SetWait(c, y);
+                s_all.Remove(c);	// coroutines due in the same frame resume in the order they yielded, as the engine's delayed calls do
+                s_all.Add(c);
                 return;
             }
         }

@@ -161,6 +161,10 @@ public class RoomJobTests : IDisposable
 		Assert.True(bgm.volume > 0f);
 		AudioSource se = SoundUtil.soundUtil.PlaySe(SoundUtil.SE.se021);
 		Assert.True(se.isPlaying && se.volume > 0f);
+		float heard = bgm.volume;
+		SoundUtil.soundUtil.PlayJingle(SoundUtil.JINGLE.jingle002);	// the BGM pauses under a jingle and comes back once it has ended
+		Assert.True(Until(() => !bgm.isPlaying, 5), "the jingle did not pause the BGM");
+		Assert.True(Until(() => bgm.isPlaying && bgm.volume == heard, 60), "the BGM did not come back after the jingle");
 
 		SystemSaveDataManager.SaveBgm(0);	// BGM and SE off, as the option switches do (job 22)
 		SystemSaveDataManager.SaveSe(0);
