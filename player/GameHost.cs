@@ -13,7 +13,7 @@ public static class GameHost
 		typeof(SequenceManager), typeof(SoundUtil), typeof(FadeManager), typeof(NwManager), typeof(NwCommCheck), typeof(AssetBundleManager),
 		typeof(MasterDataLoader), typeof(BgmDataLoaderManager), typeof(SeDataLoader), typeof(CardDataLoaderManager), typeof(MonsterDataLoaderManager),
 		typeof(BattleFieldDataLoaderManager), typeof(TowerFieldDataLoaderManager), typeof(PaymentManager), typeof(PushNotifyManager),
-		typeof(PartyTrackManager), typeof(CameraManager), typeof(BuyGemManager), typeof(BuyGemRecoveryManager), typeof(ItemData),
+		typeof(PartyTrackManager), typeof(CameraManager), typeof(BuyGemManager), typeof(BuyGemRecoveryManager), typeof(ItemData), typeof(GetItemIconManager),
 	};
 
 	/// <summary>The in-process game-server stand-in (null when the player uses a running one).</summary>

@@ -85,6 +85,10 @@ public static class Prefabs
 		["Pop_WindowStartPlayConfirm"] = new[] { "label_new_play_1=OnClickYes", "noButton=OnClickNo" },
 		["QuestSelect"] = new[] { "goButton=GoButton", "backButton=BackButton" },
 		["Pop_QuestResult"] = new[] { "resultPage:QuestResultEXP", "levelupPage:QuestResultLevelup", "itemPage:QuestResultItems", "commentPage:QuestResultComment", "window/next=NextPage" },
+		["QuestResultEXP"] = Enumerable.Range(0, 10).Select(i => $"treasureGrid/box{i}:UISprite")	// the boxes got (10 slots), the lines the page formats
+			.Concat(new[] { "message2#text=獲得経験値 {0}　獲得メダル {1}", "message4#text={0}の獲得オーブ {1}" }).ToArray(),
+		["QuestResultItems"] = Enumerable.Range(0, 10).Select(i => $"treasureGrid/box{i}:UISprite").ToArray(),
+		["Pop_NameEntry"] = new[] { "input#characterLimit=8" },	// 最大全角８文字
 		["Pop_GachaSystemMessage"] = new[] { "buttons1/singleButton/Label:UILabel", "buttons1/multiButton/Label:UILabel", "buttons1/longButton/Label:UILabel",
 			"buttons2/singleButton/Label:UILabel", "buttons2/multiButton/Label:UILabel", "buttons2/longButton/Label:UILabel", "closeButton=Close" },	// too few gems or medals: no draw, its close
 		["Seq_GachaAnim"] = new[] { "capsules*6", "KoA_Root:GachaShadowController", "Master_Root:GachaShadowController", "KoA_Prefab:ModelEquipControllerHero",
@@ -133,7 +137,7 @@ public static class Prefabs
 		["SlotManager"] = new[] { "go_camera_root:Camera", "go_camera_root:SlotCameraManager" }	// the slot's camera; each slot's monster and three reels
 			.Concat(new[] { "go_slot_prefab", "go_slot_prefab_2" }.SelectMany(s => new[] { "slotMonster", "center", "left", "right" }.Select(r => s + "/" + r + ":Animator"))).ToArray(),
 		["Battle3DManager"] = new[] { "Models/Chara:BattleHeroManager", "Models/Chara:BattleMonsterManager", "Models/Chara/Yuusya/Offset/circleShadow", "Models/Chara/Monster/Offset",
-			"go_camera_prefab/Camera_Battle:Camera", "Models/Effect" },
+			"go_camera_prefab/Camera_Battle:Camera", "Models/Effect", "MedalGet:BattleMedalGetManager" },	// the medals a won fight gives, popped over the monster
 		["BattleFieldManager"] = new[] { "Offset" },
 		["BattleHeroManager"] = new[] { "Sword", "Arrow", "Magic" }.SelectMany(w => new[] { 1, 2, 3 }.Select(i => $"weapon_effect_prefab/eff_Buff{w}0{i}")).ToArray(),	// the boost effects on the weapon
 		["DungeonRoomManager"] = Enumerable.Range(1, 24).Select(i => $"go_room3D_prefab/{"ABCD"[(i - 1) / 6]}/wall{i:d2}").Prepend("go_room3D_prefab/Room").ToArray(),	// the walls' door places (6 a wall)
@@ -175,6 +179,7 @@ public static class Prefabs
 		["Seq_Room"] = new[] { ("alertMedal", "parent", "medalButton"), ("alertPhone", "parent", "phoneButton"), ("alertPresent", "parent", "presentButton"), ("alertNotice", "parent", "noticeButton") },
 		["Pop_DungeonMenu"] = new[] { ("go_debug_button", "at", "Contents/debug_enemy_death") },	// the debug buttons the code shows in debug mode
 		["Pop_DungeonExit"] = new[] { ("go_debug_button", "at", "Contents/01/Buttons/debug_success") },
+		["BattleMedalGetManager"] = new[] { ("label_medal_count", "parent", "go_medal_root") },	// the count shows and hides with its root
 	};
 
 	/// <summary>Host.ResourceFactory: the asset for a Resources path, or null.</summary>
@@ -282,7 +287,7 @@ public static class Prefabs
 			foreach (var (field, member, value) in links)
 			{
 				object target = c.GetType().GetField(field).GetValue(c);
-				if (member == "parent") ((GameObject)target).transform.parent = Child(go, value).transform;
+				if (member == "parent") ((target as Component)?.transform ?? ((GameObject)target).transform).parent = Child(go, value).transform;
 				else if (member == "at") { ((GameObject)target).transform.parent = Child(go, value.Substring(0, value.LastIndexOf('/'))).transform; ((GameObject)target).name = value.Substring(value.LastIndexOf('/') + 1); }
 				else target.GetType().GetField(member).SetValue(target, c.GetType().GetField(value).GetValue(c));
 			}

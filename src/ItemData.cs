@@ -860,6 +860,10 @@ public class ItemData : MonoBehaviour
                 case ITEM_KIND.GEM:
                     TowerData.addGem(25);
                     break;
+                // メダル: param1 medals, added to the hero at the result
+                case ITEM_KIND.MEDAL:
+                    hero_state.medalCount += data.param1;
+                    break;
                 // 地図
                 case ITEM_KIND.MAP:
                     TeacherData.HaveMap = true;

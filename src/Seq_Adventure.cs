@@ -18,12 +18,13 @@ public class Seq_Adventure : SeqBase
 
 	/// <summary>
 	/// kind is what lies on the panel (TBOX_CLOSE: nothing, as DungeonRoomFloorPanelController reads it),
-	/// state what is left of it (TBOX_CLOSE once taken, or when nothing is there).
+	/// state what is left of it (TBOX_CLOSE once taken; NONE while nothing was there, so a room's item event can
+	/// still put its closed box on the panel).
 	/// </summary>
 	public class RoomFloorItem
 	{
 		public ItemData.ITEM_KIND kind = ItemData.ITEM_KIND.TBOX_CLOSE;
-		public ItemData.ITEM_KIND state = ItemData.ITEM_KIND.TBOX_CLOSE;
+		public ItemData.ITEM_KIND state = ItemData.ITEM_KIND.NONE;
 		public int item_id = 0;
 		public string event_id = string.Empty;
 		public int new_supply = 0;
@@ -383,7 +384,7 @@ public class Seq_Adventure : SeqBase
 	}
 
 	/// <summary>
-	/// Resumes the run saved for the quest if there is one, else starts it fresh and saves it.
+	/// Resumes the run saved for the quest if there is one, else starts it fresh, with full guts, and saves it.
 	/// </summary>
 	static bool ResumeOrBuild(string _quest_id)
 	{
@@ -397,6 +398,8 @@ public class Seq_Adventure : SeqBase
 			TowerData.getHeroState().canUserInput = true;	// saved mid-move, when the route had taken the input
 		} else {
 			TowerData.InitData(_quest_id);
+			HeroData.userData.guts_max = HeroData.getMaxGuts();	// a new run: the guts the equipment allows, full
+			HeroData.userData.guts = HeroData.userData.guts_max;
 			BuildDungeon(_quest_id);
 			SaveDataManager.saveDungeonTemporary1st(_quest_id);
 			SaveDataManager.saveDungeonTemporary(random);
@@ -638,7 +641,15 @@ public class Seq_Adventure : SeqBase
 			if (0 >= TowerData.getHeroState().encount_monster.hp) {
 				TowerData.getHeroState().exp += enemy.exp;
 				int drop = QuestData.GetDropItemId(current_quest_id, is_boss);
-				if (0 < drop) TowerData.getHeroState().treasure_list.Add(new ItemManager.ItemRow() { item_id = drop });
+				ItemData.ITEM_KIND drop_kind = ItemData.IdToKind(drop);
+				if (ItemData.ITEM_KIND.GEM == drop_kind || ItemData.ITEM_KIND.MEDAL == drop_kind) {	// counters: the result adds them to the hero
+					ItemData.Instance.getItemEffect(drop, false);
+				} else if (0 < drop) {
+					TowerData.getHeroState().treasure_list.Add(new ItemManager.ItemRow() { item_id = drop });
+				}
+				if (ItemData.ITEM_KIND.MEDAL == drop_kind && null != BattleMedalGetManager.Instance) {	// the medals pop over the defeated monster
+					StartCoroutine(BattleMedalGetManager.Instance.GetMedal(ItemData.getRowData(drop).param1, b3d.camera_battle3D, b3d.battle_monster_manager.GetPosition(), Vector3.zero));
+				}
 				yield return StartCoroutine(b3d.BattleWin(is_boss));
 				if (is_boss) OnClickSuccessFinish();
 				yield break;

@@ -79,6 +79,7 @@ public class Seq_MemoryQuestResult : SeqBase
 			
 			// 宝箱報酬獲得
 			var state = TowerData.heroState;
+			foreach( var treasure in state.treasure_list ) ItemManager.addItem( treasure.item_id );
 			HeroData.addOrb( state.orbCount );
 			HeroData.addMedal( state.medalCount );
 			// Gems are sent as a present with id 1401, only when at least one was gained.

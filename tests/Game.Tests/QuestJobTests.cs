@@ -10,7 +10,7 @@ public class QuestJobTests : IDisposable
 	public void Dispose() => GameHost.Stop();
 
 	/// <summary>Taps path (again while the screen still animates) until condition holds.</summary>
-	static void TapUntil(string path, Func<bool> condition)
+	internal static void TapUntil(string path, Func<bool> condition)
 	{
 		for (int i = 0; i < 20 && !condition(); i++) { Tap(path); Until(condition, 30); }
 		Assert.True(condition(), "tapping " + path + " did not act");
@@ -29,10 +29,10 @@ public class QuestJobTests : IDisposable
 	}
 
 	/// <summary>A run of quest_id started as the quest map starts it, on a fixed random seed.</summary>
-	static void StartRun(string quest_id)
+	static void StartRun(string quest_id, int seed = 1)
 	{
 		ToRoom();
-		Host.SetRandomSeed(1);
+		Host.SetRandomSeed(seed);
 		main.Instance.GotoTower(quest_id, true, false);
 		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
 	}
@@ -48,7 +48,7 @@ public class QuestJobTests : IDisposable
 	}
 
 	/// <summary>Attacks each turn the boost menu opens until done holds.</summary>
-	static void FightUntil(Func<bool> done, string what)
+	internal static void FightUntil(Func<bool> done, string what)
 	{
 		for (int i = 0; i < 20 && !done(); i++)
 			if (Until(() => done() || MenuOpen, 3000) && !done()) Attack();
@@ -112,23 +112,34 @@ public class QuestJobTests : IDisposable
 		Assert.True(Until(() => GameHost.Find("YuusyaQuestFailure") is GameObject f && f.activeInHierarchy, 600), "no defeat screen");
 		Assert.Equal(0, HeroData.userData.guts);
 		Assert.False(FlagManager.Quest.IsClear(QuestData.getRowData("A0002")));
+		TapUntil("YuusyaQuestFailure", () => Seq == "MyRoom");
+
+		main.Instance.GotoTower("A0001", true, false);	// the next run starts with the guts the equipment allows, full, and the guide moves
+		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
+		Assert.Equal(HeroData.getMaxGuts(), HeroData.userData.guts_max);
+		Assert.Equal(HeroData.userData.guts_max, HeroData.userData.guts);
+		DungeonTests.Walk(2, 5, 2, 4);
+		Assert.Equal(4, TeacherData.TeachPosY);
 		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
 	public void Job09_QuestResultAndReturn()
 	{
-		StartRun("A0002");
-		int exp = HeroData.userData.exp, level = HeroData.userData.level, meat = ItemManager.getItemCount(1100);
+		StartRun("A0002", 20);	// the monsters drop meat and medals
+		int exp = HeroData.userData.exp, level = HeroData.userData.level, meat = ItemManager.getItemCount(1100), medal = HeroData.userData.medal;
 		DungeonTests.Draw(2, 5, 2, 4, 2, 3, 2, 2, 1, 1, 0, 0);
 		FightUntil(() => Seq == "QuestMap", "the golem's defeat did not end the run");	// two monsters and the golem
-		int gained = TowerData.heroState.exp;
+		int gained = TowerData.heroState.exp, medals = TowerData.heroState.medalCount;
 		var treasure = TowerData.heroState.treasure_list.Select(t => t.item_id).ToList();
-		Assert.True(gained > 0 && treasure.Count > 0);
-		Assert.All(treasure, id => Assert.Equal(1100, id));	// the monsters' drops: meat
+		Assert.True(gained > 0 && treasure.Count > 0 && medals > 0);
+		Assert.All(treasure, id => Assert.Equal(1100, id));	// only items go to the item box: medals and gems are counted
+		Assert.True(Until(() => GameHost.Find("resultPage/message2")?.GetComponent<UILabel>().text == $"獲得経験値 {gained}　獲得メダル {medals}", 60), "the exp and medals not shown");
+		TapUntil("window/next", () => GameHost.Find("itemPage/treasureGrid") is GameObject grid && grid.GetComponentsInChildren<EquipIcon>().Length == treasure.Count);	// the items got
 		TapUntil("window/next", () => Seq == "MyRoom");	// the result pages: exp, level-up, items
 		Assert.True(HeroData.userData.level > level);
 		Assert.Equal(exp + gained, HeroData.userData.exp);
+		Assert.Equal(medal + medals, HeroData.userData.medal);
 		Assert.Equal(meat + treasure.Count, ItemManager.getItemCount(1100));
 		Assert.True(FlagManager.Quest.IsClear(QuestData.getRowData("A0002")));
 		Assert.True(FlagManager.Quest.IsOpen(QuestData.getRowData("A0003")));
@@ -196,9 +207,13 @@ public class QuestJobTests : IDisposable
 		Assert.Equal(meat - memory.use_meat, HeroData.userData.meat_stamina);
 		DungeonTalkThrough();	// the one met in the room talks
 		Assert.True(Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 300));
-		DungeonTests.Walk(2, 3, 3, 2, 3, 1, 2, 0);	// around them to the goal
+		int swords = ItemManager.getItemCount(10002);
+		DungeonTests.Walk(2, 3, 3, 2, 4, 2, 5, 2);	// around them, through the right door
+		Assert.Equal(MapData.RoomFloorPanelKind.EVENT_ITEM, Seq_Adventure.GetPanel(2, 2).panel_state);	// the next room's item event: a closed box
+		DungeonTests.Walk(0, 2, 1, 2, 2, 2, 3, 1, 3, 0);	// over the box to the goal
 		Assert.True(Until(() => Seq == "MemoryQuestResult", 600), "no result: " + Seq);
 		Assert.True(Until(() => Seq == "MyRoom", 600));
+		Assert.Equal(swords + 1, ItemManager.getItemCount(10002));	// the box's item
 		Assert.True(FlagManager.Quest.IsClear(memory));
 		Assert.Equal("", QuestData.GetStartMemoryQuest());
 
@@ -214,7 +229,8 @@ public class QuestJobTests : IDisposable
 		Assert.True(FlagManager.GetOtherFlag(OtherFlagList.RememberMemoryNow));
 		DungeonTalkThrough();
 		Assert.True(Until(() => Seq_Adventure.Instance.room_man.floor_man.DoTrace, 300));
-		DungeonTests.Walk(2, 3, 3, 2, 3, 1, 2, 0);
+		DungeonTests.Walk(2, 3, 3, 2, 4, 2, 5, 2);
+		DungeonTests.Walk(0, 2, 1, 2, 2, 2, 3, 1, 3, 0);
 		Assert.True(Until(() => Seq == "KoARoom", 1200), "not back in the KoA room: " + Seq);
 		TalkThrough("KoARoom");
 		Assert.True(Until(() => GameHost.Find("RememberMemory") != null, 600), "the memories did not reopen");	// the list reopens, the replay's mark is off

@@ -15,9 +15,9 @@ public class RoomJobTests : IDisposable
 		GameHost.Boot();
 		Tap("SystemMessageL_Help/buttons1");
 		Tap("Title/go_root/TapArea");
-		Type("NameEntry/input", "[ユウ]シャ");	// the brackets are refused by the validator
+		Type("NameEntry/input", "[ユウ]シャノナマエデス");	// the brackets are refused by the validator, and the name stops at 8 characters
 		Tap("NameEntry/okButton", 3000);
-		Assert.Equal("ユウシャ", HeroData.userData.name);
+		Assert.Equal("ユウシャノナマエ", HeroData.userData.name);
 		Assert.True(Until(() => Seq == "MyRoom" && FadeManager.Instance.IsFinish, 6000));
 		TalkThrough("MyRoom");	// the new player's first room: the present and other buttons stay off in the tutorial
 		Assert.True(Until(() => GameHost.Find("BottomMenu/questButton") != null && NGUIHost.CanTap(GameHost.Find("BottomMenu/questButton")), 300));
@@ -25,9 +25,9 @@ public class RoomJobTests : IDisposable
 
 		TutorialManager.Instance.AllFinishTutorial();
 		Assert.True(Until(() => Seq == "MyRoom" && TutorialManager.GetProgress == TutorialManager.PROGRESS.COMPLETE, 3000));
-		Assert.Equal("ユウシャ", JsonUtil.ToObject<HeroData.Data>(PlayerPrefs.GetString("hero_json")).name);	// saved
+		Assert.Equal("ユウシャノナマエ", JsonUtil.ToObject<HeroData.Data>(PlayerPrefs.GetString("hero_json")).name);	// saved
 		lock (GameHost.Server.State)
-			Assert.Equal("ユウシャ", GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id].Fields["chara_name"]);
+			Assert.Equal("ユウシャノナマエ", GameHost.Server.State.Users[SystemSaveDataManager.SystemData.user_id].Fields["chara_name"]);
 		Assert.Empty(Host.Errors);
 	}
 

@@ -169,7 +169,14 @@ public class ShopJobTests : IDisposable
 	{
 		MedalData.ReSetReceiptedTotalBonus(new int[0]);	// a new install's (an earlier test in this process may have left its own)
 		var u = ToRoomWithGems(0);
-		HeroData.addMedal(40);	// as a battle's medals: the first total bonus (10) is reached
+		Host.SetRandomSeed(20);	// a run whose monsters drop medals (QuestJobTests.Job09)
+		main.Instance.GotoTower("A0002", true, false);
+		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
+		DungeonTests.Draw(2, 5, 2, 4, 2, 3, 2, 2, 1, 1, 0, 0);
+		QuestJobTests.FightUntil(() => Seq == "QuestMap", "the golem's defeat did not end the run");
+		QuestJobTests.TapUntil("window/next", () => Seq == "MyRoom");
+		int medals = HeroData.userData.medal;
+		Assert.True(medals >= 10, "the fights gave " + medals + " medals");	// the first total bonus (10) is reached
 		((Seq_Room)SequenceManager.Instance.CurSeq).MedalButton();	// the room's medal button
 		Seq_MedalTradeList trade = null;
 		Assert.True(Until(() => (trade = SequenceManager.Instance.CurSeq as Seq_MedalTradeList) != null && !trade.blocker.activeSelf), Seq);
@@ -182,7 +189,7 @@ public class ShopJobTests : IDisposable
 		MedalTradeListItem row = UnityEngine.Object.FindObjectsOfType<MedalTradeListItem>().First(r => r.itemNameLabel.text == ItemData.getRowData(1100).item_name);
 		Assert.True(NGUIHost.Click(row.button.button.gameObject));	// 説明
 		Tap("EquipDetail(Clone)/buttons1");	// 10枚と交換する
-		Assert.True(Until(() => HeroData.userData.medal == 30 && !(SequenceManager.Instance.CurPopup is Pop_ItemDetail)), "not traded");
+		Assert.True(Until(() => HeroData.userData.medal == medals - 10 && !(SequenceManager.Instance.CurPopup is Pop_ItemDetail)), "not traded");
 		Assert.Contains(1100, ItemManager.getPresentIds());	// the traded item goes out with the next command
 		Assert.True(Until(() => { lock (GameHost.Server.State) return u.Presents.Any(p => p.ItemId == 1100); }, 300), "the total bonus did not reach the present box");	// it went with this command
 		Assert.Empty(Host.Errors);
