@@ -180,9 +180,14 @@ public class ShopJobTests : IDisposable
 		((Seq_Room)SequenceManager.Instance.CurSeq).MedalButton();	// the room's medal button
 		Seq_MedalTradeList trade = null;
 		Assert.True(Until(() => (trade = SequenceManager.Instance.CurSeq as Seq_MedalTradeList) != null && !trade.blocker.activeSelf), Seq);
-		trade.BackButton();	// on the total bonus screen: receive it
-		Assert.True(Until(() => !trade.blocker.activeSelf && trade.tradeList.tf.localPosition == Vector3.zero), "no trade list");
-		lock (GameHost.Server.State) Assert.Equal(new[] { 1 }, u.TotalBonus);
+		var reached = MedalData.getReachingTotalBonus(true);
+		foreach (var bonus in reached)
+		{
+			trade.BackButton();	// on the total bonus screen: receive each bonus reached, one at a time
+			Assert.True(Until(() => !trade.blocker.activeSelf && MedalData.IsReceiptedTotalBonus(bonus)), "not received: " + bonus.total_id);
+		}
+		Assert.True(Until(() => trade.tradeList.tf.localPosition == Vector3.zero), "no trade list");
+		lock (GameHost.Server.State) Assert.Equal(reached.Select(b => b.total_id), u.TotalBonus.OrderBy(id => id));
 		Assert.Empty(MedalData.getReachingTotalBonus(true));	// received once: not offered again
 		Assert.False(FlagManager.GetOtherFlag(OtherFlagList.NewAlert_Medal));
 
