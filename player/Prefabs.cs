@@ -37,6 +37,9 @@ public static class Prefabs
 		["Prefabs/UI_Popup/RoomScriptDebugButton"] = "Pop_MyRoom_TalkDebug",
 	};
 
+	/// <summary>The result pages' grid of the boxes got (10 slots).</summary>
+	static readonly string[] ResultBoxes = Enumerable.Range(0, 10).Select(i => $"treasureGrid/box{i}:UISprite").ToArray();
+
 	/// <summary>
 	/// Per component type (or name of a prefab without one): what its prefab holds beyond the inspector fields. "path" a child, "path:Type" a child
 	/// carrying Type, "path=Method" a child button whose onClick (or input whose onSubmit, popup list whose onChange unless the part names UIButton) calls Method of the component, "field*N" N entries
@@ -85,9 +88,8 @@ public static class Prefabs
 		["Pop_WindowStartPlayConfirm"] = new[] { "label_new_play_1=OnClickYes", "noButton=OnClickNo" },
 		["QuestSelect"] = new[] { "goButton=GoButton", "backButton=BackButton" },
 		["Pop_QuestResult"] = new[] { "resultPage:QuestResultEXP", "levelupPage:QuestResultLevelup", "itemPage:QuestResultItems", "commentPage:QuestResultComment", "window/next=NextPage" },
-		["QuestResultEXP"] = Enumerable.Range(0, 10).Select(i => $"treasureGrid/box{i}:UISprite")	// the boxes got (10 slots), the lines the page formats
-			.Concat(new[] { "message2#text=獲得経験値 {0}　獲得メダル {1}", "message4#text={0}の獲得オーブ {1}" }).ToArray(),
-		["QuestResultItems"] = Enumerable.Range(0, 10).Select(i => $"treasureGrid/box{i}:UISprite").ToArray(),
+		["QuestResultEXP"] = ResultBoxes.Concat(new[] { "message2#text=獲得経験値 {0}　獲得メダル {1}", "message4#text={0}の獲得オーブ {1}" }).ToArray(),	// the lines the page formats
+		["QuestResultItems"] = ResultBoxes,
 		["Pop_NameEntry"] = new[] { "input#characterLimit=8" },	// 最大全角８文字
 		["Pop_GachaSystemMessage"] = new[] { "buttons1/singleButton/Label:UILabel", "buttons1/multiButton/Label:UILabel", "buttons1/longButton/Label:UILabel",
 			"buttons2/singleButton/Label:UILabel", "buttons2/multiButton/Label:UILabel", "buttons2/longButton/Label:UILabel", "closeButton=Close" },	// too few gems or medals: no draw, its close

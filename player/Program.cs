@@ -37,7 +37,7 @@ public static class Program
 			int ahead = (int)(frame * 1000 / 30 - clock.ElapsedMilliseconds);
 			if (ahead > 0) Thread.Sleep(ahead);
 		}
-		if (Host.QuitRequested) { Step(1); Console.WriteLine("player: the game quit"); }
+		if (Host.QuitRequested) { Show(); Console.WriteLine("player: the game quit"); }	// what it did last (a tap's frames run outside Step)
 		GameHost.Stop();
 	}
 
@@ -47,24 +47,28 @@ public static class Program
 
 	static void Step(int n)
 	{
-		for (int i = 0; i < n; i++)
+		for (int i = 0; i < n && !Host.QuitRequested; i++)	// once the game has quit, no frame runs
 		{
-			if (!Host.QuitRequested)	// once the game has quit, no frame runs: what it did last is shown
-				try { Host.Frame(); }
-				catch (Exception e) { Console.WriteLine("player: frame: " + e); }
-			if (urlsShown > Host.OpenedUrls.Count) urlsShown = 0;	// a new boot
-			for (; urlsShown < Host.OpenedUrls.Count; urlsShown++) Console.WriteLine("player: opened " + Host.OpenedUrls[urlsShown]);
-			if (SocialWrapper.SocialConnector.LastSharedText != shared) Console.WriteLine("player: shared " + (shared = SocialWrapper.SocialConnector.LastSharedText)?.Replace("\n", " "));	// the share sheet
-			foreach (AudioSource a in SoundUtil.soundUtil?.GetComponentsInChildren<AudioSource>() ?? new AudioSource[0])	// the speaker: a sound as it starts or is muted, and the volume a fade settles at
-				if (a.isPlaying && a.clip != null)
-				{
-					var (clip, shown, last) = sounding.GetValueOrDefault(a, (null, 0f, 0f));
-					bool show = clip != a.clip || (a.volume > 0) != (shown > 0) || (a.volume > 0 && a.volume == last && a.volume != shown);
-					sounding[a] = (a.clip, show ? a.volume : shown, a.volume);
-					if (show) Console.WriteLine("player: sound " + (a.clip.name.Length > 0 ? a.clip.name + " " : "") + "at volume " + a.volume.ToString("0.##"));
-				}
-			if (Host.QuitRequested) break;
+			try { Host.Frame(); }
+			catch (Exception e) { Console.WriteLine("player: frame: " + e); }
+			Show();
 		}
+	}
+
+	/// <summary>What the game handed the device since the last call: addresses opened, texts shared, sounds heard.</summary>
+	static void Show()
+	{
+		if (urlsShown > Host.OpenedUrls.Count) urlsShown = 0;	// a new boot
+		for (; urlsShown < Host.OpenedUrls.Count; urlsShown++) Console.WriteLine("player: opened " + Host.OpenedUrls[urlsShown]);
+		if (SocialWrapper.SocialConnector.LastSharedText != shared) Console.WriteLine("player: shared " + (shared = SocialWrapper.SocialConnector.LastSharedText)?.Replace("\n", " "));	// the share sheet
+		foreach (AudioSource a in SoundUtil.soundUtil?.GetComponentsInChildren<AudioSource>() ?? new AudioSource[0])	// the speaker: a sound as it starts or is muted, and the volume a fade settles at
+			if (a.isPlaying && a.clip != null)
+			{
+				var (clip, shown, last) = sounding.GetValueOrDefault(a, (null, 0f, 0f));
+				bool show = clip != a.clip || (a.volume > 0) != (shown > 0) || (a.volume > 0 && a.volume == last && a.volume != shown);
+				sounding[a] = (a.clip, show ? a.volume : shown, a.volume);
+				if (show) Console.WriteLine("player: sound " + (a.clip.name.Length > 0 ? a.clip.name + " " : "") + "at volume " + a.volume.ToString("0.##"));
+			}
 	}
 
 	/// <summary>Runs one typed command; false to quit.</summary>

@@ -28,10 +28,16 @@ public class QuestJobTests : IDisposable
 		Assert.True(Until(() => Seq == "QuestMap" && FadeManager.Instance.IsFinish, 600));
 	}
 
-	/// <summary>A run of quest_id started as the quest map starts it, on a fixed random seed.</summary>
+	/// <summary>A new player's run of quest_id started as the quest map starts it, on a fixed random seed.</summary>
 	static void StartRun(string quest_id, int seed = 1)
 	{
 		ToRoom();
+		EnterRun(quest_id, seed);
+	}
+
+	/// <summary>A run of quest_id started from the room as the quest map starts it, on a fixed random seed.</summary>
+	internal static void EnterRun(string quest_id, int seed)
+	{
 		Host.SetRandomSeed(seed);
 		main.Instance.GotoTower(quest_id, true, false);
 		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");

@@ -169,9 +169,7 @@ public class ShopJobTests : IDisposable
 	{
 		MedalData.ReSetReceiptedTotalBonus(new int[0]);	// a new install's (an earlier test in this process may have left its own)
 		var u = ToRoomWithGems(0);
-		Host.SetRandomSeed(20);	// a run whose monsters drop medals (QuestJobTests.Job09)
-		main.Instance.GotoTower("A0002", true, false);
-		Assert.True(Until(() => 1 == Seq_Adventure.DungeonState && FadeManager.Instance.IsFinish, 3000), "the dungeon did not start");
+		QuestJobTests.EnterRun("A0002", 20);	// a run whose monsters drop medals (QuestJobTests.Job09)
 		DungeonTests.Draw(2, 5, 2, 4, 2, 3, 2, 2, 1, 1, 0, 0);
 		QuestJobTests.FightUntil(() => Seq == "QuestMap", "the golem's defeat did not end the run");
 		QuestJobTests.TapUntil("window/next", () => Seq == "MyRoom");
