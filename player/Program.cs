@@ -30,7 +30,10 @@ public static class Program
 		while (!Host.QuitRequested)
 		{
 			while (!Host.QuitRequested && lines.TryTake(out string line))	// the game's Application.Quit ends the player, as the host does
+			{
 				if (!Run(line.Trim())) { GameHost.Stop(); return; }
+				Show();	// what a tap or link started between frames (a sound may end by the next frame)
+			}
 			if (lines.IsCompleted) break;
 			Step(1);
 			frame++;
@@ -125,7 +128,7 @@ public static class Program
 				WebViewObject shown = Page();
 				var link = shown?.links.ElementAtOrDefault(int.TryParse(arg, out int k) ? k - 1 : -1);
 				if (link?.target == null) Console.WriteLine("player: no link " + arg);
-				else { shown.Follow(link.Value.target); Console.WriteLine("player: followed " + link.Value.target); }
+				else { Console.WriteLine("player: followed " + link.Value.target); shown.Follow(link.Value.target); }
 				break;
 			case "frames": Step(int.Parse(arg)); break;
 			case "wait":

@@ -106,7 +106,8 @@ public class Seq_Room : SeqBase
 		talk.gameObject.SetActive (true);
 		main.Instance.ShowTopStatus (true, "マイルーム");
 		main.Instance.ShowBottomMenu (true, false);
-		Init ();
+		// The memory quest's talk (GotoMemoryQuest, called as the room opens) has the talk window to itself.
+		if (!is_ready_start_memory_quest) Init ();
 
 		// backステートをリセットする
 		SequenceManager.Instance.ResetBackSequence ();

@@ -25,13 +25,14 @@ public class Server
 	public int ClientVersion = 10032;
 
 	// Fixed catalogue data. Item ids in ItemData's ranges: 1100 meat, 1200 gem meat, 1401 gem, 1600 equipment box,
-	// 7000 gacha ticket; the gacha box holds the equipment (10000-49999) of the master data. A gacha with a rarity
-	// gives only the box's items of that rarity: the ticket gacha (a new player's guided draw) ☆4, as the guided equip asks.
+	// 7000 and 7100 gacha tickets; the gacha box holds the equipment (10000-49999) of the master data. A gacha with a rarity
+	// gives only the box's items of that rarity: the ticket gachas ☆4, as the guided equip asks of the first (a new player's guided draw).
 	record Gacha(int Id, string Name, int MaxPull, int UseItemId, int Gem, int Medal, int Rarity = 0);
 	static readonly Gacha[] Gachas = {
 		new(1, "ジェムガチャ", 10, -1, 300, -1),
 		new(2, "チケットガチャ", 10, 7000, 300, -1, 4),
 		new(3, "メダルガチャ", 10, -1, -1, 100),
+		new(4, "白銀のチケットガチャ", 10, 7100, 300, -1, 4),
 	};
 	static readonly int[] BoxCopies = { 6, 6, 4, 3, 2, 1 };	// copies of an item in the gacha box, by rarity 0-5
 	static readonly int[] FallbackEquipment = { 10001, 10002, 20001, 30001, 40001 };	// while there is no master data

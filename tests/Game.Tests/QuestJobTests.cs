@@ -206,7 +206,8 @@ public class QuestJobTests : IDisposable
 		Tap("BottomMenu/questButton");
 		Tap("MemoryQuest/window/NextButton", 600);	// the map offers the memory quest first
 		Assert.True(Until(() => Seq == "MyRoom", 600));
-		Assert.Contains("[000000]なにかを思い出しそうだ……。", TalkThrough("MyRoom"));	// its talk, then the confirmation
+		Host.Frames(200);	// read before a tap: the talk stays the memory's, not the room's own
+		Assert.Equal(new[] { "[000000]なにかを思い出しそうだ……。" }, TalkThrough("MyRoom"));	// its talk, then the confirmation
 		int meat = HeroData.userData.meat_stamina;
 		Tap("MemoryQuestConfirm/window/NextButton", 600);
 		Assert.True(Until(() => Seq == "Adventure" && 1 == Seq_Adventure.DungeonState, 3000), "no memory dungeon: " + Seq);
