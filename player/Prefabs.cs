@@ -23,6 +23,7 @@ public static class Prefabs
 		["Prefabs/UI_Scroll/ScrollList"] = "ScrollListLight",
 		["Prefabs/UI_Scroll/SettingButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Scroll/KoARoomButtonItem"] = "ButtonItem",
+		["Prefabs/UI_Scroll/EquipUpgradeMenuButtonItem"] = "ButtonItem",
 		["Prefabs/Room/HelpButtonItem"] = "ButtonItem",
 		["Prefabs/UI_Scroll/RememberMemoryItem"] = "ButtonItem",
 		["Prefabs/Room/ItemDetailStatus"] = "EquipDetailStatus",

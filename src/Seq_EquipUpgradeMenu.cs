@@ -46,6 +46,11 @@ public class Seq_EquipUpgradeMenu : SeqBase
         main.Instance.ShowBackGround(true, "今日は何の用や？", "H014");
     }
 
+    public override void BackButton()
+    {
+        ChangeSequence("KoARoom");
+    }
+
     void ButtonEvent(int equipType, int upgradeType)
     {
         ItemData.ITEM_KIND[] kinds = new ItemData.ITEM_KIND[] { ItemData.ITEM_KIND.EQ_WEAPON, ItemData.ITEM_KIND.EQ_SHIELD, ItemData.ITEM_KIND.EQ_ARMOR, ItemData.ITEM_KIND.EQ_HELM };
@@ -66,6 +71,7 @@ public class Seq_EquipUpgradeMenu : SeqBase
         // here on.
         SequenceManager.Instance.CurSeq.ChangeSequence("EquipBox");
         Seq_EquipBox script = SequenceManager.Instance.CurSeq.GetComponent<Seq_EquipBox>();
+        script.SetBackSequence("EquipUpgradeMenu");	// by name, as an enhance's result leaves the history behind
         script.InitSceneTitle("装備合成");
         script.InitNonTabMode(kind, "強化する装備を\n選びなはれ！");
         script.InitIconButton((Seq_EquipBox.IconData icon) => {
@@ -93,6 +99,7 @@ public class Seq_EquipUpgradeMenu : SeqBase
     {
         SequenceManager.Instance.CurSeq.ChangeSequence("EquipBox");
         Seq_EquipBox script = SequenceManager.Instance.CurSeq.GetComponent<Seq_EquipBox>();
+        script.SetBackSequence("EquipUpgradeMenu");
         script.InitSceneTitle("進化合成");
         script.InitNonTabMode(kind, "進化させる装備を\n選びなはれ！");
         List<ItemManager.ItemRow> list = new List<ItemManager.ItemRow>();

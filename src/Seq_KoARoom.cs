@@ -36,6 +36,7 @@ public class Seq_KoARoom : SeqBase
 		new ButtonData(5, "装備図鑑", EquipLibrary),
 		new ButtonData(0, "モンスター図鑑", MonsterLibrary),
 		new ButtonData(15, "思い出", Memory),
+		new ButtonData(5, "装備強化", EquipComposition),
 	};
 
 	public RoomTalk talk;

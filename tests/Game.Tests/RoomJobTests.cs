@@ -106,7 +106,7 @@ public class RoomJobTests : IDisposable
 		Assert.NotEmpty(TalkThrough("KoARoom"));	// its talk (K00000) runs, then the list is built
 		Assert.True(Until(() => GameHost.Find("アイテムBOX/alert") != null, 300), "no alert on the item box row");
 		Assert.Null(GameHost.Find("装備BOX/alert"));
-		Assert.Equal(6, Host.SceneObjects().Count(g => g.activeInHierarchy && g.GetComponent<ButtonItem>() != null));
+		Assert.Equal(7, Host.SceneObjects().Count(g => g.activeInHierarchy && g.GetComponent<ButtonItem>() != null));
 
 		Tap("アイテムBOX/button");
 		Assert.True(Until(() => Seq == "ItemBox", 300));

@@ -248,10 +248,12 @@ public class ShopJobTests : IDisposable
 		Assert.True(Until(() => HeroData.userData.orb == orb + money), "not paid");
 		Assert.DoesNotContain(sold, ItemManager.getEquipList());
 
-		// enhance the worn sword with the other one
-		Open("EquipChange");
-		TapIcon(worn);
-		Tap("EquipDetail(Clone)/buttons8");	// 強化する
+		// enhance the worn sword with the other one, from the KoA room's upgrade menu
+		Open("KoARoom");
+		TalkThrough("KoARoom");
+		Tap("装備強化/button", 1200);
+		Tap("EquipUpgradeMenu/buttonGrid/剣を強化する/button");
+		TapIcon(worn);	// the box on swords
 		Seq_EquipEnhance enhance = null;
 		Assert.True(Until(() => (enhance = SequenceManager.Instance.CurSeq as Seq_EquipEnhance) != null && enhance.haveOrbLabel.text != ""), Seq);
 		Host.Frames(30);	// a person taps once the screen has run a while
@@ -267,6 +269,11 @@ public class ShopJobTests : IDisposable
 		Assert.True(add > 0);
 		Assert.Equal(orb + money - cost, HeroData.userData.orb);
 		Assert.DoesNotContain(material, ItemManager.getEquipList());
+		Tap("EquipEnhanceResult/okButton");
+		Tap("EquipEnhance/backButton");	// the box on swords, then back to the menu
+		Assert.True(Until(() => Seq == "EquipBox" && FadeManager.Instance.IsFinish), Seq);
+		Tap("MenuBackGround/removeButton");
+		Assert.True(Until(() => Seq == "EquipUpgradeMenu"), Seq);
 
 		// evolve the sword, enhanced to its top level, with another wooden sword
 		worn.addExp(1000);
