@@ -40,7 +40,7 @@ public static class Program
 			int ahead = (int)(frame * 1000 / 30 - clock.ElapsedMilliseconds);
 			if (ahead > 0) Thread.Sleep(ahead);
 		}
-		if (Host.QuitRequested) { Show(); Console.WriteLine("player: the game quit"); }	// what it did last (a tap's frames run outside Step)
+		if (Host.QuitRequested) Console.WriteLine("player: the game quit");
 		GameHost.Stop();
 	}
 
