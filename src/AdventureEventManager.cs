@@ -367,15 +367,18 @@ public class AdventureEventManager : MonoBehaviour {
             reader.Next();
         });
 
-        // Finish runs before FinishEvent, and script is set to null last, so the reader is not
-        // used again after End.
+        // Finish runs before FinishEvent, and script is set to null last if it still holds this
+        // reader, so the reader is not used again after End.
         script.SetDelegate(TalkCommandType.End, (TalkScriptReader reader, TalkCommand cmd) =>
         {
             reader.Finish();
 
             FinishEvent();
 
-            script = null;
+            if (script == reader)
+            {
+                script = null;
+            }
         });
     }
 
