@@ -16,8 +16,7 @@ public class Battle3DManager : MonoBehaviour
     public BattleMonsterManager battle_monster_manager;
     /// <summary>
     /// Rows are camera states: row 0 is used by StartIdleCameraAnim, row 1 on battle start and row
-    /// 2 by StartDamageCameraAnim. The column is monster_size - 1, so GetCameraAngle must return 1
-    /// to 3 or the lookup throws.
+    /// 2 by StartDamageCameraAnim. The column is monster_size - 1 (GetCameraAngle gives 1 or 2).
     /// </summary>
     int[,] monster_anim_id = new int[,]{
 
