@@ -38,7 +38,8 @@ public class BattleFieldManager : PauseableObject {
 		GameObject go_pos = Util.Find( gameObject, "Offset" );
 
 		GameObject original_object = BattleFieldDataLoaderManager.Instance.GetObject( tower_bg_id ) as GameObject;
-		go_pos = NGUITools.AddChild( go_pos, original_object );
+		go_pos = ( null != original_object ) ? NGUITools.AddChild( go_pos, original_object ) : null;
+		if( null != go_pos )
 		{
 			MeshRenderer[] r = go_pos.GetComponentsInChildren<MeshRenderer>();
 			foreach( MeshRenderer mr in r )
