@@ -69,11 +69,11 @@ public class BattleMonsterManager : PauseableObject
 			tr_offset = go_offset.transform;
 			
 			// オフセットオブジェクトの子供のモンスターをすべて消す
-			foreach (Transform child in go_offset.transform)
+			for (int i = go_offset.transform.childCount - 1; i >= 0; i--)
 			{
 				// DestroyImmediate is used so the old children are gone before the new prefab is
 				// added in the same frame.
-				DestroyImmediate(child.gameObject);
+				DestroyImmediate(go_offset.transform.GetChild(i).gameObject);
 			}
 
 			// 指定したモンスターを子供にすべて生成する
