@@ -118,7 +118,7 @@ public class DungeonCharacterBase : PauseableObject
 		}
 
 		// 線画の太さを変更
-		LantarelController[] Su_scripts = model_man.gameObject.GetComponentsInChildren<LantarelController>();
+		LantarelController[] Su_scripts = (null != model_man) ? model_man.gameObject.GetComponentsInChildren<LantarelController>() : null;
 		if (Su_scripts != null)
 		{
 			foreach (LantarelController script in Su_scripts)
