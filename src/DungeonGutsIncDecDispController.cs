@@ -86,16 +86,18 @@ public class DungeonGutsIncDecDispController : MonoBehaviour {
 		//ルートオブジェクトと、Prefabがあるとき、
 		if (null != go_label_root && null != label_prefab) {
 			//マイナスでない時　：　　プレイヤーのガッツ　＋　増減ガッツ　＞　プレイヤーの最大ガッツ
-			if (((int)HeroData.userData.guts + _guts) > HeroData.userData.guts_max) {
+			//減算指定の時は、正の値を減らす量として扱う
+			int _delta = (_is_dec && 0 <= _guts) ? -_guts : _guts;
+			if (((int)HeroData.userData.guts + _delta) > HeroData.userData.guts_max) {
 
 				//マイナスでない時　：　　プレイヤーの最大ガッツ　－　プレイヤーのガッツ
 				_guts = HeroData.userData.guts_max - (int)HeroData.userData.guts;
 				
 				//マイナスの時　：　　プレイヤーのガッツ　＋　増減ガッツ　＜　０
-			} else if (((int)HeroData.userData.guts + _guts) < 0) {
+			} else if (((int)HeroData.userData.guts + _delta) < 0) {
 
 				//マイナスでない時　：　　プレイヤーのガッツ　×　（−１）
-				_guts = (int)HeroData.userData.guts * -1;
+				_guts = (_delta != _guts) ? (int)HeroData.userData.guts : (int)HeroData.userData.guts * -1;
 			}
 
 			//ガッツの増減を表示するlabelを作成する。
