@@ -232,8 +232,8 @@ public class DungeonRoomManager : MonoBehaviour {
 			} else if (data.kind == MapData.DoorKind.GOAL) {
 				go_door = is_corner_door ? this.go_door_prefabs_goal_C [bg_id_dungeon - 1] : this.go_door_prefabs_goal [bg_id_dungeon - 1];
 			} else if (data.kind == MapData.DoorKind.CLOSE) {
-				// CLOSE uses the goal prefab arrays and never reads go_door_prefabs_close.
-				go_door = is_corner_door ? this.go_door_prefabs_goal_C [bg_id_dungeon - 1] : this.go_door_prefabs_goal [bg_id_dungeon - 1];
+				// CLOSE uses the close prefab arrays.
+				go_door = is_corner_door ? this.go_door_prefabs_close_C [bg_id_dungeon - 1] : this.go_door_prefabs_close [bg_id_dungeon - 1];
 			} else if (data.kind == MapData.DoorKind.IRON) {
 				go_door = is_corner_door ? this.go_door_prefabs_iron_C [bg_id_dungeon - 1] : this.go_door_prefabs_iron [bg_id_dungeon - 1];
 			} else if (data.kind == MapData.DoorKind.MIND) {
