@@ -78,6 +78,7 @@ public class EffectController : PauseableObject {
         // Offset and rotation apply to this holder object, not to the spawned effect child.
         this.transform.localPosition = _offset_pos;
         this.transform.localEulerAngles = _rot;
+        this.transform.localScale = Vector3.one * _scale;
 
 		// Collected once at setup, so particle systems added to the effect later are not tracked.
 		particles = effect.GetComponentsInChildren<ParticleSystem>();
