@@ -270,6 +270,7 @@ public class EquipIcon : MonoBehaviour
 			this.getStamp.cachedGameObject.SetActive(false);
 		}
 		this.isButton = isButton;
+		changeTexture = false;
 		SetQuestionTexture();
 	}
 
