@@ -30,7 +30,7 @@ public static class EventData
             row.form_id_seq = (FormId_Seq)((raw.form_id + 1) / 2);
             // An even form_id gives 2, which is System. For example, form_id 6 gives Memory and
             // System, the pair that getMemorySystemEvent looks for.
-            row.form_id_type = (FormId_Type)(raw.form_id % 2 + 2);
+            row.form_id_type = (FormId_Type)(2 - raw.form_id % 2);
             row.form_name = raw.form_name;
 
             // Brackets are stripped only at the ends, and empty entries are dropped. Spaces around
