@@ -272,9 +272,9 @@ public class InviteItem : MonoBehaviour
 					"招待を受けることはできません"
 				};
 
-				// Any server code past the end of the table falls back to the last message, index
-				// 3.
-				if( error_code >= error_msg.Length )
+				// A zero code (no server answer) or any server code past the end of the table falls
+				// back to the last message, index 3.
+				if( error_code == 0 || error_code >= error_msg.Length )
 				{
 					error_code = 3;
 				}
