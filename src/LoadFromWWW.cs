@@ -35,8 +35,7 @@ public class LoadFromWWW : MonoBehaviour
 			yield return null;
 		}
 		
-		// A failed load from cache leaves www_assetbundle null without setting is_error or
-		// retrying.
+		// A failed load from cache retries or sets is_error through WarningDelegate.
 		if (Caching.IsVersionCached( _url,  _version) )
 		{
 			Debug.Log("(Cached)AssetBundle ver:" + _version + " url:" + _url);
@@ -47,6 +46,12 @@ public class LoadFromWWW : MonoBehaviour
 			if(www.error == null)
 			{
 				www_assetbundle = www.assetBundle;
+			}
+			else
+			{
+				Debug.Log("--- Error Cached Load: "+_url+" error:"+www.error);
+				WarningDelegate(0);
+				yield break;
 			}
 		}
 		else
