@@ -43,8 +43,8 @@ public class LoadingEventManager : MonoBehaviour
 		{
 			if (is_force_exit)
 			{
-				// Only stops the sequence; references stay set, so a later StartEvent reloads and
-				// regenerates them.
+				// Only stops the sequence; references stay set, so a later StartEvent reloads them
+				// and reuses the models.
 				StopCoroutine("EventSequence");
 
 				if (null != yuusya_message)
@@ -92,7 +92,9 @@ public class LoadingEventManager : MonoBehaviour
 
 		// キャラ
 		go_yuusya_root = Util.Find(gameObject, "Character/Yuusya");
-		yuusya = ModelManager.Generate ("ModelNS002", go_yuusya_root.transform);
+		go_yuusya_root.SetActive(true);
+		if (null == yuusya)
+			yuusya = ModelManager.Generate ("ModelNS002", go_yuusya_root.transform);
 		if (null != yuusya)
 		{
 			yuusya.rot = Quaternion.AngleAxis (-90, Vector3.up);
@@ -101,7 +103,8 @@ public class LoadingEventManager : MonoBehaviour
 		}
 
 		go_father_root = Util.Find(gameObject, "Character/Father");
-		father = ModelManager.Generate ("ModelNS004", go_father_root.transform);
+		if (null == father)
+			father = ModelManager.Generate ("ModelNS004", go_father_root.transform);
 		if (null != father)
 		{
 			father.rot = Quaternion.AngleAxis (-90, Vector3.up);
