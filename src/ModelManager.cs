@@ -452,7 +452,9 @@ public class ModelManager : MonoBehaviour {
         nowAnimType = ModelAnim.Wait;
 
 		// The animator receives Stop while nowAnimType records Wait; the two enum values differ.
-		animator.SetInteger ("AnimId", (int)ModelAnim.Stop);
+		if (animator) {
+			animator.SetInteger ("AnimId", (int)ModelAnim.Stop);
+		}
 
 		restAnimTime = 0;
     }
