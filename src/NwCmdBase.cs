@@ -161,9 +161,9 @@ public abstract class NwCmdBase : MonoBehaviour {
 				requestUrl += "?";
 				foreach (DictionaryEntry pa in wwwParam)
 				{
-					// Keys and values are added without URL encoding; the trailing '&' is cut off
+					// Values are URL encoded, keys are added as they are; the trailing '&' is cut off
 					// afterwards.
-					requestUrl += pa.Key + "=" + pa.Value + "&";
+					requestUrl += pa.Key + "=" + EncodeUtf8(Convert.ToString(pa.Value)) + "&";
 				}
 				// This removes the final '&', so "a=1&b=2&" becomes "a=1&b=2".
 				requestUrl = requestUrl.Substring( 0, requestUrl.Length - 1 );
