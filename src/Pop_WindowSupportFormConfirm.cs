@@ -90,6 +90,9 @@ public class Pop_WindowSupportFormConfirm : SeqPopup
 
 	public void OnClickConfirm()
 	{
+		if (!confirmBtn.isEnabled)
+			return;
+		confirmBtn.isEnabled = false;
 		StartCoroutine(StartInquiry());
 	}
 
