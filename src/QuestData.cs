@@ -330,7 +330,7 @@ public class QuestData : MonoBehaviour
 				_temp_string = _temp_string.Replace("[",string.Empty);
 				_temp_string = _temp_string.Replace("]",string.Empty);
 				_x = 1;
-				float.TryParse( _temp_string, out _x);
+				if( ! float.TryParse( _temp_string, out _x) ) { _x = 1; }
 				temp.tower_lm1_scale = _x;
 
 				_temp_string = row_master_ex.offset2;
@@ -352,7 +352,7 @@ public class QuestData : MonoBehaviour
 				_temp_string = _temp_string.Replace("[",string.Empty);
 				_temp_string = _temp_string.Replace("]",string.Empty);
 				_x = 1;
-				float.TryParse( _temp_string, out _x);
+				if( ! float.TryParse( _temp_string, out _x) ) { _x = 1; }
 				temp.tower_lm2_scale = _x;
 
 				_temp_string = row_master_ex.offset3;
@@ -374,7 +374,7 @@ public class QuestData : MonoBehaviour
 				_temp_string = _temp_string.Replace("[",string.Empty);
 				_temp_string = _temp_string.Replace("]",string.Empty);
 				_x = 1;
-				float.TryParse( _temp_string, out _x);
+				if( ! float.TryParse( _temp_string, out _x) ) { _x = 1; }
 				temp.tower_lm3_scale = _x;
 
 				_temp_string = row_master_ex.offset4;
@@ -396,7 +396,7 @@ public class QuestData : MonoBehaviour
 				_temp_string = _temp_string.Replace("[",string.Empty);
 				_temp_string = _temp_string.Replace("]",string.Empty);
 				_x = 1;
-				float.TryParse( _temp_string, out _x);
+				if( ! float.TryParse( _temp_string, out _x) ) { _x = 1; }
 				temp.tower_lm4_scale = _x;
 			}
 			else
@@ -516,6 +516,7 @@ public class QuestData : MonoBehaviour
 		}
 		
 		// 配列のチェック
+		if( 0 == _enemy_ids.Length ) { return -1; }
 		if( _enemy_ids.Length != _enemy_odds.Length )
 		{
 			Debug.LogWarning( "GetRandomEnemyId(); id and odds count mismatch!" );
@@ -599,6 +600,7 @@ public class QuestData : MonoBehaviour
 		}
 		
 		// 配列のチェック
+		if( 0 == _item_ids.Length ) { return -1; }
 		if( _item_ids.Length != _item_odds.Length )
 		{
 			Debug.LogWarning( "GetRandomDropItemId(); id and odds count mismatch!" );
@@ -888,71 +890,73 @@ public class QuestData : MonoBehaviour
 		var quest_data = getRowData( quest_id );
 		var hero_state = TowerData.getHeroState();
 		
+		int _nearest = -1;
 		// ボスだけ距離判定が違うので注意
 		if( 0 < quest_data.boss )
 		{
 			// ボス
 			output = quest_data.boss;
+			_nearest = Mathf.Abs( distance - quest_data.distance );
 		}
 		
 		if( 0 < hero_state.MonsterIdList[0] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point1 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[0]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[0]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[1] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point2 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[1]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[1]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[2] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point3 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[2]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[2]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[3] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point4 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[3]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[3]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[4] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point5 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[4]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[4]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[5] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point6 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[5]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[5]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[6] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point7 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[6]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[6]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[7] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point8 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[7]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[7]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[8] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point9 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[8]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[8]; _nearest = _distance_to_monster; }
 		}
 		
 		if( 0 < hero_state.MonsterIdList[9] )
 		{
 			int _distance_to_monster = Mathf.Abs( distance - quest_data.point10 );
-			if( 0 > output || output > _distance_to_monster ) { output = hero_state.MonsterIdList[9]; }
+			if( 0 > _nearest || _nearest > _distance_to_monster ) { output = hero_state.MonsterIdList[9]; _nearest = _distance_to_monster; }
 		}
 		
 		return output;
@@ -978,7 +982,7 @@ public class QuestData : MonoBehaviour
 
 			// 開放済みピックアップ（先に判定を行って最適化）
 			if (openOnly) {
-				if ( ! FlagManager.Quest.IsOpen(pair.Value) && ! eventOpenQuest.Contains(pair.Value.quest_id.rawString) )
+				if ( ! FlagManager.Quest.IsOpen(pair.Value) && ( eventOpenQuest == null || ! eventOpenQuest.Contains(pair.Value.quest_id.rawString) ) )
 				{
 					continue;
 				}
