@@ -136,7 +136,7 @@ public class Seq_EquipEvolution : SeqBase
 		if (targetItem.IsMaxLevel() == false)		mes = "レベルMAXちゃうで！\nもっと\u3000強化して\n装備品のレベルをあげな！";
 		else if (isPossible == false)				mes = "素材が\n足りんがな！";
 		else if (HeroData.userData.orb < useOrb)	mes = "オーブが\n足りんがな！";
-		else if (targetItem.IsEquipping() && HeroData.getMaxWeight() - HeroData.getNowWeight() < targetItem.nowWeight() - targetItem.EvolNextItem().weight_min)
+		else if (targetItem.IsEquipping() && HeroData.getMaxWeight() - HeroData.getNowWeight() < targetItem.EvolNextItem().weight_min - targetItem.nowWeight())
 													mes = "持てへんほど重くなるで\n装備から外しとき！";
 		else
 		{
@@ -179,7 +179,7 @@ public class Seq_EquipEvolution : SeqBase
 		if (targetItem.IsMaxLevel() == false)		mes = "レベルMAXちゃうで！\nもっと\u3000強化して\n装備品のレベルをあげな！";
 		else if (isPossible == false)				mes = "素材が\n足りんがな！";
 		else if (HeroData.userData.orb < useOrb)	mes = "オーブが\n足りんがな！";
-		else if (targetItem.IsEquipping() && HeroData.getMaxWeight() - HeroData.getNowWeight() < targetItem.nowWeight() - targetItem.EvolNextItem().weight_min)
+		else if (targetItem.IsEquipping() && HeroData.getMaxWeight() - HeroData.getNowWeight() < targetItem.EvolNextItem().weight_min - targetItem.nowWeight())
 													mes = "持てへんほど重くなるで\n装備から外しとき！";
 
 		if (mes == null)
