@@ -20,6 +20,8 @@ public class Seq_QuestSelectMemory : SeqBase
 	public UIGrid itemGrid;
 
 	public UISprite playFlg;
+	private string defaultFlgSprite;
+	private bool defaultFlgActive;
 
 	protected override void Start()
 	{
@@ -33,6 +35,9 @@ public class Seq_QuestSelectMemory : SeqBase
 		InitModel(sinan);
 
 		nowQuest = QuestData.getRowData ("E0001");
+
+		defaultFlgSprite = playFlg.spriteName;
+		defaultFlgActive = playFlg.gameObject.activeSelf;
 
 		InitPanel ();
 	}
@@ -55,12 +60,15 @@ public class Seq_QuestSelectMemory : SeqBase
 		questParams.text = string.Format ("\n{0}M\n{1}体", nowQuest.distance, nowQuest.monster_num);
 		
 		
-		// A cleared quest shows the clear tag. A new quest keeps the sprite as it is, and any
-		// other quest hides the tag.
+		// A cleared quest shows the clear tag. A new quest shows the tag as first set up in the
+		// scene, and any other quest hides the tag.
 		if(FlagManager.Quest.IsClear(nowQuest)){
+			playFlg.gameObject.SetActive(true);
 			playFlg.spriteName = "tag_crear_DZ";
 		}else if( FlagManager.Quest.IsNew(nowQuest)){
 			//Newタグはまだ出ません
+			playFlg.gameObject.SetActive(defaultFlgActive);
+			playFlg.spriteName = defaultFlgSprite;
 		}else{
 			playFlg.gameObject.SetActive(false);
 		}
