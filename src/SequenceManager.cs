@@ -218,7 +218,7 @@ public class SequenceManager : MonoBehaviour
     public bool BackSequence()
     {
         bool ret = false;
-        if (!is_changing)
+        if (!is_changing && back_stack.Count > 0 && back_stack.Peek() != null)
         {
             string pop_prefab = back_stack.Pop().ToString();
             // Going back pushes nothing, so each back step uses up one history entry.
