@@ -400,6 +400,7 @@ public class SoundUtil : MonoBehaviour
 			bgm_audio.volume = bgm_volume * fade_count/frame;
 			bgm_audio_i.volume = bgm_volume * fade_count/frame;
 			yield return null;
+			if (doing_fadeout) yield break;
 			fade_count++;
 		}
 
@@ -597,7 +598,7 @@ public class SoundUtil : MonoBehaviour
 					audio.Play ();
 				}
 				if (audio_i) {
-					audio_i.Play ();
+					audio_i.UnPause ();
 				}
 				// Ramps back up over 30 frames.
 				Fadein (0.5f);

@@ -22,6 +22,8 @@ namespace UnityEngine
         [NonSerialized] bool m_playing;
         [NonSerialized] float m_start;
         [NonSerialized] int m_timeSamples;
+        [NonSerialized] bool m_paused;
+        [NonSerialized] float m_pausedAt;
 
         public AudioClip clip { get => m_clip; set => m_clip = value; }
         public float volume { get => m_volume; set => m_volume = Mathf.Clamp01(value); }
@@ -32,8 +34,11 @@ namespace UnityEngine
         public int timeSamples { get => m_timeSamples; set => m_timeSamples = Math.Max(0, value); }
 
         public void Play() => PlayDelayed(0f);
-        public void PlayDelayed(float delay) { m_playing = true; m_start = Time.time + delay; }
-        public void Stop() { m_playing = false; m_timeSamples = 0; }
-        public void Pause() => m_playing = false;
+        public void PlayDelayed(float delay) { m_playing = true; m_paused = false; m_start = Time.time + delay; }
+        public void Stop() { m_playing = false; m_paused = false; m_timeSamples = 0; }
+        public void Pause() { m_paused = isPlaying; m_pausedAt = Time.time; m_playing = false; }
+
+        // goes on from where Pause stopped it; a source that wasn't playing when paused stays silent
+        public void UnPause() { if (!m_paused) return; m_paused = false; m_playing = true; m_start += Time.time - m_pausedAt; }
     }
 }
