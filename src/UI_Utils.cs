@@ -114,8 +114,8 @@ public class UI_Utils{
 
 		collider_obj.transform.parent 	 = obj.transform;
 		collider_obj.transform.localPosition = Vector3.zero;
-		// This quaternion has all four parts zero, unlike Quaternion.identity.
-		collider_obj.transform.localRotation = new Quaternion(0.0f, 0.0f, 0.0f,0.0f);
+		// The child starts with no rotation relative to the parent.
+		collider_obj.transform.localRotation = Quaternion.identity;
 		collider_obj.transform.localScale = Vector3.one;
 
 		c.center = center;
