@@ -281,11 +281,11 @@ public static class ItemManager {
 				main.Instance.UpdateBottomMenu();
 				row.status = ItemManager.ItemRow.ItemStatus.Unconfirmed;
 				// Both meat kinds are marked known together. Getting either one makes the other
-				// count as known too, so a later pick-up of the other kind comes in Confirmed. Add
-				// would throw if only one of 1100 or 1200 were already a key.
+				// count as known too, so a later pick-up of the other kind comes in Confirmed. A
+				// kind that is already a key keeps its existing entry.
 				if(type == ItemData.ITEM_KIND.MEAT || type == ItemData.ITEM_KIND.MEAT_GEM) {
-					knownItem.Add(1100, new List<string>());
-					knownItem.Add(1200, new List<string>());
+					if(!knownItem.ContainsKey(1100)) knownItem.Add(1100, new List<string>());
+					if(!knownItem.ContainsKey(1200)) knownItem.Add(1200, new List<string>());
 				} else {
 					knownItem.Add(item_id, new List<string>());
 				} 
@@ -1274,7 +1274,7 @@ public static class ItemManager {
 		private int getNowValue(Func<ItemData.EquipData, int> min, Func<ItemData.EquipData, int> max) {
 			ItemData.EquipData equip = getEquipData();
 			// Stats are interpolated linearly between the min and max values. The fraction is
-			// (level - min_level) / (max_level - 1): with min_level 1 and max_level 10, level 5
+			// (level - min_level) / (max_level - min_level): with min_level 1 and max_level 10, level 5
 			// gives 4/9 of the way from min to max. This requires equip data, so it throws for
 			// non-equipment.
 			if(nowLevel() <= equip.min_level) {
@@ -1285,7 +1285,7 @@ public static class ItemManager {
 				return (int)Mathf.Round(Mathf.Lerp(
 				  min(equip),
 				  max(equip),
-				  (nowLevel() - (float)equip.min_level) / (equip.max_level - 1f)));
+				  (nowLevel() - (float)equip.min_level) / ((float)equip.max_level - equip.min_level)));
 			}
 		}
 		/// <summary>
