@@ -165,6 +165,10 @@ public class RoomJobTests : IDisposable
 		SoundUtil.soundUtil.PlayJingle(SoundUtil.JINGLE.jingle002);	// the BGM pauses under a jingle and comes back once it has ended
 		Assert.True(Until(() => !bgm.isPlaying, 5), "the jingle did not pause the BGM");
 		Assert.True(Until(() => bgm.isPlaying && bgm.volume == heard, 60), "the BGM did not come back after the jingle");
+		SoundUtil.soundUtil.PlayJingle(SoundUtil.JINGLE.jingle002);
+		Assert.True(Until(() => !bgm.isPlaying, 5) && Until(() => bgm.isPlaying, 60), "the BGM did not come back after a second jingle");
+		SoundUtil.PlayBGM(SoundUtil.BGM.DUNGEON_A);	// the next screen's BGM while the room's still fades in
+		Assert.True(Until(() => SoundUtil.PlayingBGM == (int)SoundUtil.BGM.DUNGEON_A && bgm.isPlaying, 60), "a BGM asked for during a fade-in never started");
 
 		SystemSaveDataManager.SaveBgm(0);	// BGM and SE off, as the option switches do (job 22)
 		SystemSaveDataManager.SaveSe(0);
