@@ -96,6 +96,7 @@ public class QuestJobTests : IDisposable
 	public void Job08_Battle()
 	{
 		StartRun("A0002");
+		Assert.Equal(2, TowerHUD.towerHUD.GetNextMonsterType());	// the slime at 8 is next, not the golem at 20: a sword lights on the floor
 		TowerData.heroState.swordCount = 5;	// swords picked up on the way
 		DungeonTests.Draw(2, 5, 2, 4, 2, 3, 2, 2, 1, 1, 0, 0);	// four a step: a monster at 8, another at 16, the golem at the end (20)
 		Assert.True(Until(() => GameHost.Find("WindowBoostMenu") != null, 3000), "no fight");
