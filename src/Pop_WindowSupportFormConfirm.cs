@@ -66,7 +66,7 @@ public class Pop_WindowSupportFormConfirm : SeqPopup
 
 		// userId is shown in the form but is not sent with NwCmdInquiry.
 		form = gameObject.GetComponentInChildren<SupportFormItemConfirm>(); 
-		if ((UnityEngine.Object)null != form) {
+		if (null != form) {
 			form.SetContents(
 				phoneType,
 				osVer,
