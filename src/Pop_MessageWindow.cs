@@ -253,7 +253,7 @@ public class Pop_MessageWindow : SeqPopup
     {
         // Scaled against a 640-wide layout; e.g. on a screen 1280 wide the offset is 128*2=256
         // pixels.
-        float aspectRatio = AspectLayout.ScreenWidth / 640.0f;
+        float aspectRatio = (float)AspectLayout.ScreenWidth / AspectLayout.NormalizedWidth;
         // The y value is based on the screen width, not the height.
         Vector3 pos = main.Instance.main_camera.ScreenToWorldPoint(new Vector3(AspectLayout.ScreenWidth/2, AspectLayout.ScreenWidth/2 + 128*aspectRatio, 0f));
         this.transform.position = pos;

@@ -242,7 +242,7 @@ public class Pop_SystemMessage : SeqPopup
 		this.webView.Init( this.WebviewEvent );
 		
 		//  とりあえずその幅で計算
-		float scale = AspectLayout.ScreenWidth / 640f;
+		float scale = (float)AspectLayout.ScreenWidth / AspectLayout.NormalizedWidth;
 		
 		Vector2 size = new Vector2( 490 * scale, 630 * scale );
 		

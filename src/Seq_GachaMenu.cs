@@ -166,7 +166,7 @@ public class Seq_GachaMenu : SeqBase
         
         // Margins are scaled from a 640-wide layout, e.g. a 1280 screen gives ratio 2, so 340 top
         // and 260 bottom.
-        float ratio = (float)AspectLayout.ScreenWidth / 640f;
+        float ratio = (float)AspectLayout.ScreenWidth / AspectLayout.NormalizedWidth;
         webview.SetMargins(0, (int)(170f * ratio), 0, (int)(130f * ratio));
     }
 

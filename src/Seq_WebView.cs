@@ -36,7 +36,7 @@ public class Seq_WebView : SeqBase
         webview.LoadURL(url);
         webview.SetVisibility(true);
 
-        float magnification = AspectLayout.ScreenWidth / 640f;        // アスペクト比対応
+        float magnification = (float)AspectLayout.ScreenWidth / AspectLayout.NormalizedWidth;        // アスペクト比対応
 		webview.SetMargins(0, (int)(170.0f * magnification), 0, (int)(130.0f * magnification));
     }
 
