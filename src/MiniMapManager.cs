@@ -222,7 +222,8 @@ public class MiniMapManager : MonoBehaviour {
 
 	Vector3 GetOpenedPosition( ) {
 
-		// Both coordinates use the screen width, so y is the centre only on a square screen.
+		// Both coordinates are half the screen width: the centre of the character camera's square view at the
+		// bottom of the screen, where the dungeon's popups open too.
 		Vector3 tgt = new Vector3( AspectLayout.ScreenWidth / 2.0f , AspectLayout.ScreenWidth / 2.0f , 0f );
 		return main.Instance.main_camera.ScreenToWorldPoint( tgt );
 
