@@ -90,9 +90,7 @@ public class Pop_WindowSupportFormConfirm : SeqPopup
 
 	public void OnClickConfirm()
 	{
-		if (!confirmBtn.isEnabled)
-			return;
-		confirmBtn.isEnabled = false;
+		confirmBtn.isEnabled = false;	// a disabled button takes no second tap while the inquiry is sent
 		StartCoroutine(StartInquiry());
 	}
 
