@@ -402,7 +402,7 @@ public class QuestData : MonoBehaviour
 			else
 			{
 				Debug.LogWarning("loadCSV(): row_master_ex is null!");
-				break;
+				continue;
 			}
 
 			data_list.Add( temp.quest_id.rawString, temp );

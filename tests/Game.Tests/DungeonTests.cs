@@ -45,6 +45,16 @@ public class DungeonTests : IDisposable
 		Assert.False(Seq_Adventure.PassDoor(Seq_Adventure.GetDoorAt(5, 3)));	// room 2's locked door, no key yet
 	}
 
+	[Fact]
+	public void AQuestWithoutItsExtendedRowIsSkippedAndTheQuestsAfterItLoad()
+	{
+		List<string> ex = new List<string>(Csv("quest_ex").Split('\n'));
+		ex.RemoveAt(1);	// A0001's row
+		QuestData.loadCSV(Csv("quest"), string.Join("\n", ex));
+		Assert.Null(QuestData.getRowData("A0001"));
+		Assert.Equal("はじまりの森2", QuestData.getRowData("A0002").quest_name);
+	}
+
 	/// <summary>A finger draws a route over the current room's panels (x, y pairs): it touches the first, moves over each next a frame apiece, and lifts.</summary>
 	internal static void Draw(params int[] _xy)
 	{
